@@ -1,0 +1,15 @@
+using Datalib;
+
+using Engine.PlayerActions;
+using Engine.Util;
+
+namespace Engine
+{
+	/// <summary>
+	/// Name is the default value, so an uninitialised Provider reads as Name.
+	/// </summary>
+	public enum Provider {
+			Name,
+			GameID,
+	}
+}

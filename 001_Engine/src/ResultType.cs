@@ -1,0 +1,38 @@
+/// <summary>
+/// Describes a specific result given a type. 
+/// </summary>
+public enum ResultType
+{
+	UtterLoss,
+	UtterLossWithWilds,
+	LossWDiamonds,
+	LossWAnticipatedBonus,
+	LossWAnticipatedFreespin,
+	LossWin,
+	LossWinWithWilds,
+	LossWinWAnticipatedBonus,
+	LossWinWAnticipatedFreespin,
+	StandardWin,
+	StandardWinWithWilds,
+	StandardWinWAnticipatedBonus,
+	StandardWinWAnticipatedFreespin,
+	StandardHighWin,
+	StandardHighWinWithWilds,
+	StandardHighWinWAnticipatedBonus,
+	StandardHighWinWAnticipatedFreespin,
+	BigWin,
+	BigWinWithWilds,
+	BigWinWAnticipatedBonus,
+	BigWinWAnticipatedFreespin,
+	MegaWin,
+	MegaWinWithWilds,
+	EpicWin,
+	EpicWinWithWilds,
+	Bonus,
+	Freespin3,
+	Freespin4,
+	Freespin5,
+	FiveOfAKind,
+	FiveOfAKindWithWilds,
+	Custom,
+}

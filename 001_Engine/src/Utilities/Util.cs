@@ -1,0 +1,12 @@
+using System;
+
+namespace Engine.Utilities {
+    public class Util {
+        /// <summary>
+        /// Two nulls give true. A null against any string gives false.
+        /// </summary>
+        public static bool EqualsIgnoreCase(string left, string right) {
+            return string.Equals(left, right, StringComparison.InvariantCultureIgnoreCase);
+        }
+    }
+}
