@@ -1,0 +1,1 @@
+namespace Excel { public interface IExcelDataReader : System.IDisposable { } }
