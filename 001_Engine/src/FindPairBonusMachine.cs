@@ -76,7 +76,7 @@ namespace Engine
 
 			var puzzlePieces = new List<Engine.FindPairResult>();
 			for (int i = 0; i < currentPickCount; i++) {
-				var fill = randomPickables[ki.Next(randomPickables.Count)];
+				var fill = randomPickables[rnd.Next(randomPickables.Count)];
 
 				puzzlePieces.Add(fill);
 
@@ -96,7 +96,7 @@ namespace Engine
 			// non-winning reveal in random order.
 			while (randomPickables.Count > 0)
 			{
-				int idx = ki.Next(randomPickables.Count);
+				int idx = rnd.Next(randomPickables.Count);
 				var removedResult = randomPickables[idx];
 				NonWinnings.Enqueue(new GraphicAndResource()
 					{
@@ -116,7 +116,7 @@ namespace Engine
 			// before the last pick.
 			while (puzzlePieces.Count > 0)
 			{
-				int idx = ki.Next(puzzlePieces.Count);
+				int idx = rnd.Next(puzzlePieces.Count);
 				var newWin = puzzlePieces[idx];
 				result.Enqueue(new GraphicAndResource()
 					{

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Engine.Machine.M59.PrizeWalk;
-using ExcelProject;
 
 namespace Engine
 {

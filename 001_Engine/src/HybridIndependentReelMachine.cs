@@ -1486,8 +1486,8 @@ namespace Engine
             else
             {
                 // Users may be suspended in neutral state if the given up or down modes have been specified
-                bool allowUp = (mode == ManagedMode.Normal || mode == ManagedMode.NeutralUp);
-                bool allowDown = (mode == ManagedMode.Normal || mode == ManagedMode.NeutralDown);
+                bool allowUp = (mode == ManagedMode.Default || mode == ManagedMode.NeutralUp);
+                bool allowDown = (mode == ManagedMode.Default || mode == ManagedMode.NeutralDown);
 
                 // Perform settings for supended state if applicable
                 // User neutral spins will not increment band state counters while suspended
@@ -1656,7 +1656,7 @@ namespace Engine
 
             // These loss types do not reset any counter. Every other type resets SpinsSinceAnyWin,
             // and resets the counter that matches its own kind.
-            if (managedResult != ResultType.NoWin &&
+            if (managedResult != ResultType.UtterLoss &&
                     managedResult != ResultType.LossWAnticipatedBonus &&
                     managedResult != ResultType.LossWAnticipatedFreespin &&
                     managedResult != ResultType.LossWDiamonds &&

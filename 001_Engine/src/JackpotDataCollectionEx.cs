@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using User;
+using static Engine.User;
 
 namespace Engine {
     /// <summary>

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Engine.Config;
-using Engine.OutcomeRetrieval;
-using Engine.Util;
-using Engine.Util.Serialization;
 namespace Engine
 {
 	/// <summary>

@@ -42,7 +42,7 @@ namespace Engine
             }
 
             // Initialize the random variable we'll use for the offer.
-            float randomNumber = (float)ki.NextDouble () * totalWeights;
+            float randomNumber = (float)rnd.NextDouble () * totalWeights;
 
             // Loop through the list, checking to see if the place in the array
             // we're at is the same as the result we got from the offer.

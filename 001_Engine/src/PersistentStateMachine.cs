@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Engine.Model.Common;
-using Engine.Model.Features;
-using Engine.Model.Features.Payouts;
 
 namespace Engine
 {

@@ -50,10 +50,10 @@ namespace Engine
       var numPicksTable = new WeightedTable<PickIndependentCount>(x => (Int32)x.Weight, Config.PossibleCounts);
       var resultsTable = new WeightedTable<PickIndependentResult>(x => (Int32)x.Weight, Config.PossibleResults);
 
-      Int32 numPicks = numPicksTable.Select(Lcg.Next(0, numPicksTable.Sum)).Count;
+      Int32 numPicks = numPicksTable.Select(rnd.Next(0, numPicksTable.Sum)).Count;
       for (Int32 pickCount = 0; pickCount < numPicks; ++pickCount)
       {
-        yield return resultsTable.Select(Lcg.Next(0, resultsTable.Sum));
+        yield return resultsTable.Select(rnd.Next(0, resultsTable.Sum));
       }
     }
 

@@ -42,11 +42,11 @@ namespace Engine
       var winningResult = new WeightedTable<PickRandomResult>(results => (int)results.Weight, Pool);
 
       //Container for the value of the winning result
-      PickRandomResult result = winningResult.Select(Lcg.Next(winningResult.Sum));
+      PickRandomResult result = winningResult.Select(rnd.Next(winningResult.Sum));
 
       //Calculate the amount for the reels to land on. Control the results here.
       int numReels = (Config.PossibleResults.Count - 1) * 2;
-      int totalVisible = Lcg.Next(numReels - 3) + 3; // Make sure we always have at least 3 reels pick
+      int totalVisible = rnd.Next(numReels - 3) + 3; // Make sure we always have at least 3 reels pick
       // Removing the winner from the pool keeps it out of the filler symbols and the unwon list.
       Pool.Remove(result);
 
@@ -80,7 +80,7 @@ namespace Engine
         {
           // Each filler asset is capped at two copies. With too few distinct assets for
           // totalVisible this loop never exits.
-          int pick = Lcg.Next(Pool.Count - 1);
+          int pick = rnd.Next(Pool.Count - 1);
           if(returnList.Count(r => r.Asset == Pool[pick].Asset) < 2) {
             wasPicked = true;
             returnList.Add(Pool[pick]);
@@ -89,7 +89,7 @@ namespace Engine
       }
 
       // Shuffle
-      List<PickRandomResult> finalList = returnList.OrderBy(x => Lcg.Next()).ToList();
+      List<PickRandomResult> finalList = returnList.OrderBy(x => rnd.Next()).ToList();
       finalList.Add(result);
 
       s.Result.WinningResources = wonResourcesList;

@@ -1,4 +1,3 @@
-using Datalib;
 
 namespace Engine
 {

@@ -1,7 +1,4 @@
-using Datalib;
 
-using Engine.PlayerActions;
-using Engine.Util;
 
 namespace Engine
 {

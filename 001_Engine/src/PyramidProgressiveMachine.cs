@@ -165,7 +165,7 @@ namespace Engine
 				{
 					possibilities.Add(originalPossible);
 				}
-				Extensions.Shuffle(possibilities, ki);
+				Extensions.Shuffle(possibilities, rnd);
 				foreach (var re in possibilities)
 				{
 					NonWinnings.Enqueue (new Resource () { 
@@ -197,7 +197,7 @@ namespace Engine
 		/// Empties nothing: the remaining row is shuffled in place and queued as non-winnings.
 		/// </summary>
 		void SuffleRemainingRow(List<PyramidProgressiveResult> Pool, Queue<Resource> NonWinnings, double betAmount) {
-			Extensions.Shuffle(Pool, ki);
+			Extensions.Shuffle(Pool, rnd);
 			foreach (var re in Pool)
 			{
 				NonWinnings.Enqueue (new Resource () { 

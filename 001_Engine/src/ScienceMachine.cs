@@ -1,5 +1,3 @@
-using Datalib;
-using Engine.Util;
 using System;
 using System.Collections.Generic;
 

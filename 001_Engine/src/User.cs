@@ -323,7 +323,7 @@ namespace Engine
 			// early.
 			GetResource("RatingSessionDays").Count = 0;
 
-			ResultMode = allowUpWeight ? SpinResultMode.Normal : SpinResultMode.SuperBoringLosses;
+			ResultMode = allowUpWeight ? SpinResultMode.Neutral : SpinResultMode.Down;
 
 			GetResource("SpinsSinceBonus").Count = 50;
 			GetResource("SpinsSinceFreeSpin").Count = 110;

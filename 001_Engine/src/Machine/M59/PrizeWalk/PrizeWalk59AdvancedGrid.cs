@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Engine.Machine.M59.PrizeWalk.PrizeWalk59Events;
 
 namespace Engine.Machine.M59.PrizeWalk
 {

@@ -77,13 +77,13 @@ namespace Engine.Machine.M59.PrizeWalk {
       EventWriter = new PrizeWalk59ImmediateEventWriter(EventList);
 
       var context = new PrizeWalk59Context(
-        recorder: EventWriter,
+        eventWriter: EventWriter,
         user: user,
         betResourceName: Config.BetResource,
-        initialLivesCount: Config.InitialLivesCount,
+        livesCount: Config.InitialLivesCount,
         initialUpgradeMultiplier: Config.InitialUpgradeMultiplier,
         upgradeMultiplierIncrement: Config.UpgradeMultiplierIncrement,
-        initialCursorPosition: Config.InitialCursorPosition,
+        cursorPosition: Config.InitialCursorPosition,
         turnLimit: Config.TurnLimit,
         jackpotValue: Config.JackpotMultiplier * user.BetAmount
       );
@@ -96,10 +96,10 @@ namespace Engine.Machine.M59.PrizeWalk {
 
       var gridAdvanced = new PrizeWalk59AdvancedGrid(
         eventWriter: EventWriter,
-        tokenDispenser: tokenDispenser,
-        factory: elementFactory,
+        dispenser: tokenDispenser,
+        elementFactory: elementFactory,
         width: Config.Width,
-        height: Config.Height
+        playHeight: Config.Height
       );
 
       // The factory and grid depend on each other, so the grid is injected after both exist.

@@ -1,5 +1,4 @@
 using System;
-using Engine.Machine.M59.PrizeWalk.PrizeWalk59Events;
 
 namespace Engine.Machine.M59.PrizeWalk
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Engine.Machine.M59.PrizeWalk.PrizeWalk59Events;
 
 namespace Engine.Machine.M59.PrizeWalk
 {

@@ -1,4 +1,3 @@
-using Engine.Machine.M59.PrizeWalk.PrizeWalk59Events;
 
 namespace Engine.Machine.M59.PrizeWalk
 {

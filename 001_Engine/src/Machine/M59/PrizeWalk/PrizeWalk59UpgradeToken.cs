@@ -1,5 +1,4 @@
 using System.Linq;
-using Engine.Machine.M59.PrizeWalk.PrizeWalk59Events;
 
 namespace Engine.Machine.M59.PrizeWalk
 {

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+using Excel;
+
+namespace Engine
+{
+    /// <summary>
+    /// Base of the configs read from .xls workbooks: reads a key/value sheet (column A a property
+    /// name, column B its value) into the matching public properties, the way UserMod.PopulateData
+    /// does, and hands every other key to CheckForSpecialConfigEntry.
+    /// </summary>
+    public class BaseConfig
+    {
+        /// <summary>
+        /// The keys that matched a property, so a config can tell a value that was set from a default.
+        /// </summary>
+        protected HashSet<string> ParsedMachineConfigKeys { get; private set; }
+
+        public BaseConfig()
+        {
+            ParsedMachineConfigKeys = new HashSet<string>();
+        }
+
+        public void PopulateMachineConfig(IExcelDataReader excelReader)
+        {
+            var properties = GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public);
+
+            while (excelReader.Read())
+            {
+                string key = excelReader.GetString(0);
+                PropertyInfo propertyInfo = Array.Find(properties, p => p.Name == key && p.CanWrite);
+                if (key == null || propertyInfo == null || !SetValue(propertyInfo, excelReader))
+                {
+                    CheckForSpecialConfigEntry(excelReader);
+                    continue;
+                }
+                ParsedMachineConfigKeys.Add(key);
+            }
+        }
+
+        private bool SetValue(PropertyInfo propertyInfo, IExcelDataReader excelReader)
+        {
+            Type type = propertyInfo.PropertyType;
+            object value;
+            if (type == typeof(string))
+            {
+                value = excelReader.GetString(1);
+            }
+            else if (type == typeof(int))
+            {
+                value = excelReader.GetInt32(1);
+            }
+            else if (type == typeof(long))
+            {
+                value = excelReader.GetInt64(1);
+            }
+            else if (type == typeof(float))
+            {
+                value = excelReader.GetFloat(1);
+            }
+            else if (type == typeof(double))
+            {
+                value = excelReader.GetDouble(1);
+            }
+            else if (type == typeof(bool))
+            {
+                value = excelReader.GetBoolean(1);
+            }
+            else if (type.IsEnum)
+            {
+                value = Enum.Parse(type, excelReader.GetString(1), true);
+            }
+            else
+            {
+                return false;
+            }
+            propertyInfo.SetValue(this, value, null);
+            return true;
+        }
+
+        /// <summary>
+        /// Called for each key that is not a plain property; configs override it for their own rows.
+        /// </summary>
+        public virtual void CheckForSpecialConfigEntry(IExcelDataReader excelReader)
+        {
+        }
+    }
+}
