@@ -1,0 +1,22 @@
+// Plain stand-in for HOTween's core namespaces the scripts import: the callback delegate Sequence
+// takes, and EaseCurve, which is here so that `using Holoville.HOTween.Core.Easing;` has its namespace
+// (tweens finish at once, so no curve is ever evaluated).
+using UnityEngine;
+
+namespace Holoville.HOTween.Core
+{
+	public class TweenDelegate
+	{
+		public delegate void TweenCallback();
+	}
+}
+
+namespace Holoville.HOTween.Core.Easing
+{
+	public class EaseCurve
+	{
+		public EaseCurve(AnimationCurve animationCurve)
+		{
+		}
+	}
+}
