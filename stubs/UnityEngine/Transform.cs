@@ -10,6 +10,11 @@ namespace UnityEngine
 		private Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
 
+		// Only a GameObject makes its Transform, as in Unity.
+		internal Transform()
+		{
+		}
+
 		public Vector3 localPosition { get; set; }
 
 		public Vector3 localScale { get; set; } = Vector3.one;
