@@ -106,7 +106,7 @@ namespace Engine
     /// <summary>
     /// Tunable game settings. The constructor sets defaults that differ from zero or false.
     /// </summary>
-    public class ManagedGameConfig
+    public class ManagedGameConfig : BaseConfig
     {
         public ManagedGameConfig()
         {
