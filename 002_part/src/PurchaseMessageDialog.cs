@@ -76,9 +76,9 @@ public class PurchaseMessageDialog : MonoBehaviour
 
     public void ShowError(string packageId)
     {
-        // From the third display onward, including this one since Show increments first, the
-        // longer text and the support button appear.
-        bool isAdvancedError = this.TimesShown >= 3;
+        // From the third display onward, counting this one (Show counts it after this check),
+        // the longer text and the support button appear.
+        bool isAdvancedError = this.TimesShown + 1 >= 3;
 
         string errorText = isAdvancedError
                                     ? DefaultError2Text

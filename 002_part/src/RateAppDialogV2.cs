@@ -105,7 +105,7 @@ public class RateAppDialogV2 : DialogView
         bool delayDialogDisplayUntilNextSessionDay = true;
         if (UserManager.Instance.User.HasFlag("RateAppDialogShown" + PlatformConstants.GAME_VERSION))
         {
-            ResourceValue ratingSessionDaysCounter = UserManager.Instance.User.GetResource("RatingSessionDays");
+            Engine.Resource ratingSessionDaysCounter = UserManager.Instance.User.GetResource("RatingSessionDays");
             // rateAppConfig is dereferenced here and below even when it was null above.
             delayDialogDisplayUntilNextSessionDay = ratingSessionDaysCounter.Count > rateAppConfig.SessionDaysDelayToShowAgain;
         }

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using UnityEngine;
+
+/// <summary>
+/// The client's helpers (not Engine.Utilities.Util): credit texts, the store link, the network.
+/// </summary>
+public static class Util
+{
+    /// <summary>
+    /// The links the game opened. There is no browser here: a link is kept and printed.
+    /// </summary>
+    public static List<string> OpenedUrls { get; } = new List<string>();
+
+    /// <summary>
+    /// Whole credits with thousands separators (12,345), or abbreviated (12.3K, 4.5M, 6B), with a
+    /// "$" in front when asked.
+    /// </summary>
+    public static string CreditFormat(double credits, bool abbreviate, bool displayCurrencySymbol)
+    {
+        string text = credits.ToString("n0");
+        if (abbreviate)
+        {
+            string[] suffixes = { "K", "M", "B" };
+            for (int i = suffixes.Length; i > 0; i--)
+            {
+                double unit = System.Math.Pow(1000, i);
+                if (System.Math.Abs(credits) >= unit)
+                {
+                    text = (credits / unit).ToString("0.#") + suffixes[i - 1];
+                    break;
+                }
+            }
+        }
+        return displayCurrencySymbol ? "$" + text : text;
+    }
+
+    public static void OpenURL(string url)
+    {
+        OpenedUrls.Add(url);
+        Debug.Log("Open URL: " + url);
+    }
+
+    public static bool NetworkAvailable()
+    {
+        return NetworkInterface.GetIsNetworkAvailable();
+    }
+
+    /// <summary>
+    /// The device's first IPv4 address, or an empty string when it has none.
+    /// </summary>
+    public static string GetIpAddress()
+    {
+        foreach (IPAddress address in Dns.GetHostAddresses(Dns.GetHostName()))
+        {
+            if (address.AddressFamily == AddressFamily.InterNetwork)
+            {
+                return address.ToString();
+            }
+        }
+        return string.Empty;
+    }
+}

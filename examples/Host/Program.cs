@@ -1,0 +1,221 @@
+using System;
+using System.IO;
+using Engine;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// The start: does Unity's part for one screen. It loads the game data from 002_part/Resources,
+    /// creates the user, builds the screen, clicks what the arguments say and prints what shows.
+    /// </summary>
+    public static class Program
+    {
+        private const string DeviceId = "host-device";
+
+        private static UILogic ui;
+        private static DialogView shown;
+
+        public static int Main(string[] args)
+        {
+            int stars = 0;
+            if (args.Length < 2 || (args[0] != "rateapp" && args[0] != "rateapp2") || !int.TryParse(args[1], out stars) || stars < 1 || stars > 5)
+            {
+                Console.WriteLine("usage: Host rateapp <stars 1-5> | rateapp2 <stars 1-5>");
+                return 2;
+            }
+
+            Start(FindResources());
+            ui = Prefabs.BuildUI();
+            ui.CurrentSlotMachineUI.UpdateCredits(UserManager.Instance.User.Credits);
+
+            if (args[0] == "rateapp")
+            {
+                RateApp(stars);
+            }
+            else
+            {
+                RateApp2(stars);
+            }
+
+            User user = UserManager.Instance.User;
+            Console.WriteLine("Credits: " + ui.CurrentSlotMachineUI.CreditsDisplay.text + " (user " + user.Credits + ")");
+            DateTime? rated = user.GetDate("LastRatingDate" + PlatformConstants.GAME_VERSION);
+            Console.WriteLine("Rating date: " + (rated.HasValue ? rated.Value.ToString("u") : "none"));
+            return FrameRunner.Exceptions.Count == 0 ? 0 : 1;
+        }
+
+        /// <summary>
+        /// Loads the game data and creates the player, as the game's loading scene does.
+        /// </summary>
+        public static void Start(string resources)
+        {
+            using (Stream stream = File.OpenRead(Path.Combine(resources, "GameConfig.xls")))
+            {
+                GameConfig.Instance = new GameConfig(stream);
+            }
+            using (Stream stream = File.OpenRead(Path.Combine(resources, "Bundle.xls")))
+            {
+                UserManager.Instance.Experiments = new BundleConfig(stream).Experiments;
+            }
+            using (Stream stream = File.OpenRead(Path.Combine(resources, "Strings.xls")))
+            {
+                GameStringsUtil.Load(stream);
+            }
+            using (Stream stream = File.OpenRead(Path.Combine(resources, "PlatformConfig.xls")))
+            {
+                PlatformConstants.LoadConfigs(stream);
+            }
+
+            UserManager.Instance.CreateUser(DeviceId);
+            RocketAmplitude.Instance.DeviceId = DeviceId;
+            Prefabs.Register();
+        }
+
+        /// <summary>
+        /// The first version: the star dialog, then the store request for four or five stars and
+        /// the feedback email for fewer, as the game's rate-app flow wires them.
+        /// </summary>
+        private static void RateApp(int stars)
+        {
+            RateAppDialog dialog = ui.DialogManager.CreateAndQueueDialog<RateAppDialog>("RateAppDialog", false, Prefabs.Folder);
+            dialog.Init("host");
+            dialog.OnStar += rating =>
+            {
+                if (rating >= 4)
+                {
+                    RateAppRequest request = ui.DialogManager.CreateAndQueueDialog<RateAppRequest>("RateAppRequest", false, Prefabs.Folder);
+                    request.OnOKButton += () => Util.OpenURL(PlatformConstants.GetConfig<RateAppConfig>().Url);
+                }
+                else
+                {
+                    RateAppFeedback feedback = ui.DialogManager.CreateAndQueueDialog<RateAppFeedback>("RateAppFeedback", false, Prefabs.Folder);
+                    feedback.OnOKButton += () => UserManager.Instance.InvokeSupportEmail("RateApp", null);
+                }
+            };
+            Run();
+
+            Click("star " + stars, dialog.StarButton[stars - 1]);
+            if (stars >= 4)
+            {
+                Click("OK", ((RateAppRequest)shown).OKButton);
+            }
+            else
+            {
+                Click("OK", ((RateAppFeedback)shown).OKButton);
+            }
+        }
+
+        /// <summary>
+        /// The second version, offered after a big win to a player installed long enough and at the
+        /// configured level.
+        /// </summary>
+        private static void RateApp2(int stars)
+        {
+            RateAppConfig config = PlatformConstants.GetConfig<RateAppConfig>();
+            User user = UserManager.Instance.User;
+            user.Stats.InstallDate = DateTime.UtcNow.AddDays(-config.Days);
+            user.Exp = GameConfig.Instance.Levels.Find(l => l.LevelNum == config.UserLevel).RequiredExp;
+            Console.WriteLine("Player: level " + user.Level.LevelNum + ", installed " + config.Days + " days ago");
+
+            bool shouldShow = RateAppDialogV2.ShouldShow(config.BigWinMultiplier);
+            Console.WriteLine("ShouldShow after a " + config.BigWinMultiplier + "x win: " + shouldShow);
+            if (!shouldShow)
+            {
+                return;
+            }
+
+            RateAppDialogV2 dialog = ui.DialogManager.CreateAndQueueDialog<RateAppDialogV2>("RateAppDialog_Step1", false, Prefabs.Folder);
+            dialog.Init("bigWin");
+            Run();
+
+            Click("submit", dialog.SubmitButton);
+            Click("star " + stars, dialog.StarButtons[stars - 1]);
+            Click("submit", dialog.SubmitButton);
+            if (stars >= 4)
+            {
+                Click("accept", ((RateAppDialogV2FiveStar)shown).AcceptButton);
+                Click("OK", ((GenericDialog)shown).OKButton);
+            }
+            else
+            {
+                Click("send email", ((RateAppDialogV2LowStar)shown).SendEmailButton);
+            }
+        }
+
+        private static void Click(string what, tk2dUIItem button)
+        {
+            Console.WriteLine("> click " + what);
+            if (!button.SimulateClick())
+            {
+                Console.WriteLine("  (the click did not land)");
+            }
+            Run();
+        }
+
+        /// <summary>
+        /// Runs frames until the screen settles, then prints the dialog on show when it changed.
+        /// </summary>
+        private static void Run()
+        {
+            FrameRunner.RunUntilIdle();
+            DialogView current = ui.DialogManager.Current;
+            // Compared as references: a closed dialog is destroyed, and Unity's == takes that for null.
+            if (ReferenceEquals(current, shown))
+            {
+                if ((object)current != null)
+                {
+                    PrintStars(current);
+                }
+                return;
+            }
+
+            if ((object)shown != null)
+            {
+                Console.WriteLine("Closed dialog " + shown.name);
+            }
+            shown = current;
+            if ((object)current == null)
+            {
+                return;
+            }
+
+            Console.WriteLine("Opened dialog " + current.name);
+            foreach (tk2dTextMesh text in current.GetComponentsInChildren<tk2dTextMesh>())
+            {
+                Console.WriteLine("  " + text.name + ": " + text.text);
+            }
+            foreach (tk2dUIItem button in current.GetComponentsInChildren<tk2dUIItem>())
+            {
+                Console.WriteLine("  [" + button.name + "]");
+            }
+            PrintStars(current);
+        }
+
+        private static void PrintStars(DialogView dialog)
+        {
+            RateAppDialogV2 v2 = dialog as RateAppDialogV2;
+            if (v2 != null)
+            {
+                Console.WriteLine("  stars: " + string.Join(" ", v2.StarImages.ConvertAll(s => s.CurrentSpriteName))
+                    + "; submit: " + v2.SubmitButtonImage.CurrentSpriteName);
+            }
+        }
+
+        /// <summary>
+        /// 002_part/Resources of the repository the host runs in.
+        /// </summary>
+        private static string FindResources()
+        {
+            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string path = Path.Combine(dir.FullName, "002_part", "Resources");
+                if (Directory.Exists(path))
+                {
+                    return path;
+                }
+            }
+            throw new DirectoryNotFoundException("002_part/Resources not found above " + AppContext.BaseDirectory);
+        }
+    }
+}
