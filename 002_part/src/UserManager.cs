@@ -46,8 +46,8 @@ public class UserManager
     public List<KeyValuePair<string, object>> SupportEmails { get; private set; }
 
     /// <summary>
-    /// A new player on this device, installed now. The experiments and the support emails of
-    /// the previous player are kept and cleared respectively.
+    /// A new player on this device, installed now. The experiments stay; the support emails
+    /// start empty.
     /// </summary>
     public User CreateUser(string deviceId)
     {
