@@ -674,6 +674,8 @@ public class PivStatManager{
 		//This string defines each unique json and links it to the SeflDescribingJson Object
 		string json = string.Empty;
 		Dictionary<string, object> tierContextList = new Dictionary<string, object>();
+		// The context builders fill eventDict in place: an event put back on the queue keeps the fields it came with.
+		Dictionary<string, object> queuedDict = new Dictionary<string, object>(eventDict);
 		switch (table)
 		{
 			case "session":
@@ -693,9 +695,7 @@ public class PivStatManager{
 			case "install":
 				{
 					json = "iglu:com.piv/install/jsonschema/1-0-0";
-					// This overload builds a new dictionary, so any fields the caller passed for
-					// install are not part of the payload.
-					tierContextList = GetTierOneContextList(client_ts, ts, serverTime, eventName);
+					tierContextList = GetTierOneContextList(eventDict, client_ts, ts, serverTime, eventName);
 
 					break;
 				}
@@ -757,14 +757,14 @@ public class PivStatManager{
 				}
 				catch (NullReferenceException e)
 				{
-					EventQueue.Enqueue(new SnowplowEvent(table, client_ts, ts, eventName, eventDict));
+					EventQueue.Enqueue(new SnowplowEvent(table, client_ts, ts, eventName, queuedDict));
 					Debug.LogError("Emitter: Was not able to send :" + eventName + ", Table: " + table + ", TS: " + DateTime.UtcNow + ", Error: " + e.StackTrace);
 				}
 			}
 		}
 		else
 		{
-			EventQueue.Enqueue(new SnowplowEvent(table, client_ts, ts, eventName, eventDict));
+			EventQueue.Enqueue(new SnowplowEvent(table, client_ts, ts, eventName, queuedDict));
 			UnityEngine.Debug.Log("PivStatManager: Tracker is null");
 		}
 	}

@@ -43,9 +43,15 @@ public static class Util
         Debug.Log("Open URL: " + url);
     }
 
+    /// <summary>
+    /// Whether the device is online: the real check, unless the host or a test has set it (false
+    /// plays offline).
+    /// </summary>
+    public static bool? Online { get; set; }
+
     public static bool NetworkAvailable()
     {
-        return NetworkInterface.GetIsNetworkAvailable();
+        return Online ?? NetworkInterface.GetIsNetworkAvailable();
     }
 
     /// <summary>
