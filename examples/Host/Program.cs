@@ -12,6 +12,7 @@ namespace Host
     public static class Program
     {
         private const string DeviceId = "host-device";
+        private const string NetworkId = "host-network-id";
 
         private static UILogic ui;
         private static DialogView shown;
@@ -42,6 +43,7 @@ namespace Host
             Console.WriteLine("Credits: " + ui.CurrentSlotMachineUI.CreditsDisplay.text + " (user " + user.Credits + ")");
             DateTime? rated = user.GetDate("LastRatingDate" + PlatformConstants.GAME_VERSION);
             Console.WriteLine("Rating date: " + (rated.HasValue ? rated.Value.ToString("u") : "none"));
+            Console.WriteLine("Snowplow queue: " + SnowplowQueue());
             return FrameRunner.Exceptions.Count == 0 ? 0 : 1;
         }
 
@@ -67,9 +69,23 @@ namespace Host
                 PlatformConstants.LoadConfigs(stream);
             }
 
-            UserManager.Instance.CreateUser(DeviceId);
+            User user = UserManager.Instance.CreateUser(DeviceId);
             RocketAmplitude.Instance.DeviceId = DeviceId;
+            // The game server would answer with the player's network id; then the menu scene sets up
+            // the analytics tracker for the user.
+            Astro.RocketNetwork.Id = NetworkId;
+            PivStatManager.Instance.Init(user.UserID);
             Prefabs.Register();
+        }
+
+        /// <summary>
+        /// The analytics events queued by the Snowplow emitter: its file and how many wait there
+        /// (from earlier runs too, as nothing is sent).
+        /// </summary>
+        private static string SnowplowQueue()
+        {
+            string path = Path.Combine(Application.persistentDataPath, "snowplow_events.db");
+            return path + " (" + (File.Exists(path) ? File.ReadAllLines(path).Length : 0) + " events waiting)";
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace SnowplowTracker.Emitters
 		}
 
 		// The file the payloads wait in, one JSON line each.
-		public string FilePath { get; private set; }
+		private string FilePath { get; set; }
 
 		// Written before Add returns (no background thread), so the file always holds every queued event.
 		public void Add(TrackerPayload payload)

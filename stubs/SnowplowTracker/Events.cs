@@ -9,33 +9,13 @@ namespace SnowplowTracker.Events
 	public abstract class AbstractEvent
 	{
 		internal readonly string eventId = Guid.NewGuid().ToString();
-		internal List<SelfDescribingJson> contexts;
-		// Device-created time in milliseconds since 1970 (UTC); when unset the tracker uses the time of Track.
-		internal long? timestamp;
 
 		// The event as the self-describing JSON that goes under "ue_pr"/"ue_px".
 		internal abstract SelfDescribingJson GetEventJson();
 	}
 
-	public abstract class AbstractEvent<T> : AbstractEvent where T : AbstractEvent<T>
-	{
-		public T SetCustomContext(List<SelfDescribingJson> customContexts)
-		{
-			contexts = customContexts;
-			return (T)this;
-		}
-
-		public T SetTimestamp(long timestamp)
-		{
-			this.timestamp = timestamp;
-			return (T)this;
-		}
-
-		public abstract T Build();
-	}
-
 	// A custom event: the game's own self-describing JSON, wrapped as an unstructured event.
-	public class Unstructured : AbstractEvent<Unstructured>
+	public class Unstructured : AbstractEvent
 	{
 		private SelfDescribingJson eventData;
 
@@ -45,7 +25,7 @@ namespace SnowplowTracker.Events
 			return this;
 		}
 
-		public override Unstructured Build()
+		public Unstructured Build()
 		{
 			if (eventData == null)
 			{
@@ -61,7 +41,7 @@ namespace SnowplowTracker.Events
 	}
 
 	// A screen view: Snowplow's screen_view schema with the screen's name.
-	public class ScreenView : AbstractEvent<ScreenView>
+	public class ScreenView : AbstractEvent
 	{
 		private const string Schema = "iglu:com.snowplowanalytics.snowplow/screen_view/jsonschema/1-0-0";
 		private string name;
@@ -72,7 +52,7 @@ namespace SnowplowTracker.Events
 			return this;
 		}
 
-		public override ScreenView Build()
+		public ScreenView Build()
 		{
 			if (string.IsNullOrEmpty(name))
 			{

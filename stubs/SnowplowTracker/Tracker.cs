@@ -2,7 +2,6 @@
 // payload in Snowplow's tracker protocol and hands it to the emitter; Subject holds the user's ids;
 // Log sets how much the tracker writes to the console.
 using System;
-using System.Collections.Generic;
 using SnowplowTracker.Emitters;
 using SnowplowTracker.Enums;
 using SnowplowTracker.Events;
@@ -14,7 +13,6 @@ namespace SnowplowTracker
 	{
 		private const string TrackerVersion = "unity-replacement";
 		private const string UnstructEventSchema = "iglu:com.snowplowanalytics.snowplow/unstruct_event/jsonschema/1-0-0";
-		private const string ContextsSchema = "iglu:com.snowplowanalytics.snowplow/contexts/jsonschema/1-0-1";
 
 		private readonly IEmitter emitter;
 		private readonly string trackerNamespace;
@@ -60,8 +58,8 @@ namespace SnowplowTracker
 			TrackerPayload payload = new TrackerPayload();
 			payload.Add("e", "ue");
 			payload.Add("eid", newEvent.eventId);
-			long timestamp = newEvent.timestamp ?? DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-			payload.Add("dtm", timestamp.ToString());
+			// The device's time of the event, in milliseconds since 1970 (UTC).
+			payload.Add("dtm", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString());
 			payload.Add("p", PlatformCode(platform));
 			payload.Add("tv", TrackerVersion);
 			payload.Add("tna", trackerNamespace);
@@ -75,15 +73,6 @@ namespace SnowplowTracker
 			}
 			SelfDescribingJson unstructEvent = new SelfDescribingJson(UnstructEventSchema, newEvent.GetEventJson().ToDictionary());
 			payload.AddJson(unstructEvent.ToDictionary(), base64Encoded, "ue_px", "ue_pr");
-			if (newEvent.contexts != null && newEvent.contexts.Count > 0)
-			{
-				List<Dictionary<string, object>> contextData = new List<Dictionary<string, object>>();
-				foreach (SelfDescribingJson context in newEvent.contexts)
-				{
-					contextData.Add(context.ToDictionary());
-				}
-				payload.AddJson(new SelfDescribingJson(ContextsSchema, contextData).ToDictionary(), base64Encoded, "cx", "co");
-			}
 			emitter.Add(payload);
 		}
 
