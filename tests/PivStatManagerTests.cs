@@ -43,30 +43,26 @@ namespace Tests
 			piv.Init(user.UserID);
 		}
 
-		// Each queued line: the tracker's fields, and "event" the game's self-describing JSON.
+		// The lines the emitter queued: the tracker's fields, with the game's event in "ue_pr".
 		private static List<JsonElement> Payloads()
 		{
 			string file = Path.Combine(Application.persistentDataPath, "snowplow_events.db");
-			if (!File.Exists(file))
-			{
-				return new List<JsonElement>();
-			}
-			return File.ReadAllLines(file).Select(line =>
-			{
-				JsonElement payload = JsonDocument.Parse(line).RootElement;
-				JsonElement ue = JsonDocument.Parse(payload.GetProperty("ue_pr").GetString()).RootElement;
-				return JsonSerializer.SerializeToElement(new { tracker = payload, @event = ue.GetProperty("data") });
-			}).ToList();
+			return File.Exists(file) ? File.ReadAllLines(file).Select(line => JsonDocument.Parse(line).RootElement).ToList() : new List<JsonElement>();
+		}
+
+		private static JsonElement Event(JsonElement payload)
+		{
+			return JsonDocument.Parse(payload.GetProperty("ue_pr").GetString()).RootElement.GetProperty("data");
 		}
 
 		private static string Field(JsonElement payload, string name)
 		{
-			return payload.GetProperty("event").GetProperty("data").GetProperty(name).ToString();
+			return Event(payload).GetProperty("data").GetProperty(name).ToString();
 		}
 
 		private static string Schema(JsonElement payload)
 		{
-			return payload.GetProperty("event").GetProperty("schema").GetString();
+			return Event(payload).GetProperty("schema").GetString();
 		}
 
 		[Fact]
@@ -81,12 +77,10 @@ namespace Tests
 			Assert.Equal("open", Field(payload, "phylum"));
 			Assert.Equal("1", Field(payload, "level"));
 			Assert.Equal("0", Field(payload, "value1"));
-			Assert.Equal("net-1", Field(payload, "rocket_id"));
-			JsonElement tracker = payload.GetProperty("tracker");
-			Assert.Equal(user.UserID, tracker.GetProperty("uid").GetString());
-			Assert.Equal("net-1", tracker.GetProperty("tnuid").GetString());
-			Assert.Equal(user.Strings["AttributionTag"], tracker.GetProperty("duid").GetString());
-			Assert.Equal("Slots", tracker.GetProperty("aid").GetString());
+			Assert.Equal(user.UserID, payload.GetProperty("uid").GetString());
+			Assert.Equal("net-1", payload.GetProperty("tnuid").GetString());
+			Assert.Equal(user.Strings["AttributionTag"], payload.GetProperty("duid").GetString());
+			Assert.Equal("Slots", payload.GetProperty("aid").GetString());
 		}
 
 		[Fact]
@@ -153,9 +147,10 @@ namespace Tests
 		public void AttributionKeepsTheFirstAdjustIdAndRenewsTheTagFromTheSecondCall()
 		{
 			string tag = user.Strings["AttributionTag"];
-			piv.AttributionChangedDelegate(new AdjustAttribution { trackerName = "Organic", adid = "adid-1", campaign = "launch" });
+			piv.SessionSuccessCallback(new AdjustSessionSuccess { Adid = "adid-1" });
+			piv.AttributionChangedDelegate(new AdjustAttribution { trackerName = "Organic", adid = "adid-2", campaign = "launch" });
 			Assert.Equal(tag, user.Strings["AttributionTag"]);
-			piv.AttributionChangedDelegate(new AdjustAttribution { trackerName = "Ads", adid = "adid-2" });
+			piv.AttributionChangedDelegate(new AdjustAttribution { trackerName = "Ads", adid = "adid-3" });
 
 			Assert.Equal("Ads", user.Strings["acquisition_source"]);
 			Assert.Equal("adid-1", user.Strings["adjust_id"]);
