@@ -674,7 +674,8 @@ public class PivStatManager{
 		//This string defines each unique json and links it to the SeflDescribingJson Object
 		string json = string.Empty;
 		Dictionary<string, object> tierContextList = new Dictionary<string, object>();
-		// The context builders fill eventDict in place: an event put back on the queue keeps the fields it came with.
+		// The context builders fill eventDict in place: an event put back on the queue keeps the
+		// fields it came with, so the next try can add them again.
 		Dictionary<string, object> queuedDict = new Dictionary<string, object>(eventDict);
 		switch (table)
 		{
