@@ -37,6 +37,28 @@ namespace Engine
     {
         public int X { get; set; }
         public int Y { get; set; }
+
+        /// <summary>
+        /// The symbol that landed and sticks.
+        /// </summary>
+        public Symbol Symbol { get; set; }
+
+        /// <summary>
+        /// What the cell shows while the buff lasts: the stuck symbol, or the machine's symbol
+        /// named by its StickyWildReplacement (a sticky look of the wild) when there is one.
+        /// </summary>
+        public Symbol GetStickySymbol(Symbol landed, SlotConfig config)
+        {
+            if (!string.IsNullOrEmpty(Symbol.StickyWildReplacement))
+            {
+                Symbol replacement = config.Symbols.Find(s => s.Name == Symbol.StickyWildReplacement);
+                if (replacement != null)
+                {
+                    return replacement;
+                }
+            }
+            return Symbol;
+        }
     }
 
     /// <summary>
@@ -98,24 +120,45 @@ namespace Engine
 
     // The kinds below last one spin: the spin that adds them clears them at the next.
 
-    public class SyncHiddenSymbolBuff : Buff
+    /// <summary>
+    /// A hidden cell revealed as the symbol all hidden cells of the spin share.
+    /// </summary>
+    public class SyncHiddenSymbolBuff : StickySymbolBuff
     {
     }
 
-    public class SuperStackSymbolBuff : Buff
+    /// <summary>
+    /// A super-stack cell showing the stack symbol of the spin.
+    /// </summary>
+    public class SuperStackSymbolBuff : StickySymbolBuff
     {
     }
 
+    /// <summary>
+    /// A reel (X) on which the spin's super stack shows, for the view.
+    /// </summary>
     public class SuperStackVisualBuff : Buff
     {
+        public int X { get; set; }
+        public Symbol Symbol { get; set; }
     }
 
-    public class SuperSymbolReplaceBuff : Buff
+    /// <summary>
+    /// A cell covered by the spin's super symbol.
+    /// </summary>
+    public class SuperSymbolReplaceBuff : StickySymbolBuff
     {
     }
 
+    /// <summary>
+    /// The spin's super symbol as a whole: Size cells square from reel X, row Y.
+    /// </summary>
     public class SuperSymbolVisualBuff : Buff
     {
+        public int X { get; set; }
+        public int Y { get; set; }
+        public int Size { get; set; }
+        public Symbol Symbol { get; set; }
     }
 
     /// <summary>

@@ -236,7 +236,7 @@ namespace Engine
                 }
             }
 
-            if (options.PJEventSpinOption != null && options.PJEventSpinOption.ProgressiveJackpotEventWinChance > 0)
+            if (options.PJEventSpinOption != ProgressiveJackpotEventSpinOption.None)
             {
                 if (jackpotMachine == null)
                 {

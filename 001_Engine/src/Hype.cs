@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Engine
 {
@@ -31,21 +32,86 @@ namespace Engine
         /// </summary>
         public int ID { get; set; }
         public List<bool> ReelHypes { get; set; }
+
+        /// <summary>
+        /// The line case: once the first NumSymbolsLandedBeforeHypeWinStarts cells of the line
+        /// match (wilds too when IsWildCombinable), the reels of the line's cells up to Count are
+        /// played up, whether or not the win then comes.
+        /// </summary>
+        protected bool IsLineHyped(List<SymbolWithPosition> line, SlotConfig config, System.Func<Symbol, int, bool> matches, out List<bool> hypedReels)
+        {
+            hypedReels = Enumerable.Repeat(false, config.ReelCount).ToList();
+            int landed = 0;
+            while (landed < line.Count && landed < NumSymbolsLandedBeforeHypeWinStarts
+                && ((IsWildCombinable && line[landed].Symbol.IsWild()) || matches(line[landed].Symbol, landed)))
+            {
+                landed++;
+            }
+            if (landed < NumSymbolsLandedBeforeHypeWinStarts)
+            {
+                return false;
+            }
+
+            bool any = false;
+            for (int i = landed; i < line.Count && i < Count; i++)
+            {
+                hypedReels[line[i].x] = true;
+                any = true;
+            }
+            return any;
+        }
+
+        protected bool IsInSet(Symbol symbol)
+        {
+            return Symbols.Any(s => s.Name == symbol.Name);
+        }
     }
 
     public class LineHype : Hype
     {
+        public bool IsHyped(List<SymbolWithPosition> line, SlotConfig config, out List<bool> hypedReels)
+        {
+            return IsLineHyped(line, config, (s, i) => s.Name == Symbols[0].Name, out hypedReels);
+        }
     }
 
     public class SetLineHype : Hype
     {
+        public bool IsHyped(List<SymbolWithPosition> line, SlotConfig config, out List<bool> hypedReels)
+        {
+            return IsLineHyped(line, config, (s, i) => IsInSet(s), out hypedReels);
+        }
     }
 
     public class OrderedLineHype : Hype
     {
+        public bool IsHyped(List<SymbolWithPosition> line, SlotConfig config, out List<bool> hypedReels)
+        {
+            return IsLineHyped(line, config, (s, i) => i < Symbols.Count && Symbols[i].Name == s.Name, out hypedReels);
+        }
     }
 
     public class ScatterHype : Hype
     {
+        /// <summary>
+        /// Once NumSymbolsLandedBeforeHypeWinStarts of the set have landed, counting reel by
+        /// reel, every later reel is played up.
+        /// </summary>
+        public bool IsHyped(MachineSymbols symbols, SlotConfig config, out List<bool> hypedReels)
+        {
+            hypedReels = Enumerable.Repeat(false, config.ReelCount).ToList();
+            int landed = 0;
+            bool any = false;
+            for (int x = 0; x < symbols.Count && x < hypedReels.Count; x++)
+            {
+                if (landed >= NumSymbolsLandedBeforeHypeWinStarts)
+                {
+                    hypedReels[x] = true;
+                    any = true;
+                }
+                landed += symbols[x].Count(s => IsInSet(s) || (IsWildCombinable && s.IsWild()));
+            }
+            return any;
+        }
     }
 }

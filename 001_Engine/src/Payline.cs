@@ -31,6 +31,25 @@ namespace Engine
             Mask = new MachineMask(reelCount, rowCount);
             DisabledMask = new MachineMask(reelCount, rowCount);
         }
+
+        /// <summary>
+        /// The symbols on this line's cells, reel by reel.
+        /// </summary>
+        public PaylineSymbols GetMaskedLine(MachineSymbols symbols)
+        {
+            PaylineSymbols line = new PaylineSymbols { Payline = this };
+            for (int x = 0; x < Mask.Count && x < symbols.Count; x++)
+            {
+                for (int y = 0; y < Mask[x].Count && y < symbols[x].Count; y++)
+                {
+                    if (Mask[x][y])
+                    {
+                        line.Add(new SymbolWithPosition { Symbol = symbols[x][y], x = x, y = y });
+                    }
+                }
+            }
+            return line;
+        }
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Engine
 {
@@ -58,6 +59,77 @@ namespace Engine
             }
         }
 
+        public bool IsCredits
+        {
+            get { return RewardType == "Credits"; }
+        }
+
+        /// <summary>
+        /// A line payout whose reward is a scaling progressive: its Amount names the progressive's
+        /// level rather than a sum, so it is never multiplied.
+        /// </summary>
+        public bool IsScalingProgressive
+        {
+            get { return RewardType == "ScalingProgressive"; }
+        }
+
+        /// <summary>
+        /// A copy of the same kind, for features that change a winning's amount without touching
+        /// the machine's payout.
+        /// </summary>
+        public Payout Clone()
+        {
+            return (Payout)MemberwiseClone();
+        }
+
+        /// <summary>
+        /// The symbols this payout pays for: the set, or the single symbol (none for grants).
+        /// </summary>
+        public List<Symbol> GetMatchingSymbols()
+        {
+            if (Symbols != null)
+            {
+                return Symbols;
+            }
+            return Symbol != null ? new List<Symbol> { Symbol } : new List<Symbol>();
+        }
+
+        /// <summary>
+        /// The resource this payout grants at the given bet. Credits and Exp grow with the bet
+        /// unless the payout is fixed; other rewards (free spins, bonus entries) are counts.
+        /// </summary>
+        public Resource GetScaledPayout(double bet, User user, double multiplier, SpinOptions options)
+        {
+            multiplier = CapMultiplier(multiplier);
+            double count = Amount * multiplier;
+            if (!FixedPayout && (IsCredits || RewardType == "Exp"))
+            {
+                count = CalculatedScaledPayout(Amount, bet, user, multiplier, RewardType == "Exp");
+            }
+            return new Resource { Name = RewardType, Count = count };
+        }
+
+        /// <summary>
+        /// An amount per unit bet scaled to the bet; Exp follows the user's level rule for spin
+        /// experience (its ExpSpinMultiplier).
+        /// </summary>
+        public static double CalculatedScaledPayout(double amount, double bet, User user, double multiplier, bool isExp)
+        {
+            if (isExp)
+            {
+                return amount * multiplier * user.Level.ExpSpinMultiplier * bet;
+            }
+            return amount * multiplier * bet;
+        }
+
+        /// <summary>
+        /// Cap, when set, bounds the multiplier wilds and buffs can give this payout.
+        /// </summary>
+        protected double CapMultiplier(double multiplier)
+        {
+            return Cap >= 0 && multiplier > Cap ? Cap : multiplier;
+        }
+
         /// <summary>
         /// Called once a payout is read; the kinds whose data must agree with itself override it.
         /// </summary>
@@ -71,6 +143,42 @@ namespace Engine
     /// </summary>
     public class LinePayout : Payout
     {
+        /// <summary>
+        /// True when the line, read from its first reel, starts with Count cells of Symbol, wilds
+        /// standing in. With disableWildOnly a run of wilds alone pays only a wild payout.
+        /// </summary>
+        public virtual bool LineMatches(List<SymbolWithPosition> line, bool disableWildOnly)
+        {
+            int run = 0;
+            bool realSymbol = false;
+            while (run < line.Count && run < Count && CellMatches(line[run].Symbol, run))
+            {
+                realSymbol |= !line[run].Symbol.IsWild();
+                run++;
+            }
+            if (run < Count)
+            {
+                return false;
+            }
+            return !disableWildOnly || realSymbol || GetMatchingSymbols().Any(s => s.IsWild());
+        }
+
+        /// <summary>
+        /// Whether the cell at a position of the run counts for this payout.
+        /// </summary>
+        protected virtual bool CellMatches(Symbol symbol, int position)
+        {
+            return symbol.Name == Symbol.Name || symbol.IsWild();
+        }
+
+        /// <summary>
+        /// Amount times the multipliers of the line's symbols, as the machine combines them, within
+        /// the payout's Cap.
+        /// </summary>
+        public double CalculatePayoutWithMultipliers(PaylineSymbols line, SlotConfig config)
+        {
+            return Amount * CapMultiplier(line.GetMultiplierTotal(config));
+        }
     }
 
     /// <summary>
@@ -78,6 +186,10 @@ namespace Engine
     /// </summary>
     public class SetLinePayout : LinePayout
     {
+        protected override bool CellMatches(Symbol symbol, int position)
+        {
+            return symbol.IsWild() || Symbols.Any(s => s.Name == symbol.Name);
+        }
     }
 
     /// <summary>
@@ -96,6 +208,11 @@ namespace Engine
                 throw new Exception(string.Format("OrderedLine Payout {0} has {1} symbols but count set as {2}", Key, Symbols.Count, Count));
             }
         }
+
+        protected override bool CellMatches(Symbol symbol, int position)
+        {
+            return symbol.IsWild() || Symbols[position].Name == symbol.Name;
+        }
     }
 
     /// <summary>
@@ -103,6 +220,16 @@ namespace Engine
     /// </summary>
     public class UnorderedLinePayout : LinePayout
     {
+        /// <summary>
+        /// Count cells anywhere on the line show the payout's symbols (each of a set at least
+        /// once); wilds don't stand in, as the machine shows only the named cells as the win.
+        /// </summary>
+        public override bool LineMatches(List<SymbolWithPosition> line, bool disableWildOnly)
+        {
+            List<Symbol> matching = GetMatchingSymbols();
+            int hits = line.Count(c => matching.Any(s => s.Name == c.Symbol.Name));
+            return hits >= Count && matching.All(s => line.Any(c => c.Symbol.Name == s.Name));
+        }
     }
 
     /// <summary>
@@ -110,6 +237,27 @@ namespace Engine
     /// </summary>
     public class ScatterPayout : Payout
     {
+        /// <summary>
+        /// The cells showing one of the set, leaving out the payline's disabled cells when a
+        /// payline is given; null when fewer than Count land.
+        /// </summary>
+        public List<SymbolWithPosition> GetScatterMatches(MachineSymbols symbols, Payline payline)
+        {
+            List<Symbol> matching = GetMatchingSymbols();
+            List<SymbolWithPosition> matches = new List<SymbolWithPosition>();
+            for (int x = 0; x < symbols.Count; x++)
+            {
+                for (int y = 0; y < symbols[x].Count; y++)
+                {
+                    bool disabled = payline != null && payline.DisabledMask[x][y];
+                    if (!disabled && matching.Any(s => s.Name == symbols[x][y].Name))
+                    {
+                        matches.Add(new SymbolWithPosition { Symbol = symbols[x][y], x = x, y = y });
+                    }
+                }
+            }
+            return matches.Count >= Count ? matches : null;
+        }
     }
 
     /// <summary>
@@ -124,7 +272,17 @@ namespace Engine
     /// </summary>
     public class DynamicScatterPayout : ScatterPayout
     {
+        public DynamicScatterPayout()
+        {
+            DynamicMultiplier = 1;
+        }
+
         public string MachineName { get; set; }
+
+        /// <summary>
+        /// The running multiplier the machine's state gives this scatter; 1 until set.
+        /// </summary>
+        public double DynamicMultiplier { get; set; }
     }
 
     /// <summary>
@@ -132,6 +290,10 @@ namespace Engine
     /// </summary>
     public class IndependantScatterPayout : Payout
     {
+        public bool ScatterMatch(Symbol symbol)
+        {
+            return symbol != null && symbol.Name == Symbol.Name;
+        }
     }
 
     /// <summary>

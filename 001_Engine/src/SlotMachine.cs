@@ -516,7 +516,7 @@ namespace Engine
                 }
             }
 
-            if (options.PJEventSpinOption != null && options.PJEventSpinOption.ProgressiveJackpotEventWinChance > 0)
+            if (options.PJEventSpinOption != ProgressiveJackpotEventSpinOption.None)
             {
                 if (jackpotMachine == null)
                 {
@@ -2482,6 +2482,26 @@ namespace Engine
             }
 
             return results;
+        }
+
+        /// <summary>
+        /// Scores the window the stops show, one stop per reel given as FinalPositionsOverride
+        /// gives them (the centre row), for a player without buffs: nothing is charged or granted.
+        /// </summary>
+        public Winning[] GetWinningsForStop(List<int> finalPosition)
+        {
+            List<int> stops = OffsetToCenter(finalPosition);
+            MachineSymbols visibleSymbols = new MachineSymbols();
+            for (int reel = 0; reel < stops.Count; reel++)
+            {
+                ReelSymbols layout = new ReelSymbols();
+                for (int row = 0; row < config.VisibleSymbolsPerReel; row++)
+                {
+                    layout.Add(config.Layout[reel][(stops[reel] + row) % config.Layout[reel].Count].Symbol);
+                }
+                visibleSymbols.Add(layout);
+            }
+            return CalculateResultsForLayout(visibleSymbols, new User(), stops).Winnings.ToArray();
         }
 
         public string GetMachineIdentifier() {
