@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Excel;
+using ZallaTix;
 
 /// <summary>
 /// The build's version and the platform's configs (RateAppConfig, ResourceConfig, VIPConfig),
-/// read from the platform workbook: one sheet per config, named after its class.
+/// read from the platform workbook: one sheet per config, named after its class. The red/black
+/// gamble limits' sheet fills RedBlackGambleFeatureConfigValues.
 /// </summary>
 public static class PlatformConstants
 {
@@ -38,6 +40,9 @@ public static class PlatformConstants
                         break;
                     case "VIPConfig":
                         loaded[typeof(VIPConfig)] = new VIPConfig(excelReader);
+                        break;
+                    case "RedBlackGambleFeatureConfigValues":
+                        RedBlackGambleFeatureConfigValues.Populate(excelReader);
                         break;
                 }
             }

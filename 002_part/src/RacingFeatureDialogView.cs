@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Engine;
+using Engine.Config;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using Holoville.HOTween.Core.Easing;

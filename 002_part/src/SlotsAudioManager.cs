@@ -22,4 +22,29 @@ public class SlotsAudioManager
     public void Play(AudioClip clip)
     {
     }
+
+    /// <summary>
+    /// The game's own sounds lie under Audio/, by name.
+    /// </summary>
+    public void Play(Sound sound)
+    {
+        this.Play(Resources.Load("Audio/" + sound) as AudioClip);
+    }
+
+    /// <summary>
+    /// Plays the clip over and over at that volume, on a source of its own that the caller stops.
+    /// </summary>
+    public AudioSource Loop(AudioClip clip, float volume)
+    {
+        AudioSource source = new GameObject("Music").AddComponent<AudioSource>();
+        source.volume = volume;
+        return source;
+    }
+
+    /// <summary>
+    /// Stops the sounds playing.
+    /// </summary>
+    public void Stop()
+    {
+    }
 }

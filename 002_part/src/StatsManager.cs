@@ -12,6 +12,7 @@ public class StatsManager
     private StatsManager()
     {
         this.Events = new List<KeyValuePair<string, Dictionary<string, object>>>();
+        this.HeartbeatStats = new Dictionary<string, double>();
     }
 
     public static StatsManager Instance
@@ -27,6 +28,20 @@ public class StatsManager
     }
 
     public List<KeyValuePair<string, Dictionary<string, object>>> Events { get; private set; }
+
+    /// <summary>
+    /// The totals the next heartbeat event carries, per "orientation/dimension" (Inflow of a
+    /// machine, BigWin counts and the like).
+    /// </summary>
+    public Dictionary<string, double> HeartbeatStats { get; private set; }
+
+    public void AppendHeartbeatStatsData(string orientation, string dimension, double value)
+    {
+        string key = orientation + "/" + dimension;
+        double total;
+        this.HeartbeatStats.TryGetValue(key, out total);
+        this.HeartbeatStats[key] = total + value;
+    }
 
     /// <summary>
     /// The game may hold an event back for a later batch (sendNow false); there is no service

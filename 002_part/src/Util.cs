@@ -15,10 +15,18 @@ public static class Util
     public static List<string> OpenedUrls { get; } = new List<string>();
 
     /// <summary>
+    /// How many decimals an amount shows.
+    /// </summary>
+    public enum DecimalFormat
+    {
+        NoDecimals
+    }
+
+    /// <summary>
     /// Whole credits with thousands separators (12,345), or abbreviated (12.3K, 4.5M, 6B), with a
     /// "$" in front when asked.
     /// </summary>
-    public static string CreditFormat(double credits, bool abbreviate, bool displayCurrencySymbol)
+    public static string CreditFormat(double credits, bool abbreviate, bool displayCurrencySymbol, DecimalFormat decimals = DecimalFormat.NoDecimals)
     {
         string text = credits.ToString("n0");
         if (abbreviate)
@@ -35,6 +43,45 @@ public static class Util
             }
         }
         return displayCurrencySymbol ? "$" + text : text;
+    }
+
+    /// <summary>
+    /// A meter's amount: in whole thousands (1,235K) or millions (12M) when asked and the amount
+    /// reaches one, else whole credits; rounded to the nearest.
+    /// </summary>
+    public static string CreditFormat(double credits, bool roundToThousand, bool roundToMillion, DecimalFormat decimals, bool displayCurrencySymbol)
+    {
+        string text = credits.ToString("n0");
+        if (roundToMillion && System.Math.Abs(credits) >= 1000000)
+        {
+            text = (credits / 1000000).ToString("n0") + "M";
+        }
+        else if (roundToThousand && System.Math.Abs(credits) >= 1000)
+        {
+            text = (credits / 1000).ToString("n0") + "K";
+        }
+        return displayCurrencySymbol ? "$" + text : text;
+    }
+
+    /// <summary>
+    /// The name of the machine on the screen, or an empty string when no machine is loaded.
+    /// </summary>
+    public static string GetMachineName()
+    {
+        SimpleMachineRoot root = Object.FindObjectOfType<SimpleMachineRoot>();
+        return root != null ? root.GetMachineName() : string.Empty;
+    }
+
+    /// <summary>
+    /// A copy of the prefab as a child of parent, at the prefab's own local position and scale.
+    /// </summary>
+    public static GameObject InstantiateOnParent(GameObject prefab, Transform parent)
+    {
+        GameObject go = Object.Instantiate(prefab);
+        go.transform.parent = parent;
+        go.transform.localPosition = prefab.transform.localPosition;
+        go.transform.localScale = prefab.transform.localScale;
+        return go;
     }
 
     public static void OpenURL(string url)

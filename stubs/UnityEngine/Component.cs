@@ -130,6 +130,8 @@ namespace UnityEngine
 	{
 		public UnityEngine.Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
+		public float volume { get; set; } = 1f;
+
 		// No sound is played here, so there is nothing to stop.
 		public void Stop()
 		{

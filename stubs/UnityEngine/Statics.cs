@@ -1,5 +1,6 @@
 // Plain stand-in for UnityEngine's static helpers the scripts call: Debug (writes to the console),
-// Application.persistentDataPath (a folder under the temp folder), SystemInfo and Random.
+// Application.persistentDataPath (a folder under the temp folder), SystemInfo, Random and Time.deltaTime
+// (the frame runner's frame length).
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -56,6 +57,15 @@ namespace UnityEngine
 			{
 				persistentPath = value;
 			}
+		}
+	}
+
+	public static class Time
+	{
+		// The frame's length: the runner's clock moves by FrameTime each frame.
+		public static float deltaTime
+		{
+			get { return FrameRunner.FrameTime; }
 		}
 	}
 
