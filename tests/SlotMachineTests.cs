@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Engine;
+using Xunit;
+using static Tests.SlotWorkbook;
+using static Tests.Workbook;
+
+namespace Tests
+{
+	[Collection("GameConfig")]
+	public class SlotMachineTests
+	{
+		private static SlotMachine NewMachine(Workbook workbook)
+		{
+			return new SlotMachine(new SlotConfig(workbook.ToStream()));
+		}
+
+		private static Workbook LineA(params object[][] machineRows)
+		{
+			return Machine(machineRows).Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row("A", "Line", 3, "Credits", 10));
+		}
+
+		[Fact]
+		public void ForcedStopsPayTheirLineChargeTheBetAndGrantExp()
+		{
+			User user = Player();
+			SlotMachine machine = NewMachine(LineA());
+
+			Spin spin = machine.Spin(2, user, Stops(0, 0, 0));
+
+			var line = Assert.IsType<WinningLine>(Assert.Single(spin.Result.Winnings));
+			Assert.Equal("A:Line:3", line.Payout.Key);
+			Assert.Equal(new[] { "A", "A", "A" }, line.Symbols.Select(s => s.Symbol.Name));
+			Assert.Equal(1000 - 2 + 10 * 2, user.Credits);
+			Assert.Equal(2 * 2, user.Exp);
+
+			spin = machine.Spin(2, user, Stops(1, 2, 1));
+
+			Assert.Empty(spin.Result.Winnings);
+			Assert.Equal(1018 - 2, user.Credits);
+		}
+
+		[Fact]
+		public void RandomSpinStopsInsideEachStripAndScoresWhatItShows()
+		{
+			User user = Player();
+			SlotMachine machine = NewMachine(LineA());
+			for (int i = 0; i < 40; i++)
+			{
+				double before = user.Credits;
+				Spin spin = machine.Spin(1, user, new SpinOptions());
+
+				List<string> middle = new List<string>();
+				for (int reel = 0; reel < 3; reel++)
+				{
+					int stop = spin.Result.FinalPositions[reel];
+					Assert.InRange(stop, 0, Strip.Length - 1);
+					Assert.Equal(Enumerable.Range(0, 3).Select(row => Strip[(stop + row) % Strip.Length]),
+						spin.Result.MachineSymbols[reel].Select(s => s.Name));
+					middle.Add(spin.Result.MachineSymbols[reel][1].Name);
+				}
+				bool pays = middle.All(name => name == "A" || name == "W" || name == "X");
+				Assert.Equal(pays, spin.Result.Winnings.OfType<WinningLine>().Any());
+				Assert.Equal(before - 1 + spin.GetCreditsAwarded(), user.Credits);
+			}
+		}
+
+		[Fact]
+		public void CanSpinNeedsTheBetAndAnotherBetResourceIsChargedFromItself()
+		{
+			User user = Player();
+			user.Credits = 3;
+			SlotMachine machine = NewMachine(LineA());
+			Assert.False(machine.CanSpin(5, user));
+			Assert.True(machine.CanSpin(3, user));
+
+			// Gems machines without a scaling bet cost one gem a spin, whatever the bet.
+			SlotMachine gems = NewMachine(LineA(Row("BetResource", "Gems"), Row("ScalingBet", false)));
+			Assert.False(gems.CanSpin(5, user));
+			user.SetResource("Gems", 10);
+			Assert.True(gems.CanSpin(5, user));
+
+			gems.Spin(5, user, Stops(0, 0, 0));
+
+			Assert.Equal(9, user.GetResource("Gems").Count);
+			Assert.Equal(3 + 10 * 5, user.Credits);
+		}
+
+		[Fact]
+		public void SpinsLevelTheUserUpAndCompleteAchievements()
+		{
+			User user = Player(Row("Spin", "Times", 2, 1));
+			NewMachine(LineA()).Spin(5, user, Stops(1, 2, 1));
+
+			Assert.Equal(10, user.Exp);
+			Assert.Equal(2, user.Level.LevelNum);
+			Assert.True(user.CheckLevelUp());
+			Assert.Equal(1000 - 5 + 500, user.Credits);
+
+			// Spin achievements are counted on high-roller machines.
+			SlotMachine highRoller = NewMachine(LineA(Row("HighRoller", true)));
+			Assert.Empty(highRoller.Spin(1, user, Stops(1, 2, 1)).Result.CompletedAchievements);
+			var done = Assert.Single(highRoller.Spin(1, user, Stops(1, 2, 1)).Result.CompletedAchievements);
+			Assert.Equal("Times", done.Target);
+			Assert.Empty(GameConfig.Instance.GetActiveAchievements(user));
+		}
+
+		[Fact]
+		public void ManagedSpinStopsOnTheDrawnResult()
+		{
+			User user = Player();
+			var results = new MachineResultCollection();
+			results.AddResult(ResultType.StandardWin, new List<int> { 5, 5, 5 }, 1);
+			var config = new SlotConfig(LineA(Row("ManagedBigWinThreshold", 1000000), Row("ManagedFreeSpinThreshold", 1000000),
+					Row("ManagedAnyWinThreshold", 1000000))
+				.Sheet("Managed", Row("Type", "Down", "Neutral", "Up"), Row("StandardWin", 1, 1, 1)).ToStream());
+
+			Spin spin = new SlotMachine(config, results).Spin(1, user, new SpinOptions { ManagedMode = true });
+
+			Assert.Equal(new[] { 5, 5, 5 }, spin.Result.FinalPositions);
+			Assert.All(spin.Result.MachineSymbols, reel => Assert.Equal(new[] { "X", "A", "B" }, reel.Select(s => s.Name)));
+			Assert.Equal(1000 - 1 + 10, user.Credits);
+		}
+
+		[Fact]
+		public void HybridIndependentReelMachinePaysWaysOnAForcedLayout()
+		{
+			User user = Player();
+			// The reader drops unweighted strip positions: every reel is A alone and shows it on each
+			// row, so the 3 A of reel 0 and the 3 of reel 1 make 9 ways.
+			var config = new SlotConfig(Machine(new[] { 1, 0, 0, 0, 0, 0 }, Row("WaysPay", true), Row("IndividualReelHeights", "3,3,3"))
+				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row("A", "Line", 2, "Credits", 3)).ToStream());
+
+			Spin spin = new HybridIndependentReelMachine(config).Spin(2, user, new SpinOptions());
+
+			Assert.Equal(new[] { 0, 0, 0 }, spin.Result.FinalPositions);
+			var ways = Assert.IsType<WinningWays>(Assert.Single(spin.Result.Winnings));
+			Assert.Equal("A:Line:2", ways.Payout.Key);
+			Assert.Equal(9, ways.Multiplier);
+			Assert.Equal(1000 - 2 + 3 * 2 * 9, user.Credits);
+		}
+
+		[Fact]
+		public void TrailMovesMultipliesAndIsClamped()
+		{
+			User user = Player();
+			var config = new SlotConfig(Machine()
+				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"),
+					Row("A", "Line", 3, "Credits", 10), Row("S", "Scatter", 3, "TrailSteps", 5))
+				.Sheet("Trail", Row("Step", "FreeSpins", "Multiplier"), Row(1, 0, 1), Row(2, 0, 2), Row(3, 4, 3))
+				.ToStream());
+			var machine = new PersistentStateMachine(config);
+
+			// A trail scatter moves by its amount, past the end: the trail stops on its last step.
+			machine.Spin(1, user, Stops(3, 3, 3));
+			Assert.Equal(2, machine.TrailPosition);
+			Assert.Equal(999, user.Credits);
+
+			// On the trail the spin is free and its credits take the step's multiplier.
+			machine.Spin(1, user, Stops(0, 0, 0));
+			Assert.Equal(2, machine.TrailPosition);
+			Assert.Equal(999 + 10 * 3, user.Credits);
+
+			// A spin without a win grants the step's free spins and goes back to the start.
+			machine.Spin(1, user, Stops(1, 2, 1));
+			Assert.Equal(0, machine.TrailPosition);
+			Assert.Equal(4, user.GetResource("FreeSpin").Count);
+			Assert.Equal(1029, user.Credits);
+		}
+
+		[Fact]
+		public void WinningsForStopAreTheSpinsAndChargeNothing()
+		{
+			User user = Player();
+			SlotMachine machine = NewMachine(LineA());
+			Spin spin = machine.Spin(1, user, Stops(0, 0, 0));
+			double credits = user.Credits;
+
+			var line = Assert.IsType<WinningLine>(Assert.Single(machine.GetWinningsForStop(new List<int> { 0, 0, 0 })));
+
+			var spun = (WinningLine)spin.Result.Winnings[0];
+			Assert.Same(spun.Payout, line.Payout);
+			Assert.Equal(spun.Symbols.Select(s => (s.x, s.y)), line.Symbols.Select(s => (s.x, s.y)));
+			Assert.Equal(credits, user.Credits);
+		}
+	}
+}
