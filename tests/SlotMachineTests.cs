@@ -129,7 +129,7 @@ namespace Tests
 			User user = Player();
 			// The reader drops unweighted strip positions: every reel is A alone and shows it on each
 			// row, so the 3 A of reel 0 and the 3 of reel 1 make 9 ways.
-			var config = new SlotConfig(Machine(new[] { 1, 0, 0, 0, 0, 0 }, Row("WaysPay", true), Row("IndividualReelHeights", "3,3,3"))
+			var config = new SlotConfig(Machine(new[] { 1, 0, 0, 0, 0, 0 }, null, Row("WaysPay", true), Row("IndividualReelHeights", "3,3,3"))
 				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row("A", "Line", 2, "Credits", 3)).ToStream());
 
 			Spin spin = new HybridIndependentReelMachine(config).Spin(2, user, new SpinOptions());
@@ -183,6 +183,81 @@ namespace Tests
 			Assert.Same(spun.Payout, line.Payout);
 			Assert.Equal(spun.Symbols.Select(s => (s.x, s.y)), line.Symbols.Select(s => (s.x, s.y)));
 			Assert.Equal(credits, user.Credits);
+		}
+	
+
+		private static string[] Scored(SlotMachine machine, params int[] stops)
+		{
+			return machine.GetWinningsForStop(stops.ToList()).Select(w => w.Payout.Key + " x" + w.Multiplier).ToArray();
+		}
+
+		[Fact]
+		public void EachLineKindScoresItsOwnPatternWithWildsAndTheHighestPaysPerLine()
+		{
+			Func<object[], SlotMachine> machine = wildOnlyRow => NewMachine(Machine(wildOnlyRow)
+				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"),
+					Row("A", "Line", 3, "Credits", 10), Row("B:C", "SetLine", 3, "Credits", 20),
+					Row("C:B:A", "OrderedLine", 3, "Credits", 50), Row("A:B:C", "UnorderedLine", 3, "Credits", 40),
+					Row("S", "Scatter", 3, "Credits", 5)));
+			SlotMachine slot = machine(Row("DisableWildOnlyPayouts", false));
+
+			// The stops put strip A B C S W X's symbol at that position on the middle row.
+			Assert.Equal(new[] { "A:Line:3 x1" }, Scored(slot, 0, 0, 0));
+			Assert.Equal(new[] { "A:Line:3 x1" }, Scored(slot, 4, 0, 0));
+			Assert.Equal(new[] { "A:Line:3 x2" }, Scored(slot, 5, 0, 0));
+			Assert.Equal(new[] { "B:C:SetLine:3 x1" }, Scored(slot, 1, 2, 1));
+			Assert.Equal(new[] { "C:B:A:OrderedLine:3 x1" }, Scored(slot, 2, 1, 0));
+			Assert.Equal(new[] { "A:B:C:UnorderedLine:3 x1" }, Scored(slot, 1, 0, 2));
+			Assert.Empty(Scored(slot, 1, 1, 0));
+			Assert.Equal(new[] { "S:Scatter:3 x1" }, Scored(slot, 3, 3, 3));
+			// Three wilds (and the scatters on the top row above them).
+			Assert.Equal(new[] { "C:B:A:OrderedLine:3 x1", "S:Scatter:3 x1" }, Scored(slot, 4, 4, 4));
+
+			slot = machine(Row("DisableWildOnlyPayouts", true));
+			Assert.Equal(new[] { "S:Scatter:3 x1" }, Scored(slot, 4, 4, 4));
+			Assert.Equal(new[] { "A:Line:3 x1" }, Scored(slot, 4, 0, 0));
+		}
+
+		[Fact]
+		public void ACreditScatterOnAWinningLinePaysOnlyTheHigherOfTheTwo()
+		{
+			SlotMachine slot = NewMachine(Machine()
+				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"),
+					Row("A", "Line", 3, "Credits", 10), Row("A", "Scatter", 3, "Credits", 15),
+					Row("B", "Line", 3, "Credits", 4)));
+
+			Assert.Equal(new[] { "A:Scatter:3 x1" }, Scored(slot, 0, 0, 0));
+			// The wild doubles the line to 20, which beats the scatter.
+			Assert.Equal(new[] { "A:Line:3 x2" }, Scored(slot, 5, 0, 0));
+			// Scatters on the top row cross no winning line: both pay.
+			Assert.Equal(new[] { "A:Scatter:3 x1", "B:Line:3 x1" }, Scored(slot, 1, 1, 1));
+		}
+
+		[Fact]
+		public void LongestPayoutsDropAShorterWinInsideALongerOne()
+		{
+			// Line 2 runs the middle of reels 1 and 2, then the bottom of reel 3.
+			object[][] lines = { Row(1, 0, 0, 0), Row(0, 1, 1, 1), Row(0, 0, 0, 0), Row(0), Row(2, 0, 0, 0), Row(0, 1, 1, 0), Row(0, 0, 0, 1) };
+			Func<string, SlotMachine> machine = payoutType => NewMachine(Machine(null, lines, Row("PayoutType", payoutType))
+				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row("A", "Line", 3, "Credits", 10), Row("A", "Line", 2, "Credits", 2)));
+
+			Assert.Equal(new[] { "A:Line:3 x1", "A:Line:2 x1" }, Scored(machine("All"), 0, 0, 0));
+			Assert.Equal(new[] { "A:Line:3 x1" }, Scored(machine("Longest"), 0, 0, 0));
+		}
+
+		[Fact]
+		public void CappedAndFixedPayoutsIgnoreMultipliersAndBets()
+		{
+			User user = Player();
+			SlotMachine machine = NewMachine(Machine()
+				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount", "Fixed", "Set", "Cap"),
+					Row("A", "Line", 3, "Credits", 10, false, "default", 1), Row("B", "Line", 3, "Credits", 7, true, "default", null)));
+
+			machine.Spin(5, user, Stops(5, 0, 0));
+			Assert.Equal(1000 - 5 + 10 * 5, user.Credits);
+
+			machine.Spin(5, user, Stops(1, 1, 1));
+			Assert.Equal(1045 - 5 + 7, user.Credits);
 		}
 	}
 }

@@ -20,15 +20,17 @@ namespace Tests
 		/// </summary>
 		public static Workbook Machine(params object[][] machineRows)
 		{
-			return Machine(new[] { 1, 1, 1, 1, 1, 1 }, machineRows);
+			return Machine(null, null, machineRows);
 		}
 
 		/// <summary>
 		/// As Machine, with each strip position weighted as given (the same on every reel; the reader
-		/// leaves out positions of weight 0).
+		/// leaves out positions of weight 0) and the PayLines sheet's rows, when given.
 		/// </summary>
-		public static Workbook Machine(int[] stripWeights, params object[][] machineRows)
+		public static Workbook Machine(int[] stripWeights, object[][] payLines, params object[][] machineRows)
 		{
+			stripWeights = stripWeights ?? new[] { 1, 1, 1, 1, 1, 1 };
+			payLines = payLines ?? new[] { Row(1, 0, 0, 0), Row(0, 1, 1, 1), Row(0, 0, 0, 0) };
 			var rows = new List<object[]>
 			{
 				Row("Name", "Pharaoh"), Row("ReelCount", 3), Row("VisibleSymbolsPerReel", 3),
@@ -49,7 +51,7 @@ namespace Tests
 					Row("W", "Wild", "w", null, null, null, null, null, 1),
 					Row("X", "Wild", "x", null, null, null, null, null, 2))
 				.Sheet("ReelLayout", layout.ToArray())
-				.Sheet("PayLines", Row(1, 0, 0, 0), Row(0, 1, 1, 1), Row(0, 0, 0, 0));
+				.Sheet("PayLines", payLines);
 		}
 
 		/// <summary>
