@@ -35,14 +35,15 @@ public class SimpleMachineRoot : MonoBehaviour
 
     /// <summary>
     /// Sets the screen up for the machine: the machine view gets it, the bar its bets, the bet and
-    /// the balance, and the machine's progressives start.
+    /// the balance, the spin button its click, and the machine's progressives start.
     /// </summary>
     public void Init(ISlotMachine machine)
     {
         this.Logic = new SlotLogic(machine.Config);
         this.LastMachine = machine;
         User user = UserManager.Instance.User;
-        if (user.BetAmount == 0)
+        // A bet this machine doesn't offer gives way to its first.
+        if (!machine.Config.Bets.Exists(b => b.BetAmount == user.BetAmount))
         {
             user.SetBet(machine.Config.Bets[0].BetAmount, 0);
         }
@@ -50,7 +51,19 @@ public class SimpleMachineRoot : MonoBehaviour
         this.UI.CurrentSlotMachineUI.UpdateBet();
         this.UI.CurrentSlotMachineUI.UpdateCredits(user.Credits);
         PersistedLogicManager.Instance.AddScalingProgManager(machine.Config);
+        this.UI.CurrentSlotMachineUI.BottomUIOverride.SpinButton.OnClick += this.SpinClicked;
         this.MachineView.Init(machine, this);
+    }
+
+    /// <summary>
+    /// The spin button spins, or stops the reels that turn.
+    /// </summary>
+    private void SpinClicked()
+    {
+        if (!this.MachineView.TrySkip())
+        {
+            this.MachineView.Spin();
+        }
     }
 
     public SlotConfig GetSlotConfig()

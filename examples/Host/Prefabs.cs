@@ -83,6 +83,18 @@ namespace Host
                 return dialog;
             });
 
+            // Opened by the machine view while a machine's respins play.
+            Resources.Register(Folder + "RespinCounterDialog", () =>
+            {
+                RespinCounterDialog dialog = new GameObject("RespinCounterDialog").AddComponent<RespinCounterDialog>();
+                dialog.RewardTextMiddle = Child<tk2dTextMesh>(dialog, "RespinCount");
+                dialog.AnimateInPositionY = 4f;
+                dialog.AnimateOutPositionY = 10f;
+                dialog.AnimationInZoomDuration = 0.3f;
+                dialog.AnimationOutZoomDuration = 0.3f;
+                return dialog;
+            });
+
             Resources.Register(Folder + "GenericDialog", () =>
             {
                 GenericDialog dialog = new GameObject("GenericDialog").AddComponent<GenericDialog>();
@@ -100,16 +112,32 @@ namespace Host
         public static UILogic BuildUI()
         {
             UILogic ui = new GameObject("UI").AddComponent<UILogic>();
-            ui.CurrentSlotMachineUI = Child<SlotMachineUI>(ui, "SlotMachineUI");
-            ui.CurrentSlotMachineUI.CreditsDisplay = Child<tk2dTextMesh>(ui.CurrentSlotMachineUI, "Credits");
+            ui.ModalBG = Node(ui, "ModalBG");
+            SlotMachineUI bar = Child<SlotMachineUI>(ui, "SlotMachineUI");
+            ui.CurrentSlotMachineUI = bar;
+            bar.CreditsDisplay = Child<tk2dTextMesh>(bar, "Credits");
+            bar.BetDisplay = Child<tk2dTextMesh>(bar, "Bet");
+            bar.WinDisplay = Child<tk2dTextMesh>(bar, "Win");
+            bar.BottomUIOverride = Child<SlotMachineBottomUI>(bar, "BottomUI");
+            bar.BottomUIOverride.SpinButton = Child<tk2dUIItem>(bar.BottomUIOverride, "SpinButton");
+            bar.BottomUIOverride.SpinLabel = Child<tk2dTextMesh>(bar.BottomUIOverride.SpinButton, "SpinLabel");
+            bar.BottomUIOverride.CreditsDisplay = Child<tk2dTextMesh>(bar.BottomUIOverride, "Credits");
             return ui;
         }
 
         public static T Child<T>(Component parent, string name) where T : Component
         {
+            return Node(parent, name).AddComponent<T>();
+        }
+
+        /// <summary>
+        /// An empty child object (a holder, a placeholder sprite, a state shown or hidden).
+        /// </summary>
+        public static GameObject Node(Component parent, string name)
+        {
             GameObject child = new GameObject(name);
             child.transform.parent = parent.transform;
-            return child.AddComponent<T>();
+            return child;
         }
     }
 }

@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Engine;
+using Host;
+using UnityEngine;
+using Xunit;
+using ZallaTix;
+using static Tests.Workbook;
+
+namespace Tests
+{
+	/// <summary>
+	/// The machine screen's views on the Unity stand-ins, around the engine's spins: the host's
+	/// machine screen built for SlotWorkbook's machine (A B C S W X strips, A pays 10 a line, bet 1).
+	/// </summary>
+	[Collection("GameConfig")]
+	public class MachineScreenTests
+	{
+		private readonly UILogic ui;
+		private readonly User user;
+		private SimpleMachineRoot root;
+
+		public MachineScreenTests()
+		{
+			FrameRunner.Reset();
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			SlotWorkbook.Player();
+			UserManager.Instance.Experiments = new List<Experiment>();
+			user = UserManager.Instance.CreateUser("test-device");
+			user.Credits = 1000;
+			RedBlackGambleFeatureConfigValues.MachineSpecificMaxGamble = null;
+			StatsManager.Instance.HeartbeatStats.Clear();
+			Prefabs.Register();
+			ui = Prefabs.BuildUI();
+		}
+
+		private SimpleMachineView Screen(Workbook workbook)
+		{
+			var config = new SlotConfig(workbook.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row("A", "Line", 3, "Credits", 10)).ToStream());
+			root = MachineScreen.Build(new SlotMachine(config), ui);
+			FrameRunner.RunUntilIdle();
+			return root.MachineView;
+		}
+
+		/// <summary>
+		/// One spin stopping at these centre-row positions (0 shows A, 1 B, 4 W), played out.
+		/// </summary>
+		private void Spin(params int[] stops)
+		{
+			root.ForceAutospin(stops.ToList());
+			FrameRunner.RunUntilIdle();
+		}
+
+		private static void Click(tk2dUIItem button)
+		{
+			Assert.True(button.SimulateClick());
+			FrameRunner.RunUntilIdle();
+		}
+
+		[Fact]
+		public void RandomWildMultiplierViewsShowASpinsMultiplierAndHideOtherwise()
+		{
+			var shown = new List<string>();
+			SimpleMachineView view = Screen(SlotWorkbook.Machine().Sheet("RandomWildMultiplierOptions", Row("Multiplier", "Weight"), Row(3, 1)));
+			var wild = view.GetComponent<RandomWildMultiplierFeatureView>();
+			view.OnSpinStoppedReceiver += s => shown.Add(wild.ActiveState.activeSelf && wild.MultiplierTextField.gameObject.activeSelf ? wild.MultiplierTextField.text : "-");
+
+			Spin(4, 0, 0);
+			Assert.False(wild.ActiveState.activeSelf);
+			Spin(1, 1, 1);
+
+			// W A A pays the A line times 3; the label shows for its EndDelay, then hides.
+			Assert.Equal(new[] { "x 3", "-" }, shown);
+			Assert.Equal(1000 - 2 + 30, user.Credits);
+
+			FrameRunner.Reset();
+			view = Screen(SlotWorkbook.Machine().Sheet("RandomWildSymbMultiplierOptions", Row("Multiplier", "Weight"), Row(2, 1)));
+			var overlays = new List<string>();
+			view.OnSpinStoppedReceiver += s => overlays.Add(string.Join(",", view.Reels.SelectMany(r => r.SymbolHolder.GetComponentsInChildren<tk2dTextMesh>()).Select(t => t.text + "@" + t.transform.parent.localPosition.y)));
+
+			Spin(4, 0, 0);
+			Assert.Empty(view.Reels[0].SymbolHolder.GetComponentsInChildren<tk2dTextMesh>());
+			Spin(1, 1, 1);
+
+			// Only the wild in the winning line (reel 1, middle row) carries a multiplier.
+			Assert.Equal(new[] { "x 2@-1", "" }, overlays);
+			Assert.Equal(1028 - 2 + 20, user.Credits);
+		}
+
+		[Fact]
+		public void RacingDialogChoosesAContenderRunsTheRaceOnSpinsAndShowsThePlacement()
+		{
+			SimpleMachineView view = Screen(SlotWorkbook.Machine().Sheet("Racing",
+				Row("Contenders", "MoveMin", "MoveMax", "MaxSep", "BoostMin", "BoostMax", "SmallMin", "SmallMax", "SmallFreq", "MediumMin", "MediumMax",
+					"MediumFreq", "First", "Second", "Third", "Variance", "Finish", "Overlap", "LeastSpins"),
+				Row(3, 10, 12, 100, 0, 0, 1, 2, 100, 1, 2, 100, 5, 3, 2, 1, 10, false, 1)));
+			var dialog = view.GetComponent<RacingFeatureDialogView>();
+			var timer = view.GetComponent<RacingTimerFeatureView>();
+			RacingFeature race = view.Machine.GetFeature<RacingFeature>();
+			tk2dUIItem spinButton = ui.CurrentSlotMachineUI.BottomUIOverride.SpinButton;
+
+			Assert.True(dialog.ChooseContenderDialog.activeSelf);
+			Assert.Equal(3, dialog.ContenderNamesTxt.Select(t => t.text).Distinct().Count());
+			Assert.False(spinButton.SimulateClick());
+
+			Click(dialog.ContenderSelections[1]);
+			Assert.Same(race.RacingContenders[1], race.ChosenContender);
+			Assert.True(dialog.PlaceBetDialog.activeSelf);
+			Click(dialog.BetSelectedBtn);
+			Assert.False(dialog.ChooseContenderDialog.activeSelf);
+			// The timer runs on the wall clock: the spin lasts a little.
+			view.OnSpinStartReceiver += s => System.Threading.Thread.Sleep(20);
+
+			// Contenders move 10 or 11 a spin: the first spin crosses the finish line.
+			Click(spinButton);
+			int placement = race.ChosenContender.Placement;
+			Assert.True(dialog.EndGoalReachedDialog.activeSelf);
+			Assert.Equal(new[] { "1st", "2nd", "3rd" }[placement], dialog.GoalWinPlacementTxt.text);
+			Assert.Equal(Enumerable.Range(0, 3).Select(i => i == placement), new[] { dialog.GoalPlace1st, dialog.GoalPlace2nd, dialog.GoalPlace3rd }.Select(g => g.activeSelf));
+			Assert.Equal(race.ChosenContender.PlacementRewardAmount.ToString("n0"), dialog.EndGoalReachedDialog.GetComponent<CreditAmountTarget>().TextField.text);
+			Assert.Equal(race.RacingContenders.Select(c => c.CurrentDistance.ToString()), view.GetComponent<RacingFeatureView>().ContenderDistanceTexts.Select(t => t.text));
+
+			// The timer ended with the race: its final time, a first record, the 0-30 s bracket's 2x bet.
+			Assert.Matches("^00:00:[0-9][0-9]$", timer.FinalRaceTimer.text);
+			Assert.True(timer.NewRecord.activeSelf);
+			Assert.True(user.GetResource("Pharaoh_BestTime").Count > 0);
+			Assert.Equal(2, StatsManager.Instance.HeartbeatStats["Inflow/Pharaoh- HorseRacingTimer"]);
+
+			Click(dialog.CollectBtn);
+			Assert.True(dialog.ChooseContenderDialog.activeSelf);
+			Assert.False(dialog.EndGoalReachedDialog.activeSelf);
+		}
+
+		[Fact]
+		public void RedBlackGambleDoublesOnTheRightColourLosesOnTheWrongKeepsOnCollectWithinTheLimit()
+		{
+			RedBlackGambleFeatureConfigValues.MachineSpecificMaxGamble = new Dictionary<string, int> { { "Pharaoh", 3 } };
+			SimpleMachineView view = Screen(SlotWorkbook.Machine());
+			var gamble = view.GetComponentInChildren<RedBlackGambleFeatureView>();
+			Assert.False(gamble.GambleButton.gameObject.activeSelf);
+
+			// Each pick's card is the stand-in Random's next draw: suits 1-2 are black, 3-4 red.
+			Func<bool, tk2dUIItem> pick = right =>
+			{
+				UnityEngine.Random.InitState(7);
+				bool black = new System.Random(7).Next(1, 5) <= 2;
+				return black == right ? gamble.PickBlackButton : gamble.PickRedButton;
+			};
+			var credits = new List<double>();
+			foreach (string play in new[] { "right", "wrong", "collect", "none" })
+			{
+				Spin(0, 0, 0);
+				if (play == "none")
+				{
+					Assert.False(gamble.GambleButton.gameObject.activeSelf);
+					break;
+				}
+				Click(gamble.GambleButton);
+				Assert.Equal(new[] { "10", "20", "40" }, new[] { gamble.AmountToRiskLabel, gamble.ColorWinLabel, gamble.SuitWinLabel }.Select(l => l.text));
+				if (play != "collect")
+				{
+					Click(pick(play == "right"));
+				}
+				if (gamble.GambleContainer.activeSelf)
+				{
+					Click(gamble.PickWinningsButton);
+				}
+				Assert.False(gamble.GambleContainer.activeSelf);
+				credits.Add(user.Credits);
+			}
+
+			// A win of 10 on a bet of 1: doubled to 20, lost, kept; the fourth win can't be gambled.
+			Assert.Equal(new double[] { 1019, 1018, 1027 }, credits);
+			Assert.Equal(1036, user.Credits);
+			Assert.Equal("1,036", ui.CurrentSlotMachineUI.CreditsDisplay.text);
+		}
+
+		[Fact]
+		public void RespinCounterShowsTheCountUpdatesItAndCompletesOnClose()
+		{
+			RespinCounterDialog counter = ui.DialogManager.CreateAndQueueDialog<RespinCounterDialog>("RespinCounterDialog", false, Prefabs.Folder);
+			bool completed = false;
+			counter.OnComplete += (sender, e) => completed = true;
+			FrameRunner.RunUntilIdle();
+
+			counter.Init(3);
+			Assert.Equal("3", counter.RewardTextMiddle.text);
+			Assert.Equal(counter.AnimateInPositionY, counter.transform.localPosition.y);
+			counter.SetCounterText(2);
+			Assert.Equal("2", counter.RewardTextMiddle.text);
+			Assert.False(ui.ModalBG.activeSelf);
+
+			counter.Close();
+			FrameRunner.RunUntilIdle();
+			Assert.True(completed);
+			Assert.True(counter == null);
+			Assert.Null(ui.DialogManager.Current);
+		}
+
+		[Fact]
+		public void ScrollingBackgroundWrapsAtItsLimitAndProgressiveMeterShowsTheRoundedValue()
+		{
+			Screen(SlotWorkbook.Machine(Row("BackgroundScene", "Desert")).Sheet("Progressives",
+				Row("Level", "Scalable", "Reset", "Cap", "MinTime", "MaxTime", "MinBet"),
+				Row(1, false, 1234567, 0, 1, 1, 0), Row(2, true, 1000, 9000, 10, 10, 5)));
+			var background = root.GetComponentInChildren<ScrollingBackgroundView>();
+			Transform[] copies = background.GetComponentsInChildren<Transform>().Where(t => t.name == "BackgroundSource").ToArray();
+			Func<float[]> xs = () => copies.Select(c => c.localPosition.x).ToArray();
+
+			// 100 wide, 2 a frame: copies 94 apart, and one at -188 or below jumps behind the last.
+			Assert.Equal(new[] { 0f, 94f, 188f }, xs().Select(x => x + 2f * FrameRunner.FrameCount));
+			FrameRunner.RunFrames(94 - FrameRunner.FrameCount);
+			Assert.Equal(new[] { -188f, -94f, 0f }, xs());
+			FrameRunner.Step();
+			Assert.Equal(new[] { 94f, -96f, -2f }, xs());
+			Assert.Equal(-40.5f, background.FarBackground.transform.localPosition.x);
+
+			var meters = root.GetComponentsInChildren<SingleProgMeterUpdater>();
+			Assert.Equal(new[] { "1,235K", "1K" }, meters.Select(m => m.TextAsset.text));
+			meters[0].RoundToThousand = false;
+			meters[0].RoundToMillion = true;
+			user.SetBet(5, 0);
+			FrameRunner.RunFor(1f);
+			// At the scalable one's MinBet it grows its 9,000 cap over 10 seconds.
+			Assert.Equal(new[] { "1M", "2K" }, meters.Select(m => m.TextAsset.text));
+		}
+	}
+}
