@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 
 using Excel;
@@ -37,6 +38,24 @@ namespace Engine
                     continue;
                 }
                 ParsedMachineConfigKeys.Add(key);
+            }
+        }
+
+        /// <summary>
+        /// For the configs that hold only what their Machine sheet gives.
+        /// </summary>
+        protected void PopulateMachineSheet(Stream fileStream)
+        {
+            using (IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(fileStream))
+            {
+                do
+                {
+                    if (excelReader.Name == "Machine")
+                    {
+                        PopulateMachineConfig(excelReader);
+                    }
+                }
+                while (excelReader.NextResult());
             }
         }
 

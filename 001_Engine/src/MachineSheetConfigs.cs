@@ -1,5 +1,4 @@
 using System.IO;
-using Excel;
 
 namespace Engine
 {
@@ -10,17 +9,7 @@ namespace Engine
     {
         public ConsumeOneConfig(Stream fileStream)
         {
-            using (IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(fileStream))
-            {
-                do
-                {
-                    if (excelReader.Name == "Machine")
-                    {
-                        PopulateMachineConfig(excelReader);
-                    }
-                }
-                while (excelReader.NextResult());
-            }
+            PopulateMachineSheet(fileStream);
         }
     }
 
@@ -31,17 +20,7 @@ namespace Engine
     {
         public TimedPickConfig(Stream fileStream)
         {
-            using (IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(fileStream))
-            {
-                do
-                {
-                    if (excelReader.Name == "Machine")
-                    {
-                        PopulateMachineConfig(excelReader);
-                    }
-                }
-                while (excelReader.NextResult());
-            }
+            PopulateMachineSheet(fileStream);
         }
     }
 
@@ -52,17 +31,7 @@ namespace Engine
     {
         public PickNConfig(Stream fileStream)
         {
-            using (IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(fileStream))
-            {
-                do
-                {
-                    if (excelReader.Name == "Machine")
-                    {
-                        PopulateMachineConfig(excelReader);
-                    }
-                }
-                while (excelReader.NextResult());
-            }
+            PopulateMachineSheet(fileStream);
         }
     }
 
@@ -73,17 +42,7 @@ namespace Engine
     {
         public PreFSWheelConfig(Stream fileStream)
         {
-            using (IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(fileStream))
-            {
-                do
-                {
-                    if (excelReader.Name == "Machine")
-                    {
-                        PopulateMachineConfig(excelReader);
-                    }
-                }
-                while (excelReader.NextResult());
-            }
+            PopulateMachineSheet(fileStream);
         }
     }
 
@@ -95,17 +54,7 @@ namespace Engine
         public static SimpleMemoryWheelConfig FromFile(Stream fileStream)
         {
             var config = new SimpleMemoryWheelConfig();
-            using (IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(fileStream))
-            {
-                do
-                {
-                    if (excelReader.Name == "Machine")
-                    {
-                        config.PopulateMachineConfig(excelReader);
-                    }
-                }
-                while (excelReader.NextResult());
-            }
+            config.PopulateMachineSheet(fileStream);
             return config;
         }
     }
