@@ -64,6 +64,18 @@ namespace Tests
 			return user;
 		}
 
+		private static PrizeWalk59BonusMachine Machine(Workbook workbook)
+		{
+			return new PrizeWalk59BonusMachine(
+				(PrizeWalk59Config) MachineConfig.CreateBonusConfigBasedOnType("PrizeWalk59", workbook.ToStream()));
+		}
+
+		private static IEnumerable<PrizeWalk59Event> All(IEnumerable<PrizeWalk59Event> events)
+		{
+			return events.SelectMany(e =>
+				new[] { e }.Concat(All((e as PrizeWalk59EventGroup)?.Events ?? new List<PrizeWalk59Event>())));
+		}
+
 		// Rows top first; a credit or upgrade token shows its value.
 		private static string Layout(IPrizeWalk59AdvancedGrid grid)
 		{
@@ -71,6 +83,60 @@ namespace Tests
 				Enumerable.Range(0, grid.Width).Select(x => grid.GetElementAt(new Point(x, y))).Select(e =>
 					e == null ? "." : e.PrizeWalk59ElementType.ToString().Substring(0, 1) +
 						(e as PrizeWalk59CreditToken)?.Credits + (e as PrizeWalk59UpgradeToken)?.Credits))));
+		}
+
+		[Fact]
+		public void SessionPlaysItsTurnsPaysEachTurnsWinsAndLogsItsEvents()
+		{
+			// One move a cell: (0, 0) -> (1, 0) collects credit 4, -> (1, 1) the upgrade, -> (1, 0) the
+			// life that fell past the pawn; the third turn reaches the turn limit and wins the jackpot.
+			var machine = Machine(Walk(2, 2, 1, "0, 0", 3, new[] { "credit 1, credit 2, credit 3", "credit 4, upgrade, life" },
+				Row("0, 0", "1, 0", 1), Row("1, 0", "0, 1", 1), Row("1, 1", "0, -1", 1)));
+			User user = Player();
+			double credits = user.GetResource("Credits").Count;
+			var wins = new List<double>();
+			var turns = new List<PrizeWalk59TookTurn>();
+
+			machine.BeginSession(user);
+			while (machine.CanTakeTurn())
+			{
+				machine.TakeTurn();
+				turns.Add(Assert.IsType<PrizeWalk59TookTurn>(Assert.Single(machine.Events)));
+				wins.Add(machine.LastWinAmount);
+			}
+			machine.EndSession();
+
+			Assert.Equal(new[] { 8.0, 2, 20 }, wins);
+			Assert.Equal(credits + 30, user.GetResource("Credits").Count);
+			Assert.Equal(new[] { 1, 2, 3 }, turns.Select(t => t.TurnNumber));
+			Assert.Equal(new[] { new Point(1, 0), new Point(1, 1), new Point(1, 0) },
+				turns.Select(t => All(t.Events).OfType<PrizeWalk59MovedCursor>().Single().ToPosition));
+			Assert.Equal(new[] { typeof(PrizeWalk59ResolvedCreditToken), typeof(PrizeWalk59ResolvedUpgradeToken),
+					typeof(PrizeWalk59ResolvedLifeToken) },
+				turns.Select(t => All(t.Events).OfType<PrizeWalk59CollectedTokens>().Single().Events[0].GetType()));
+			Assert.Equal(2, All(turns[2].Events).OfType<PrizeWalk59WonLives>().Single().CurrentTotal);
+			Assert.Equal(20, All(turns[2].Events).OfType<PrizeWalk59WonJackpot>().Single().Amount);
+			Assert.Empty(machine.Events);
+		}
+
+		[Fact]
+		public void TurnAfterTheLastLifeIsLostIsRefused()
+		{
+			// Every token ends: the first costs the one life, leaving zero, which still plays; the second
+			// leaves -1 and ends the game.
+			var machine = Machine(Walk(2, 1, 1, "0, 0", 10, new[] { "end", "end" },
+				Row("0, 0", "1, 0", 1), Row("1, 0", "-1, 0", 1)));
+			machine.BeginSession(Player());
+			int turns = 0;
+			while (machine.CanTakeTurn())
+			{
+				machine.TakeTurn();
+				turns++;
+			}
+
+			Assert.Equal(2, turns);
+			Assert.Equal("Can't take another turn.",
+				Assert.Throws<System.InvalidOperationException>(() => machine.TakeTurn()).Message);
 		}
 
 		[Fact]
