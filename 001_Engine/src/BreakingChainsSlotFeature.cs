@@ -5,7 +5,8 @@ namespace Engine
 {
     /// <summary>
     /// Chains lie on cells of the reel window (the machine's Chains sheet); every winning symbol
-    /// that lands on a chained cell breaks one chain there.
+    /// that lands on a chained cell breaks one chain there, and the spin's ChainsDisplayMechanic
+    /// lists those cells for the view.
     /// </summary>
     public class BreakingChainsSlotFeature : ISlotFeature
     {
@@ -44,12 +45,18 @@ namespace Engine
         {
             IEnumerable<SymbolWithPosition> winningCells = spin.Winnings.OfType<WinningLine>().SelectMany(w => w.GetWinningPaylineSymbols())
                 .Concat(spin.Winnings.OfType<WinningScatter>().SelectMany(w => w.Symbols));
+            ChainsDisplayMechanic broken = new ChainsDisplayMechanic();
             foreach (var cell in winningCells.Select(s => new { s.x, s.y }).Distinct())
             {
                 if (cell.x < Layout.Grid.Length && cell.y < Layout.Grid[cell.x].Length && Layout.Grid[cell.x][cell.y] > 0)
                 {
                     Layout.Grid[cell.x][cell.y]--;
+                    broken.ChainsToBreak.Add(new Point2(cell.x, cell.y));
                 }
+            }
+            if (broken.ChainsToBreak.Count > 0)
+            {
+                spin.DisplayMechanics.Add(broken);
             }
         }
 

@@ -191,10 +191,12 @@ namespace Engine
 		{
 			result.Winnings.Add (new Winning 
 			{
+				// The amount is already scaled by the average bet, so it is paid as a fixed payout.
 				Payout = new ResourceGrantPayout
 				{
 					Amount = amount,
-					RewardType = "Credits"
+					RewardType = "Credits",
+					FixedPayout = true
 				}
 			});
 		}

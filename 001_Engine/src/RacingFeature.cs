@@ -410,7 +410,8 @@ namespace Engine
 
 		private void RewardUser(SpinResult result, double amount, int rewardMultiplier, User user)
 		{
-			result.Winnings.Add(new Winning { Payout = new Payout { RewardType = "Credits", Amount = amount } });
+			// The amount is already scaled by the bet, so it is paid as a fixed payout.
+			result.Winnings.Add(new Winning { Payout = new Payout { RewardType = "Credits", Amount = amount, FixedPayout = true } });
 		}
 
 		public void ChooseContender(int index)

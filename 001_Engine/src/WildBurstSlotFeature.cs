@@ -129,7 +129,7 @@ namespace Engine
                             machineSymbols[curPos.X][curPos.Y] = replacementSymb;
                             // The original symbol is kept per cell so PostSpinUpdate can put it
                             // back; overlapping bursts record the wild as the earlier symbol for
-                            // shared cells.
+                            // shared cells, so the swaps are undone last to first.
                             ToSwap.Add(new SwappedSymbols() { Point = curPos, Symbol = symb });
                         }
                     }
@@ -151,7 +151,7 @@ namespace Engine
             {
                 spin.DisplayMechanics.Add(DisplayMechanic);
 
-                foreach (SwappedSymbols swappedSymbol in ToSwap)
+                foreach (SwappedSymbols swappedSymbol in Enumerable.Reverse(ToSwap))
                 {
                     spin.MachineSymbols[swappedSymbol.Point.X][swappedSymbol.Point.Y] = swappedSymbol.Symbol;
                     if (spin.AnticipationResults != null && spin.AnticipationResults.Symbols != null)

@@ -1,0 +1,212 @@
+using System.Collections.Generic;
+using System.Linq;
+using Engine;
+using Engine.Config;
+using Xunit;
+using static Tests.SlotWorkbook;
+using static Tests.Workbook;
+
+namespace Tests
+{
+	/// <summary>
+	/// The features a machine workbook switches on, played through spins on the strip A B C S W X
+	/// (stops name the middle row, the one payline). A line of three A pays 10 a unit bet.
+	/// </summary>
+	[Collection("GameConfig")]
+	public class MachineFeatureTests
+	{
+		private static SlotMachine NewMachine(Workbook workbook, params ISlotFeatureParams[] featureParams)
+		{
+			return new SlotMachine(new SlotConfig(workbook.ToStream()), null, featureParams.ToList());
+		}
+
+		private static Workbook LineA(params object[][] machineRows)
+		{
+			return Machine(machineRows).Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row("A", "Line", 3, "Credits", 10));
+		}
+
+		private static string[] Middle(Spin spin)
+		{
+			return spin.Result.MachineSymbols.Select(reel => reel[1].Name).ToArray();
+		}
+
+		[Fact]
+		public void WildBurstsCoverTheirShapeScoreAndGiveTheCellsBack()
+		{
+			User user = Player();
+			// Two bursts two cells wide from (0,1) and (1,1): they overlap on (1,1).
+			SlotMachine machine = NewMachine(LineA()
+				.Sheet("WildBurstOptions", Row("Quantity", "Weight"), Row(2, 1))
+				.Sheet("WildBurstShape", Row(1, 1))
+				.Sheet("WildBurstWeightLayout", Row(0, 0, 0), Row(1, 1, 0)));
+
+			Spin spin = machine.Spin(2, user, Stops(1, 2, 0));
+
+			var line = Assert.IsType<WinningLine>(Assert.Single(spin.Result.Winnings));
+			Assert.Equal(new[] { "W", "W", "W" }, line.Symbols.Select(s => s.Symbol.Name));
+			Assert.Equal(1000 - 2 + 10 * 2, user.Credits);
+			var burst = Assert.Single(spin.Result.DisplayMechanics.OfType<WildBurstDisplayMechanic>());
+			Assert.Equal(new[] { new Point(0, 1), new Point(1, 1) }, burst.Points.OrderBy(p => p.X));
+			Assert.Equal(new[] { "B", "C", "A" }, Middle(spin));
+		}
+
+		[Fact]
+		public void MegaSymbolPaintsItsBlockForTheSpinOnly()
+		{
+			User user = Player();
+			SlotMachine machine = NewMachine(LineA()
+				.Sheet("MegaSymbolWeights", Row("Name", "Weight"), Row("A", 1))
+				.Sheet("MegaSymbolSizeWeights", Row("Size", "Weight"), Row(3, 1)));
+
+			Spin spin = machine.Spin(2, user, Stops(1, 2, 3));
+
+			Assert.Equal("A:Line:3", Assert.IsType<WinningLine>(Assert.Single(spin.Result.Winnings)).Payout.Key);
+			var mega = Assert.Single(spin.Result.DisplayMechanics.OfType<MegaSymbolDisplayMechanic>());
+			Assert.Equal("A", mega.Symbol.Name);
+			Assert.Equal(new Point(0, 0), Assert.Single(mega.Points));
+			Assert.Equal(3, mega.Shape.Width);
+			Assert.Equal(new[] { "B", "C", "S" }, Middle(spin));
+		}
+
+		[Fact]
+		public void RandomWildMultipliersMultiplyTheWinsWithWilds()
+		{
+			User user = Player();
+			SlotMachine onWin = NewMachine(LineA().Sheet("RandomWildMultiplierOptions", Row("Multiplier", "Weight"), Row(3, 1)));
+			SlotMachine onEachWild = NewMachine(LineA().Sheet("RandomWildSymbMultiplierOptions", Row("Multiplier", "Weight"), Row(2, 1)));
+
+			Spin spin = onWin.Spin(2, user, Stops(4, 0, 0));
+			Assert.Equal(30, spin.Result.Winnings.Single().Payout.Amount);
+			Assert.Equal(3, Assert.Single(spin.Result.DisplayMechanics.OfType<RandomWildMultiplierDisplayMechanic>()).Multiplier);
+			Assert.Equal(1000 - 2 + 30 * 2, user.Credits);
+
+			// Each of the two wilds on the line draws its own 2.
+			spin = onEachWild.Spin(2, user, Stops(4, 4, 0));
+			Assert.Equal(40, spin.Result.Winnings.Single().Payout.Amount);
+			Assert.Equal(new[] { 0, 1 }, spin.Result.DisplayMechanics.OfType<RandomWildSymbolMultiplierDisplayMechanic>().Select(m => m.WildSymbol.x));
+			Assert.Equal(1058 - 2 + 40 * 2, user.Credits);
+		}
+
+		[Fact]
+		public void WinningSymbolsBreakTheChainsOnTheirCells()
+		{
+			User user = Player();
+			var start = new BreakingChainsSlotFeatureParams { IsEnabled = true, LayoutIndex = 0 };
+			SlotMachine machine = NewMachine(LineA().Sheet("Chains", Row(0, 0, 0), Row(0, 2, 0), Row(1, 0, 0)), start);
+			var chains = machine.GetFeature<BreakingChainsSlotFeature>();
+
+			Spin spin = machine.Spin(2, user, Stops(0, 0, 0));
+			Assert.Equal(new[] { 0, 1, 0 }, chains.Layout.Grid[1]);
+			Assert.Equal(1, chains.Layout.Grid[0][2]);
+			var broken = Assert.Single(Assert.Single(spin.Result.DisplayMechanics.OfType<ChainsDisplayMechanic>()).ChainsToBreak);
+			Assert.Equal((1f, 1f), (broken.x, broken.y));
+
+			spin = machine.Spin(2, user, Stops(1, 1, 1));
+			Assert.Equal(2, chains.Layout.CurrentChainCount);
+			Assert.Empty(spin.Result.DisplayMechanics);
+			Assert.Equal(3, machine.Config.ChainConfigs[0].CurrentChainCount);
+		}
+
+		[Fact]
+		public void LockedReelsHoldForTheirRespinsWhichAreFreeAndMultiplied()
+		{
+			User user = Player();
+			SlotMachine machine = NewMachine(LineA()
+				.Sheet("LockedReels",
+					Row("Symbols", "Type", "Count", "IsFree", "Reels", "EndCondition", "SpinMin", "SpinMax", "Meta", "Multiplier"),
+					Row("W", "Any", 1, true, "0", "Spins", 2, 2, null, true))
+				.Sheet("LockedReelsMultiplier", Row("SpinNum", "Min", "Max"), Row(1, 3, 3)));
+
+			// The wild locks reel 0 where it stopped: the next spin shows it whatever reel 0 stops on.
+			Spin spin = machine.Spin(2, user, Stops(4, 0, 0));
+			Assert.True(spin.Result.LockedReelResult.OnFirstRespin);
+			Assert.True(spin.KeepGoing);
+			Assert.Equal(1000 - 2 + 10 * 2, user.Credits);
+
+			spin = machine.Spin(2, user, Stops(1, 0, 0));
+			Assert.Equal(new[] { "W", "A", "A" }, Middle(spin));
+			Assert.True(spin.Result.LockedReelResult.OnSpinEnd);
+			Assert.Equal(1018 + 10 * 3 * 2, user.Credits);
+
+			spin = machine.Spin(2, user, Stops(1, 0, 0));
+			Assert.Equal(new[] { "B", "A", "A" }, Middle(spin));
+			Assert.Empty(user.BuffManager.GetLockedReels("Pharaoh"));
+			Assert.Equal(1078 - 2, user.Credits);
+		}
+
+		[Fact]
+		public void ProgressionPaysItsTrophyAndGoalAtTheAverageBet()
+		{
+			User user = Player();
+			user.SetBet(2, 0);
+			// Goal 10: a spin without S moves it 1, each S 5; the trophy at half pays 4 bets, the goal 20.
+			SlotMachine machine = NewMachine(LineA().Sheet("MachineProgression",
+				Row("Symbol", "Stage", "Goal", "Spin", "Land", "GoalMultiplier", "Trophies", "At", "Multiplier"),
+				Row("S", 0, 10, 1, 5, 20, 1, 0.5, 4)));
+
+			Spin spin = machine.Spin(2, user, Stops(3, 1, 1));
+			Assert.Equal(8, spin.GetCreditsAwarded());
+			Assert.Equal(0.5f, user.MachineProgressions["Pharaoh"].Progress);
+
+			spin = machine.Spin(2, user, Stops(3, 3, 1));
+			Assert.Equal(40, spin.GetCreditsAwarded());
+			Assert.Equal(0, user.MachineProgressions["Pharaoh"].ProgressCounter);
+			Assert.Equal(1000 - 4 + 8 + 40, user.Credits);
+		}
+
+		[Fact]
+		public void BigWinsMoveTheChosenContenderUntilItFinishesFirstAndANewRaceStarts()
+		{
+			User user = Player();
+			user.SetBet(2, 0);
+			// Two contenders who never move by themselves; a win of 10 is big and moves the chosen
+			// one 4. The finish is at 10, first place pays 10 bets; the small and medium rewards lie
+			// past it.
+			SlotMachine machine = NewMachine(LineA(Row("BigWinThreshold", 10)).Sheet("Racing",
+				Row("Contenders", "MoveMin", "MoveMax", "MaxSeparation", "BoostMin", "BoostMax", "SmallMin", "SmallMax", "SmallFrequency",
+					"MediumMin", "MediumMax", "MediumFrequency", "First", "Second", "Third", "Variance", "Finish", "Overlap", "LeastSpins"),
+				Row(2, 0, 1, 100, 4, 4, 0, 0, 5, 0, 0, 5, 10, 5, 2, 0, 10, true, 1)));
+			var race = machine.GetFeature<RacingFeature>();
+
+			machine.Spin(2, user, Stops(0, 0, 0));
+			Spin spin = machine.Spin(2, user, Stops(0, 0, 0));
+			Assert.Equal(new[] { 8, 0 }, race.RacingContenders.Select(c => c.CurrentDistance));
+			Assert.True(race.ChosenContender.IsLeading);
+			Assert.Equal(20, spin.GetCreditsAwarded());
+
+			spin = machine.Spin(2, user, Stops(0, 0, 0));
+			Assert.Equal(20 + 10 * 2, spin.GetCreditsAwarded());
+			Assert.Equal(0, race.ChosenContender.Placement);
+			Assert.Equal(1000 + 3 * 18 + 20, user.Credits);
+
+			machine.Spin(2, user, Stops(0, 0, 0));
+			Assert.Equal(new[] { 4, 0 }, race.RacingContenders.Select(c => c.CurrentDistance));
+		}
+
+		[Fact]
+		public void ThreeScattersWinTheMultiScatterJackpotAndAFullMiniProgressivePays()
+		{
+			User user = Player();
+			user.SetBet(2, 0);
+			GameConfig.Instance.ProgressiveJackpotConfigs.Add(new ProgressiveJackpotConfig
+			{
+				Id = "Pharaoh", MinBet = 1, MiniJackpotCap = 1000, MiniWinChance = 1, MiniResetDelay = 3600
+			});
+			user.InitJackpotCounters();
+			user.ProgressiveJackpotData["Pharaoh"]["MiniJackpot"].StartDate = System.DateTime.UtcNow.AddHours(-2);
+			// 2 scatters pay 5 bets, 3 pay 20.
+			SlotMachine machine = NewMachine(Machine()
+				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row("S", "Scatter", 2, "FreeSpin", 5))
+				.Sheet("MultiScatterJackpot", Row("Machine", "MinBet", "Enabled", "Jackpots", "Count1", "Multiplier1", "Count2", "Multiplier2"),
+					Row("Pharaoh", 1, true, 2, 2, 5, 3, 20)));
+
+			Spin spin = machine.Spin(2, user, new SpinOptions { FinalPositionsOverride = new List<int> { 3, 3, 3 }, ProgressiveJackpotEnabled = true });
+
+			Assert.Equal(3, spin.Result.MultiScatterJackpotResult.ScatterCount);
+			Assert.Equal(20 * 2, Assert.Single(spin.Result.Winnings.OfType<WinningJackpot>()).Payout.Amount);
+			Assert.Equal("MiniJackpot", Assert.Single(spin.Result.Winnings.OfType<WinningProgressiveJackpot>()).JackPotTier);
+			Assert.Equal(1000 - 2 + 40 + 1000, user.Credits);
+			Assert.Equal(5, user.GetResource("FreeSpin").Count);
+		}
+	}
+}
