@@ -208,5 +208,99 @@ namespace Tests
 			Assert.Equal(1000 - 2 + 40 + 1000, user.Credits);
 			Assert.Equal(5, user.GetResource("FreeSpin").Count);
 		}
+
+		[Fact]
+		public void StickyWildsStayAndMeltingOnesMakeTheirSpinsFreeUntilTheyMelt()
+		{
+			// B B B pays 10; the wild W lands mid reel 0, with the wild X under it.
+			var lineB = Row("B", "Line", 3, "Credits", 10);
+			User user = Player();
+			SlotMachine sticky = NewMachine(Machine(Row("StickyPattern", "Wilds")).Sheet("Rewards", Row("Symbol"), lineB));
+			sticky.Spin(2, user, Stops(4, 1, 1));
+			Assert.Equal(new[] { 1, 2 }, user.BuffManager.ActiveBuffs.OfType<StickySymbolBuff>().Select(b => b.Y));
+			Spin spin = sticky.Spin(2, user, Stops(2, 1, 1));
+			Assert.Equal(new[] { "W", "B", "B" }, Middle(spin));
+			Assert.Equal(1000 + 2 * 18, user.Credits);
+
+			// A melting wild covers its reel for 2 spins: the one it lands on and a free one.
+			user = Player();
+			SlotMachine melting = NewMachine(Machine(Row("StickyPattern", "MeltingWilds"), Row("StickyClearPattern", "Spins:2"))
+				.Sheet("Rewards", Row("Symbol"), lineB));
+			Assert.True(melting.Spin(2, user, Stops(4, 1, 1)).KeepGoing);
+			spin = melting.Spin(2, user, Stops(2, 1, 1));
+			Assert.Equal(new[] { "W", "W", "W" }, spin.Result.MachineSymbols[0].Select(s => s.Name));
+			Assert.False(spin.KeepGoing);
+			Assert.Equal(1018 + 20, user.Credits);
+			spin = melting.Spin(2, user, Stops(2, 1, 1));
+			Assert.Equal(new[] { "C", "B", "B" }, Middle(spin));
+			Assert.Empty(user.BuffManager.ActiveBuffs);
+			Assert.Equal(1038 - 2, user.Credits);
+		}
+
+		[Fact]
+		public void ARetriedSpinTakesBackTheStickyWildsOfTheAttemptItDiscards()
+		{
+			User user = Player();
+			SlotMachine machine = NewMachine(LineA(Row("StickyPattern", "Wilds")));
+
+			// The seed's first attempt lands wilds on reels 1 and 2 and pays nothing; the retry
+			// kept stops on 0 0 0, whose window holds no wild.
+			Spin spin = machine.Spin(1, user, new SpinOptions { PRNG = new LCG(13), RetryCount = 1 });
+
+			Assert.Equal(new[] { 0, 0, 0 }, spin.Result.FinalPositions);
+			Assert.Empty(user.BuffManager.ActiveBuffs);
+		}
+
+		/// <summary>
+		/// A machine on the strip A B C T H, T a super-stack cell and H a hidden cell that reveals as A.
+		/// </summary>
+		private static SlotMachine Cells(string pattern, params (string, object[][])[] sheets)
+		{
+			string[] strip = { "A", "B", "C", "T", "H" };
+			var workbook = new Workbook()
+				.Sheet("Machine", Row("Name", "Pharaoh"), Row("ReelCount", 3), Row("VisibleSymbolsPerReel", 3), Row("ScalingBet", true),
+					Row("BetResource", "Credits"), Row("StickyPattern", pattern))
+				.Sheet("Bets", Row("BetAmount", "MinLevel"), Row(1, 1))
+				.Sheet("Symbols", new[] { Row("Name", "Type", "Art", "Match", "Animation", "Hit", "Sound", "Anim", "Multiplier", "SyncHiddenWeight") }
+					.Concat(strip.Select(s => Row(s, s == "T" ? "SuperStack" : s == "H" ? "Hidden" : "Normal", s, null, null, null, null, null, 1, s == "A" ? 1 : 0))).ToArray())
+				.Sheet("ReelLayout", new[] { Row("W1", "L1", "S1", "W2", "L2", "S2", "W3", "L3", "S3") }
+					.Concat(strip.Select(s => Row(1, 0, s, 1, 0, s, 1, 0, s))).ToArray())
+				.Sheet("PayLines", Row(1, 0, 0, 0), Row(0, 1, 1, 1), Row(0, 0, 0, 0))
+				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row("A", "Line", 3, "Credits", 10));
+			foreach (var (name, rows) in sheets)
+			{
+				workbook.Sheet(name, rows);
+			}
+			return NewMachine(workbook);
+		}
+
+		[Fact]
+		public void SuperStacksSuperSymbolsAndSyncHiddenCellsShowTheirSymbolForOneSpin()
+		{
+			var machines = new[]
+			{
+				// The stack symbol is drawn from the first reel's mechanic weights.
+				(Cells("SuperStack", ("MechanicWeights", new[] { Row("Symbol", "R1", "R2", "R3"), Row("A", 1, 1, 1) })), Stops(3, 3, 3)),
+				(Cells("SyncHidden"), Stops(4, 4, 4)),
+				// A 2x2 super symbol of A on reels 0-1 from row 0.
+				(Cells("None", ("SuperSymbol", new[] { Row("Name"), Row("Super2") }),
+					("SuperSymbolPlacements", new[] { Row("Name"), Row("Super2"), Row("Position", "R1", "R2", "R3"), Row(0, 1, 0, 0) }),
+					("SuperSymbolWeights", new[] { Row("Name"), Row("Super2"), Row("Symbol", "R1", "R2", "R3"), Row("A", 1, 1, 1) })), Stops(1, 1, 0)),
+			};
+			foreach (var (machine, stops) in machines)
+			{
+				User user = Player();
+				Spin spin = machine.Spin(1, user, stops);
+				Assert.Equal(new[] { "A", "A", "A" }, Middle(spin));
+				Assert.Equal(1000 - 1 + 10, user.Credits);
+				Assert.NotEmpty(user.BuffManager.ActiveBuffs);
+				Assert.Equal(machine.Config.StickyPattern == "SuperStack" ? 1 : 0, spin.Result.DisplayMechanics.OfType<SuperStackDisplayMechanic>().Count());
+
+				// The next spin clears them before it draws its own.
+				spin = machine.Spin(1, user, Stops(1, 1, 1));
+				Assert.Equal(machine.Config.SuperSymbols == null ? new[] { "B", "B", "B" } : new[] { "A", "A", "B" }, Middle(spin));
+				Assert.DoesNotContain(user.BuffManager.ActiveBuffs, b => b is SyncHiddenSymbolBuff || b is SuperStackSymbolBuff);
+			}
+		}
 	}
 }

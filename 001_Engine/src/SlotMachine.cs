@@ -154,7 +154,7 @@ namespace Engine
             List<DisplayMechanic> preSpinDisplayMechanics = new List<DisplayMechanic>();
 
             //Process Buffs
-            List<Buff> addedBuffs = null;
+            List<Buff> addedBuffs = new List<Buff>();
 
             //Remove expired buffs
             List<Buff> removedBuffs = new List<Buff>();
@@ -387,9 +387,9 @@ namespace Engine
                 {
                     for (int j = 0; j < visibleSymbols[i].Count; j++)
                     {
-                        // addedBuffs keeps only the last call's list. It is used later to undo
+                        // addedBuffs gathers every cell's list. It is used later to undo
                         // buffs on a retry.
-                        addedBuffs = user.BuffManager.TryAddStickyWild(i, j, visibleSymbols[i][j], config.Name, config.BetResource);
+                        addedBuffs.AddRange(user.BuffManager.TryAddStickyWild(i, j, visibleSymbols[i][j], config.Name, config.BetResource));
                     }
                 }
             }
@@ -411,10 +411,10 @@ namespace Engine
                 {
                     for (int j = 0; j < visibleSymbols[i].Count; j++)
                     {
-                        addedBuffs = user.BuffManager.TryAddMeltingStickyWild(i, j,
+                        addedBuffs.AddRange(user.BuffManager.TryAddMeltingStickyWild(i, j,
                             visibleSymbols[i][j], stickyTurns, config.Name,
                             config.BetResource, visibleSymbols[i].Count,
-                            false, config.StickyPattern == "MeltingWildsSingleSymbol");
+                            false, config.StickyPattern == "MeltingWildsSingleSymbol"));
                     }
                 }
             }
@@ -533,13 +533,6 @@ namespace Engine
             }
             
             result.PositionShifts = shifts;
-
-            // Pre-spin display mechanics were already added above, so this second pass adds each
-            // one again.
-            foreach (DisplayMechanic displayMechanic in preSpinDisplayMechanics)
-            {
-                result.DisplayMechanics.Add(displayMechanic);
-            }
 
             Spin resultSpin = new Spin()
             {
