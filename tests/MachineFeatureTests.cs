@@ -210,6 +210,50 @@ namespace Tests
 		}
 
 		[Fact]
+		public void LootGrantsFeedAConditionalGrantAndATrade()
+		{
+			User user = Player();
+			// Each spin draws one Token from the loot table. One more Token on top of 2 held grants
+			// a Key; holding 3 trades them for a Gem.
+			SlotMachine machine = NewMachine(LineA()
+				.Sheet("ChanceOfResourceGrant", Row("Grants", "Weight"), Row(1, 1))
+				.Sheet("ResourceGrantLootTable", Row("Resource", "Count", "Weight"), Row("Tokens", 1, 1))
+				.Sheet("ConditionalResourceGrants", Row("Source", "Count", "Result", "Count", "Scaling"), Row("Tokens", 2, "Keys", 1, false))
+				.Sheet("ResourceTrades", Row("Source", "Count", "Result", "Count"), Row("Tokens", 3, "Gems", 1)));
+
+			var spins = Enumerable.Range(0, 4).Select(i => machine.Spin(1, user, Stops(1, 1, 1)).Result.Winnings).ToList();
+
+			Assert.Equal("Tokens", Assert.Single(spins[0].OfType<ResourceGrant>()).Payout.RewardType);
+			Assert.Equal("Keys", Assert.Single(spins[2].OfType<ConditionalGrantResult>()).Payout.RewardType);
+			Assert.Equal(-3, Assert.Single(spins[3].OfType<TradeSource>()).Payout.Amount);
+			Assert.Equal("Gems", Assert.Single(spins[3].OfType<TradeResult>()).Payout.RewardType);
+			Assert.Equal(new[] { 1.0, 1, 1, 4 }, new[] { "Tokens", "Keys", "Gems", "TokensGranted" }.Select(r => user.GetResource(r).Count));
+		}
+
+		[Fact]
+		public void TwoScattersOfThreeAnticipateAndHypeTheLastReel()
+		{
+			User user = Player();
+			SlotMachine machine = NewMachine(LineA()
+				.Sheet("Anticipation", Row("Symbols", "Type", "Count", "HitSound", "VFX", "MatchSound"), Row("S", "Scatter", 2, "tease", 2, "match"))
+				.Sheet("Hype", Row("Symbols", "Type", "Count", "HypeType", "Landed", "Weight", "OnWin", "OnLoss", "Wilds", "Seconds", "HitSound"),
+					Row("S", "Scatter", 3, "SlowTease", 2, 1, 1, 1, false, 2.5, "drums")));
+
+			Spin spin = machine.Spin(1, user, Stops(3, 3, 1));
+
+			AnticipationResults anticipation = spin.Result.AnticipationResults;
+			Assert.Equal(new[] { 2 }, anticipation.Reels);
+			Assert.Equal(new[] { (0f, 1f), (1f, 1f) }, anticipation.Symbols.Select(p => (p.x, p.y)));
+			Assert.Equal(new[] { "tease", "tease", null }, anticipation.PerReelHitSounds);
+			Assert.Equal("match", anticipation.MatchSound);
+			HypeResults hype = spin.Result.HypeResults;
+			Assert.Equal("SlowTease", hype.HypeType);
+			Assert.Equal(new[] { false, false, true }, hype.ReelHypes);
+			Assert.Equal(2.5f, hype.HypeSeconds);
+			Assert.Equal("drums", hype.HitSound);
+		}
+
+		[Fact]
 		public void StickyWildsStayAndMeltingOnesMakeTheirSpinsFreeUntilTheyMelt()
 		{
 			// B B B pays 10; the wild W lands mid reel 0, with the wild X under it.
