@@ -6,8 +6,8 @@ using ZallaTix;
 
 /// <summary>
 /// The build's version and the platform's configs (RateAppConfig, ResourceConfig, VIPConfig),
-/// read from the platform workbook: one sheet per config, named after its class. The red/black
-/// gamble limits' sheet fills RedBlackGambleFeatureConfigValues.
+/// read from the platform workbook: one sheet per config, named after its class. The RedBlackGamble
+/// sheet fills RedBlackGambleFeatureConfigValues (a sheet name can't be that long).
 /// </summary>
 public static class PlatformConstants
 {
@@ -41,7 +41,7 @@ public static class PlatformConstants
                     case "VIPConfig":
                         loaded[typeof(VIPConfig)] = new VIPConfig(excelReader);
                         break;
-                    case "RedBlackGambleFeatureConfigValues":
+                    case "RedBlackGamble":
                         RedBlackGambleFeatureConfigValues.Populate(excelReader);
                         break;
                 }

@@ -5,8 +5,8 @@ namespace ZallaTix
 {
     /// <summary>
     /// How many red/black gambles a player may open per daily-bonus period: per machine name, and
-    /// the limit for the other machines under "Default". Read from the platform workbook's sheet
-    /// of this name: a header row, then Machine and MaxGamble columns.
+    /// the limit for the other machines under "Default". Read from the platform workbook's
+    /// RedBlackGamble sheet: a header row, then Machine and MaxGamble columns.
     /// </summary>
     public static class RedBlackGambleFeatureConfigValues
     {

@@ -20,17 +20,26 @@ namespace Host
         public static int Main(string[] args)
         {
             int stars = 0;
-            if (args.Length < 2 || (args[0] != "rateapp" && args[0] != "rateapp2") || !int.TryParse(args[1], out stars) || stars < 1 || stars > 5)
+            int spins = 5;
+            bool machine = args.Length >= 2 && args[0] == "machine" && (args.Length < 3 || int.TryParse(args[2], out spins))
+                && (args.Length < 4 || args[3] == "red" || args[3] == "black" || args[3] == "collect");
+            bool rateApp = args.Length == 2 && (args[0] == "rateapp" || args[0] == "rateapp2") && int.TryParse(args[1], out stars) && stars >= 1 && stars <= 5;
+            if (!machine && !rateApp)
             {
-                Console.WriteLine("usage: Host rateapp <stars 1-5> | rateapp2 <stars 1-5>");
+                Console.WriteLine("usage: Host rateapp <stars 1-5> | rateapp2 <stars 1-5> | machine <workbook> [spins] [red|black|collect]");
                 return 2;
             }
 
-            Start(FindResources());
+            string resources = FindResources();
+            Start(resources);
             ui = Prefabs.BuildUI();
             ui.CurrentSlotMachineUI.UpdateCredits(UserManager.Instance.User.Credits);
 
-            if (args[0] == "rateapp")
+            if (machine)
+            {
+                Machine(Path.Combine(resources, args[1]), spins, args.Length > 3 ? args[3] : null);
+            }
+            else if (args[0] == "rateapp")
             {
                 RateApp(stars);
             }
@@ -156,6 +165,129 @@ namespace Host
             else
             {
                 Click("send email", ((RateAppDialogV2LowStar)shown).SendEmailButton);
+            }
+        }
+
+        /// <summary>
+        /// The machine screen for a slot workbook: the racing contender chosen first when the machine
+        /// races, then the spins clicked one by one, each printed as it stops (the reels, the win, the
+        /// random wild multiplier) and once it has played out (the views' texts and the credits). The
+        /// first win the gamble button shows for is gambled on the colour given, or collected.
+        /// </summary>
+        private static void Machine(string workbook, int spins, string gamble)
+        {
+            SlotConfig config;
+            using (Stream stream = File.OpenRead(workbook))
+            {
+                config = new SlotConfig(stream);
+            }
+            SimpleMachineRoot root = MachineScreen.Build(new SlotMachine(config), ui);
+            SimpleMachineView view = root.MachineView;
+            SlotMachineUI bar = ui.CurrentSlotMachineUI;
+            Console.WriteLine("Machine " + config.Name + ": bet " + bar.BetDisplay.text + ", credits " + bar.CreditsDisplay.text);
+            view.OnSpinStoppedReceiver += PrintStop;
+            Run();
+
+            RacingFeatureDialogView racing = view.GetComponent<RacingFeatureDialogView>();
+            if (racing != null)
+            {
+                Console.WriteLine("  contenders: " + string.Join(", ", racing.ContenderNamesTxt.ConvertAll(t => t.text)));
+                Click("contender 1", racing.ContenderSelections[0]);
+                Click("place bet", racing.BetSelectedBtn);
+            }
+
+            RedBlackGambleFeatureView gambleView = view.GetComponentInChildren<RedBlackGambleFeatureView>();
+            for (int i = 1; i <= spins; i++)
+            {
+                Click("spin " + i, bar.BottomUIOverride.SpinButton);
+                PrintViews(root);
+                if (racing != null && racing.EndGoalReachedDialog.activeSelf)
+                {
+                    Click("collect", racing.CollectBtn);
+                }
+                if (gamble != null && gambleView != null && gambleView.GambleButton.gameObject.activeSelf)
+                {
+                    Click("gamble", gambleView.GambleButton);
+                    Console.WriteLine("  at risk " + gambleView.AmountToRiskLabel.text + ", colour pays " + gambleView.ColorWinLabel.text + ", suit pays " + gambleView.SuitWinLabel.text
+                        + "; credits " + bar.CreditsDisplay.text);
+                    if (gamble != "collect")
+                    {
+                        Click(gamble, gamble == "red" ? gambleView.PickRedButton : gambleView.PickBlackButton);
+                        Console.WriteLine("  " + (gambleView.GambleContainer.activeSelf ? "won: at risk " + gambleView.AmountToRiskLabel.text : "lost"));
+                    }
+                    if (gambleView.GambleContainer.activeSelf)
+                    {
+                        Click("collect", gambleView.PickWinningsButton);
+                    }
+                    Console.WriteLine("  credits " + bar.CreditsDisplay.text);
+                    gamble = null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A spin as its reels stop: the stops, the rows, what it won and the multiplier shown.
+        /// </summary>
+        private static void PrintStop(Spin spin)
+        {
+            SimpleMachineView view = UnityEngine.Object.FindObjectOfType<SimpleMachineView>();
+            Console.WriteLine("  stops " + string.Join(",", spin.Result.FinalPositions));
+            for (int row = 0; row < view.Reels[0].VisibleSymbolHeight; row++)
+            {
+                Console.WriteLine("  | " + string.Join(" ", view.Reels.ConvertAll(r => r.GetSymbolAtIndex(row).CurrentSpriteName)));
+            }
+            Console.WriteLine("  won: " + (spin.Result.Winnings.Count == 0 ? "nothing"
+                : string.Join(", ", spin.AllWinnings().ConvertAll(r => r.Count + " " + r.Name))) + (spin.KeepGoing ? " (respin follows)" : ""));
+            RandomWildMultiplierFeatureView wild = view.GetComponent<RandomWildMultiplierFeatureView>();
+            if (wild is RandomWildSymbolMultiplierFeatureView)
+            {
+                foreach (SimpleReelView reel in view.Reels)
+                {
+                    foreach (tk2dTextMesh overlay in reel.SymbolHolder.GetComponentsInChildren<tk2dTextMesh>())
+                    {
+                        Console.WriteLine("  wild multiplier " + overlay.text + " on " + reel.name + " row " + (1 - (int)overlay.transform.parent.localPosition.y));
+                    }
+                }
+            }
+            else if (wild != null && wild.ActiveState.activeSelf)
+            {
+                Console.WriteLine("  wild multiplier " + wild.MultiplierTextField.text);
+            }
+        }
+
+        /// <summary>
+        /// The screen once the spin has played out: the bar, the race, the gamble button, the
+        /// background and the progressive meters.
+        /// </summary>
+        private static void PrintViews(SimpleMachineRoot root)
+        {
+            SlotMachineUI bar = ui.CurrentSlotMachineUI;
+            Console.WriteLine("  win " + bar.WinDisplay.text + ", credits " + bar.CreditsDisplay.text + " (user " + UserManager.Instance.User.Credits + ")");
+            RacingFeatureView track = root.MachineView.GetComponent<RacingFeatureView>();
+            if (track != null)
+            {
+                RacingFeatureDialogView racing = root.MachineView.GetComponent<RacingFeatureDialogView>();
+                RacingTimerFeatureView timer = root.MachineView.GetComponent<RacingTimerFeatureView>();
+                Console.WriteLine("  race: " + string.Join(" ", track.ContenderDistanceTexts.ConvertAll(t => t.text)) + ", timer " + timer.TimerText.text);
+                if (racing.EndGoalReachedDialog.activeSelf)
+                {
+                    Console.WriteLine("  finished " + racing.GoalWinPlacementTxt.text + ", prize " + racing.EndGoalReachedDialog.GetComponent<CreditAmountTarget>().TextField.text
+                        + ", time " + timer.FinalRaceTimer.text + (timer.NewRecord.activeSelf ? " (new record)" : "") + ", best " + timer.BestTimeText.text);
+                }
+            }
+            RedBlackGambleFeatureView gamble = root.MachineView.GetComponentInChildren<RedBlackGambleFeatureView>();
+            if (gamble != null && gamble.GambleButton.gameObject.activeSelf)
+            {
+                Console.WriteLine("  [gamble]");
+            }
+            ScrollingBackgroundView background = root.GetComponentInChildren<ScrollingBackgroundView>();
+            if (background != null)
+            {
+                Console.WriteLine("  background at " + background.BackgroundSource.transform.localPosition.x + ", far " + background.FarBackground.transform.localPosition.x);
+            }
+            foreach (SingleProgMeterUpdater meter in root.GetComponentsInChildren<SingleProgMeterUpdater>())
+            {
+                Console.WriteLine("  progressive " + meter.ID + ": " + meter.TextAsset.text);
             }
         }
 

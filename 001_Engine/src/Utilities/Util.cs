@@ -1,11 +1,11 @@
 using System;
 
 namespace Engine.Utilities {
-    public class Util {
+    public static class Util {
         /// <summary>
         /// Two nulls give true. A null against any string gives false.
         /// </summary>
-        public static bool EqualsIgnoreCase(string left, string right) {
+        public static bool EqualsIgnoreCase(this string left, string right) {
             return string.Equals(left, right, StringComparison.InvariantCultureIgnoreCase);
         }
     }
