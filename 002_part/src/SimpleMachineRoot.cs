@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using Engine;
 using UnityEngine;
@@ -92,6 +93,7 @@ public class SimpleMachineRoot : MonoBehaviour
     public void StartAutospin()
     {
         this.IsAutospinning = true;
+        StartCoroutine(this.SpinOn());
     }
 
     public void StopAutospin()
@@ -109,10 +111,7 @@ public class SimpleMachineRoot : MonoBehaviour
         {
             this.forcedStops.Enqueue(spinStops);
         }
-        if (!this.MachineView.IsSpinning)
-        {
-            this.MachineView.Spin();
-        }
+        StartCoroutine(this.SpinOn());
     }
 
     /// <summary>
@@ -138,6 +137,7 @@ public class SimpleMachineRoot : MonoBehaviour
     public void SpinStopped(Spin spin)
     {
         this.keepGoing = spin.KeepGoing;
+        StartCoroutine(this.SpinOn());
     }
 
     /// <summary>
@@ -150,13 +150,15 @@ public class SimpleMachineRoot : MonoBehaviour
 
     /// <summary>
     /// Autospin plays the machine played last: a bonus screen's machine gets one spin as its
-    /// screen shows, the machine view's spins on.
+    /// screen shows, the machine view's spins on. It waits a frame, so the views take a stop
+    /// first and a click in between may still stop it.
     /// </summary>
-    private void Update()
+    private IEnumerator SpinOn()
     {
+        yield return null;
         if (this.MachineView.IsSpinning || !(this.IsAutospinning || this.keepGoing || this.forcedStops.Count > 0))
         {
-            return;
+            yield break;
         }
         if (this.LastMachine != this.MachineView.Machine)
         {
@@ -168,7 +170,7 @@ public class SimpleMachineRoot : MonoBehaviour
                     bonus.DoSpin(new FeatureActionResult { CurrentView = this.MachineView });
                 }
             }
-            return;
+            yield break;
         }
         this.keepGoing = false;
         // A player who can't pay the bet any more stops autospinning.

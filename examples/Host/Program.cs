@@ -16,6 +16,7 @@ namespace Host
 
         private static UILogic ui;
         private static DialogView shown;
+        private static bool respinCounterShown;
 
         public static int Main(string[] args)
         {
@@ -189,16 +190,16 @@ namespace Host
             Run();
 
             RacingFeatureDialogView racing = view.GetComponent<RacingFeatureDialogView>();
-            if (racing != null)
-            {
-                Console.WriteLine("  contenders: " + string.Join(", ", racing.ContenderNamesTxt.ConvertAll(t => t.text)));
-                Click("contender 1", racing.ContenderSelections[0]);
-                Click("place bet", racing.BetSelectedBtn);
-            }
-
             RedBlackGambleFeatureView gambleView = view.GetComponentInChildren<RedBlackGambleFeatureView>();
             for (int i = 1; i <= spins; i++)
             {
+                // Each race starts with the player's pick of a contender.
+                if (racing != null && racing.ChooseContenderDialog.activeSelf)
+                {
+                    Console.WriteLine("  contenders: " + string.Join(", ", racing.ContenderNamesTxt.ConvertAll(t => t.text)));
+                    Click("contender 1", racing.ContenderSelections[0]);
+                    Click("place bet", racing.BetSelectedBtn);
+                }
                 Click("spin " + i, bar.BottomUIOverride.SpinButton);
                 PrintViews(root);
                 if (racing != null && racing.EndGoalReachedDialog.activeSelf)
@@ -238,6 +239,13 @@ namespace Host
             }
             Console.WriteLine("  won: " + (spin.Result.Winnings.Count == 0 ? "nothing"
                 : string.Join(", ", spin.AllWinnings().ConvertAll(r => r.Count + " " + r.Name))) + (spin.KeepGoing ? " (respin follows)" : ""));
+            // The respins play on by themselves: the counter is seen as each stops.
+            RespinCounterDialog counter = ui.DialogManager.Current as RespinCounterDialog;
+            if ((object)counter != null || respinCounterShown)
+            {
+                Console.WriteLine("  respin counter " + ((object)counter != null ? counter.RewardTextMiddle.text : "closed"));
+                respinCounterShown = (object)counter != null;
+            }
             RandomWildMultiplierFeatureView wild = view.GetComponent<RandomWildMultiplierFeatureView>();
             if (wild is RandomWildSymbolMultiplierFeatureView)
             {
