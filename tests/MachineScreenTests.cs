@@ -60,6 +60,60 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PickRandom2ScreenRevealsTheWinningsInOrderAndPaysTheJourneyTotal()
+		{
+			// The main machine's FTUE seeds drive the bonus's draws: seed 2 finishes on its second
+			// credit pick, seed 1 loses on its second pick.
+			Screen(SlotWorkbook.Machine().Sheet("Seeds", Row(2), Row(1)));
+			var pick = new PickRandom2BonusMachine(new PickRandom2Config(new Workbook()
+				.Sheet("Machine", Row("Name", "Shoes"), Row("MachineType", "PickRandom2"), Row("MinimumPicks", 1), Row("NumberFailPicksEndBonus", 1),
+					Row("EndResource", "EndBonus"), Row("ContinueResource", "Continue"), Row("FinishGoal", 2), Row("FinishReward", 2))
+				.Sheet("Results", Row("Resource", "Amount", "Scale", "Weight"), Row("Credits", 2, true, 1), Row("Credits", 5, true, 1), Row("EndBonus", 0, false, 1))
+				.ToStream()));
+			SimplePickRandom2Machine bonus = MachineScreen.BuildPick2(pick, root);
+			Assert.Throws<InvalidOperationException>(() => bonus.Init(root.MachineView.Machine, root));
+
+			foreach (uint seed in new uint[] { 2, 1 })
+			{
+				Queue<Resource> unpicked;
+				List<Resource> draws = pick.BuildWinnings(1, out unpicked, new LCG(seed)).ToList();
+				double credits = user.Credits;
+				root.MachineView.gameObject.SetActive(false);
+				bonus.gameObject.SetActive(true);
+				FrameRunner.RunUntilIdle();
+				bonus.DoSpin(new FeatureActionResult { CurrentView = root.MachineView });
+
+				var reveals = new List<string>();
+				var totals = new List<string>();
+				foreach (tk2dUIItem horseshoe in bonus.PickableItems.Take(draws.Count(d => !d.Name.Contains("Finish"))))
+				{
+					Assert.True(horseshoe.SimulateClick());
+					reveals.Add(string.Join(",", root.GetComponentsInChildren<tk2dTextMesh>().Where(t => t.name == "Label").Select(t => t.transform.parent.name + " " + t.text)));
+					totals.Add(bonus.MultiplierTotalDisplay.TextField.text);
+				}
+				FrameRunner.RunUntilIdle();
+
+				if (seed == 2)
+				{
+					// 5 and 2, then the finish pays the 7 again: the last pick's count-up shows the whole 14.
+					Assert.Equal(new[] { "Win 5x", "Win 5x,Win 2x" }, reveals);
+					Assert.Equal(new[] { "5", "14" }, totals);
+				}
+				else
+				{
+					Assert.Equal(new[] { "Win 2x", "Win 2x,Lose 0x" }, reveals);
+					Assert.Equal(new[] { "2", "2" }, totals);
+				}
+				double total = draws.Sum(d => d.Count);
+				Assert.Equal(credits + total, user.Credits);
+				Assert.Equal(total.ToString(), ui.CurrentSlotMachineUI.WinDisplay.text);
+				Assert.Equal(0, user.GetResource("JourneyTotalWin").Count);
+				Assert.False(bonus.gameObject.activeSelf);
+				Assert.True(root.MachineView.gameObject.activeSelf);
+			}
+		}
+
+		[Fact]
 		public void RandomWildMultiplierViewsShowASpinsMultiplierAndHideOtherwise()
 		{
 			var shown = new List<string>();

@@ -177,7 +177,8 @@ public class SimplePickRandom2Machine : SimpleMachineFeature
             //find all continue resources
             if ( w.Name.Contains( "Credits" ) )
             {
-                user.UpdateResource( w );
+                // The finish reward ("Credits - Finish") is paid as credits too.
+                user.UpdateResource( new Resource(){ Name = "Credits", Count = w.Count } );
                 user.UpdateResource( new Resource(){ Name = "JourneyTotalWin", Count = w.Count } );
                 TotalWinnings += w.Count;
             }

@@ -73,6 +73,82 @@ namespace Host
         }
 
         /// <summary>
+        /// The pick-random-2 bonus screen under the machine screen, hidden until the bonus starts:
+        /// a horseshoe to pick per result the bonus can draw, the overlays a pick reveals (a "5x"
+        /// label on a win), the journey total and bet displays, a marker per end pick allowed, and
+        /// the ExitBonus transition back to the machine view.
+        /// </summary>
+        public static SimplePickRandom2Machine BuildPick2(PickRandom2BonusMachine machine, SimpleMachineRoot root)
+        {
+            SimplePickRandom2Machine bonus = Prefabs.Child<SimplePickRandom2Machine>(root, "Pick2Bonus");
+            bonus.gameObject.SetActive(false);
+            Transform board = Prefabs.Node(bonus, "Board").transform;
+            int items = machine.Config.PossibleResults.Count;
+            bonus.PickableItems = new tk2dUIItem[items];
+            bonus.RevealItems = new SimplePickRandom2Machine.RevealItem[items];
+            for (int i = 0; i < items; i++)
+            {
+                bonus.PickableItems[i] = Prefabs.Child<tk2dUIItem>(board, "Horseshoe" + (i + 1));
+                bonus.PickableItems[i].transform.localPosition = new Vector3(i % 4, -(i / 4), 0);
+                bonus.RevealItems[i] = new SimplePickRandom2Machine.RevealItem { Name = "Horseshoe" + (i + 1), RevealObject = Art("HorseshoeFlip") };
+            }
+            bonus.BonusRevealItems = new List<GameObject>();
+            for (int i = 0; i < machine.Config.FinishGoal; i++)
+            {
+                bonus.BonusRevealItems.Add(Prefabs.Node(bonus, "Goal" + (i + 1)));
+            }
+            bonus.FinishGoalRewardGraphic = Prefabs.Node(bonus, "FinishGoalReward");
+            bonus.ErrorItems = new List<tk2dSprite>();
+            for (int i = 0; i < machine.Config.NumberFailPicksEndBonus; i++)
+            {
+                bonus.ErrorItems.Add(Prefabs.Child<tk2dSprite>(bonus, "Strike" + (i + 1)));
+            }
+            bonus.ErrorSpawnItem = Art("StrikeSpark");
+            bonus.ErrorItemAlpha = 0.3f;
+            bonus.ErrorSpawnMovementSpeed = 0.5f;
+            bonus.WinPrefab = Overlay("Win");
+            bonus.BigWinPrefab = Overlay("BigWin");
+            bonus.LosePrefab = Overlay("Lose");
+            bonus.ContinuePrefab = Overlay("Continue");
+            bonus.NonPickWinPrefab = Overlay("NotPickedWin");
+            bonus.NonPickBigWinPrefab = Overlay("NotPickedBigWin");
+            bonus.NonPickLosePrefab = Overlay("NotPickedLose");
+            bonus.NonPickContinuePrefab = Overlay("NotPickedContinue");
+            bonus.BetAmountTarget = Prefabs.Child<CreditAmountTarget>(bonus, "Bet");
+            bonus.BetAmountTarget.TextField = Prefabs.Child<tk2dTextMesh>(bonus.BetAmountTarget, "Text");
+            bonus.MultiplierTotalDisplay = Prefabs.Child<CreditAmountTarget>(bonus, "JourneyTotal");
+            bonus.MultiplierTotalDisplay.TextField = Prefabs.Child<tk2dTextMesh>(bonus.MultiplierTotalDisplay, "Text");
+            bonus.MultiplierCountUpDelay = 0.5f;
+            bonus.MultiplierCountUpTime = 1f;
+            bonus.RevealNonWinnings = true;
+            bonus.BigWinThreshhold = 20;
+
+            SimpleTransition exit = Prefabs.Child<SimpleTransition>(root, "ExitBonus");
+            exit.Root = root;
+            exit.From = bonus.gameObject;
+            exit.To = root.MachineView.gameObject;
+            exit.Duration = 1f;
+            root.Transitions.Add(exit);
+
+            bonus.Init(machine, root);
+            return bonus;
+        }
+
+        /// <summary>
+        /// A pick's overlay: its art with a label for the multiplier.
+        /// </summary>
+        private static GameObject Overlay(string name)
+        {
+            Resources.Register(Folder + name, () =>
+            {
+                GameObject overlay = new GameObject(name);
+                Prefabs.Child<tk2dTextMesh>(overlay.transform, "Label");
+                return overlay;
+            });
+            return Art(name);
+        }
+
+        /// <summary>
         /// The racing dialogs (choose a contender, place the bet, the end goal), the track and the
         /// timer, on the machine view's object as the dialog expects.
         /// </summary>

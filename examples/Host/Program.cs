@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Engine;
 using UnityEngine;
@@ -24,10 +25,18 @@ namespace Host
             int spins = 5;
             bool machine = args.Length >= 2 && args[0] == "machine" && (args.Length < 3 || int.TryParse(args[2], out spins))
                 && (args.Length < 4 || args[3] == "red" || args[3] == "black" || args[3] == "collect");
-            bool rateApp = args.Length == 2 && (args[0] == "rateapp" || args[0] == "rateapp2") && int.TryParse(args[1], out stars) && stars >= 1 && stars <= 5;
-            if (!machine && !rateApp)
+            List<int> picks = new List<int>();
+            bool pick2 = args.Length >= 3 && args[0] == "pick2";
+            for (int i = 2; pick2 && i < args.Length; i++)
             {
-                Console.WriteLine("usage: Host rateapp <stars 1-5> | rateapp2 <stars 1-5> | machine <workbook> [spins] [red|black|collect]");
+                int pick;
+                pick2 = int.TryParse(args[i], out pick) && pick >= 1;
+                picks.Add(pick);
+            }
+            bool rateApp = args.Length == 2 && (args[0] == "rateapp" || args[0] == "rateapp2") && int.TryParse(args[1], out stars) && stars >= 1 && stars <= 5;
+            if (!machine && !pick2 && !rateApp)
+            {
+                Console.WriteLine("usage: Host rateapp <stars 1-5> | rateapp2 <stars 1-5> | machine <workbook> [spins] [red|black|collect] | pick2 <workbook> <pick 1..n>...");
                 return 2;
             }
 
@@ -39,6 +48,13 @@ namespace Host
             if (machine)
             {
                 Machine(Path.Combine(resources, args[1]), spins, args.Length > 3 ? args[3] : null);
+            }
+            else if (pick2)
+            {
+                if (!Pick2(resources, Path.Combine(resources, args[1]), picks))
+                {
+                    return 2;
+                }
             }
             else if (args[0] == "rateapp")
             {
@@ -224,6 +240,71 @@ namespace Host
                     gamble = null;
                 }
             }
+        }
+
+        /// <summary>
+        /// The pick-random-2 bonus of the Derby machine (DerbyMachine.xls), from a bonus workbook:
+        /// the bonus screen shows, the bonus is spun, and the horseshoes are picked in the order
+        /// given, each printed with what it reveals and the journey total; once the round ends, what
+        /// it paid and the screen it went back to.
+        /// </summary>
+        private static bool Pick2(string resources, string workbook, List<int> picks)
+        {
+            PickRandom2Config config = MachineConfig.LoadBonusConfigBasedOnName(workbook) as PickRandom2Config;
+            if (config == null)
+            {
+                Console.WriteLine(workbook + " is not a PickRandom2 bonus workbook");
+                return false;
+            }
+            SlotConfig derby;
+            using (Stream stream = File.OpenRead(Path.Combine(resources, "DerbyMachine.xls")))
+            {
+                derby = new SlotConfig(stream);
+            }
+            SimpleMachineRoot root = MachineScreen.Build(new SlotMachine(derby), ui);
+            SimplePickRandom2Machine bonus = MachineScreen.BuildPick2(new PickRandom2BonusMachine(config), root);
+            User user = UserManager.Instance.User;
+            double credits = user.Credits;
+            Console.WriteLine("Bonus " + config.Name + " of " + derby.Name + ": bet " + user.BetAmount + ", credits " + credits + ", " + bonus.PickableItems.Length + " horseshoes");
+            Run();
+
+            root.MachineView.gameObject.SetActive(false);
+            bonus.gameObject.SetActive(true);
+            Run();
+            bonus.DoSpin(new FeatureActionResult { CurrentView = root.MachineView });
+            Run();
+
+            List<tk2dTextMesh> seen = new List<tk2dTextMesh>();
+            foreach (int pick in picks)
+            {
+                tk2dUIItem horseshoe = pick <= bonus.PickableItems.Length ? bonus.PickableItems[pick - 1] : null;
+                Console.WriteLine("> pick horseshoe " + pick);
+                // The reveal shows at the click; the end of the round clears it away.
+                if (!bonus.gameObject.activeInHierarchy || horseshoe == null || !horseshoe.SimulateClick())
+                {
+                    Console.WriteLine("  (the pick did not land)");
+                    continue;
+                }
+                foreach (tk2dTextMesh label in root.GetComponentsInChildren<tk2dTextMesh>())
+                {
+                    if (label.name == "Label" && !seen.Contains(label))
+                    {
+                        seen.Add(label);
+                        Console.WriteLine("  reveals " + label.transform.parent.name + " " + label.text);
+                    }
+                }
+                Console.WriteLine("  journey total " + bonus.MultiplierTotalDisplay.TextField.text + "x the bet");
+                Run();
+            }
+
+            if (bonus.gameObject.activeInHierarchy)
+            {
+                Console.WriteLine("The round waits for more picks");
+                return true;
+            }
+            Console.WriteLine("Round over: win " + ui.CurrentSlotMachineUI.WinDisplay.text + ", credits paid " + (user.Credits - credits)
+                + ", journey total left " + user.GetResource("JourneyTotalWin").Count + "; back on " + (root.MachineView.gameObject.activeSelf ? "the machine view" : "?"));
+            return true;
         }
 
         /// <summary>
