@@ -234,22 +234,28 @@ namespace Tests
 		[Fact]
 		public void RespinCounterShowsTheCountUpdatesItAndCompletesOnClose()
 		{
-			RespinCounterDialog counter = ui.DialogManager.CreateAndQueueDialog<RespinCounterDialog>("RespinCounterDialog", false, Prefabs.Folder);
+			// An S on the window locks the middle reel for three turns; the engine keeps each of them going.
+			SimpleMachineView view = Screen(SlotWorkbook.Machine(Row("ShowRespinCounter", true)).Sheet("LockedReels",
+				Row("Symbols", "Type", "Count", "IsFree", "ReelsToLock", "EndCondition", "SpinMin", "SpinMax"), Row("S", "Scatter", 1, true, "1", "spins", 3, 3)));
+			var counts = new List<string>();
 			bool completed = false;
-			counter.OnComplete += (sender, e) => completed = true;
+			view.OnSpinStoppedReceiver += s =>
+			{
+				var counter = ui.DialogManager.Current as RespinCounterDialog;
+				if ((object)counter != null && counts.Count == 0)
+				{
+					counter.OnComplete += (sender, e) => completed = true;
+				}
+				counts.Add((object)counter != null ? counter.RewardTextMiddle.text : "-");
+			};
+
+			// The respins take the forced stops after the first, which show no S.
+			root.ForceAutospin(new List<int> { 3, 0, 0 }, new List<int> { 0, 0, 0 }, new List<int> { 0, 0, 0 }, new List<int> { 0, 0, 0 });
 			FrameRunner.RunUntilIdle();
 
-			counter.Init(3);
-			Assert.Equal("3", counter.RewardTextMiddle.text);
-			Assert.Equal(counter.AnimateInPositionY, counter.transform.localPosition.y);
-			counter.SetCounterText(2);
-			Assert.Equal("2", counter.RewardTextMiddle.text);
+			Assert.Equal(new[] { "1", "2", "3", "-" }, counts);
 			Assert.False(ui.ModalBG.activeSelf);
-
-			counter.Close();
-			FrameRunner.RunUntilIdle();
 			Assert.True(completed);
-			Assert.True(counter == null);
 			Assert.Null(ui.DialogManager.Current);
 		}
 
