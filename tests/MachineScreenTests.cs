@@ -174,7 +174,7 @@ namespace Tests
 			Assert.Equal(new[] { "1st", "2nd", "3rd" }[placement], dialog.GoalWinPlacementTxt.text);
 			Assert.Equal(Enumerable.Range(0, 3).Select(i => i == placement), new[] { dialog.GoalPlace1st, dialog.GoalPlace2nd, dialog.GoalPlace3rd }.Select(g => g.activeSelf));
 			Assert.Equal(race.ChosenContender.PlacementRewardAmount.ToString("n0"), dialog.EndGoalReachedDialog.GetComponent<CreditAmountTarget>().TextField.text);
-			Assert.Equal(race.RacingContenders.Select(c => c.CurrentDistance.ToString()), view.GetComponent<RacingFeatureView>().ContenderDistanceTexts.Select(t => t.text));
+			Assert.Equal(race.RacingContenders.Select((c, i) => c.CurrentDistance + (i == 1 ? " *" : "")), view.GetComponent<RacingFeatureView>().ContenderDistanceTexts.Select(t => t.text));
 
 			// The timer ended with the race: its final time, a first record, the 0-30 s bracket's 2x bet.
 			Assert.Matches("^00:00:[0-9][0-9]$", timer.FinalRaceTimer.text);

@@ -4,8 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// The race track of a racing machine, on the machine view's object with the racing dialog. Once
-/// the race starts, each spin moves the contenders' distances on the track; the spin that ends the
-/// race (the player's contender placed and paid) has the dialog show the placement.
+/// the race starts, each spin moves the contenders' distances on the track, the player's contender
+/// marked with a star; the spin that ends the race (the player's contender placed and paid) has
+/// the dialog show the placement.
 /// </summary>
 public class RacingFeatureView : MonoBehaviour
 {
@@ -14,7 +15,7 @@ public class RacingFeatureView : MonoBehaviour
     /// </summary>
     public List<tk2dTextMesh> ContenderDistanceTexts;
 
-    public int SelectedContender { get; private set; }
+    public int SelectedContender { get; private set; } = -1;
 
     public bool IsRacing { get; private set; }
 
@@ -70,7 +71,7 @@ public class RacingFeatureView : MonoBehaviour
     {
         for (int i = 0; i < ContenderDistanceTexts.Count && i < Feature.RacingContenders.Count; i++)
         {
-            ContenderDistanceTexts[i].text = Feature.RacingContenders[i].CurrentDistance.ToString();
+            ContenderDistanceTexts[i].text = Feature.RacingContenders[i].CurrentDistance + (i == SelectedContender ? " *" : string.Empty);
         }
     }
 }

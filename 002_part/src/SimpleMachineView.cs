@@ -12,7 +12,8 @@ using ZallaTix;
 /// A machine's reels on the screen. Spin spins its machine for the player at the player's bet;
 /// the views hear of the spin as it starts, the reels turn for SpinTime seconds (TrySkip stops
 /// them at once), then they show the spin's symbols, the bar rolls up the win, the random wild
-/// multiplier view shows the spin's multiplier and the views hear that the spin stopped.
+/// multiplier view shows the spin's multiplier, the respin counter counts the engine's respins
+/// and the views hear that the spin stopped.
 /// </summary>
 public class SimpleMachineView : MonoBehaviour
 {
