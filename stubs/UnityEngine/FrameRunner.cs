@@ -1,6 +1,6 @@
 // Plain stand-in for the part of the Unity player that runs scripts: it keeps the scene's
-// GameObjects, calls each MonoBehaviour's Awake, OnEnable, Start (once) and Update (each
-// frame) by reflection, as Unity does, and steps coroutines. Its clock advances by
+// GameObjects, calls each MonoBehaviour's Awake, OnEnable, Start (once) and FixedUpdate and
+// Update (each frame) by reflection, as Unity does, and steps coroutines. Its clock advances by
 // FrameTime per frame, and WaitForSeconds counts that clock. The host and tests drive it.
 //
 // Awake and OnEnable of a new component run at the next Step, not inside AddComponent or Instantiate:
@@ -66,7 +66,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Runs one frame: Awake/OnEnable of new scripts, Start, Update, coroutines.
+		// Runs one frame: Awake/OnEnable of new scripts, Start, FixedUpdate, Update, coroutines.
 		public static void Step()
 		{
 			clock += FrameTime;
@@ -98,6 +98,7 @@ namespace UnityEngine
 					}
 				}
 			}
+			SendToRunning("FixedUpdate");
 			SendToRunning("Update");
 			StepCoroutines();
 		}
