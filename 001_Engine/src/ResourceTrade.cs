@@ -26,9 +26,9 @@ namespace Engine
     }
 
     /// <summary>
-    /// One row of a machine's ConditionalResourceGrants sheet: when a spin brings the player's
-    /// SourceResource to exactly its count, ResultResource is granted, scaled by the bet if
-    /// Scaling.
+    /// One row of a machine's ConditionalResourceGrants sheet: when the player's SourceResource
+    /// stands at exactly its count and the spin awards that resource, ResultResource is granted,
+    /// scaled by the bet if Scaling.
     /// </summary>
     public class ConditionalResourceGrant
     {
