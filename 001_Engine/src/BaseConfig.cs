@@ -61,41 +61,54 @@ namespace Engine
 
         private bool SetValue(PropertyInfo propertyInfo, IExcelDataReader excelReader)
         {
-            Type type = propertyInfo.PropertyType;
             object value;
-            if (type == typeof(string))
-            {
-                value = excelReader.GetString(1);
-            }
-            else if (type == typeof(int))
-            {
-                value = excelReader.GetInt32(1);
-            }
-            else if (type == typeof(long))
-            {
-                value = excelReader.GetInt64(1);
-            }
-            else if (type == typeof(float))
-            {
-                value = excelReader.GetFloat(1);
-            }
-            else if (type == typeof(double))
-            {
-                value = excelReader.GetDouble(1);
-            }
-            else if (type == typeof(bool))
-            {
-                value = excelReader.GetBoolean(1);
-            }
-            else if (type.IsEnum)
-            {
-                value = Enum.Parse(type, excelReader.GetString(1), true);
-            }
-            else
+            if (!TryReadCell(excelReader, 1, propertyInfo.PropertyType, out value))
             {
                 return false;
             }
             propertyInfo.SetValue(this, value, null);
+            return true;
+        }
+
+        /// <summary>
+        /// Reads a cell as a plain property type (text, a number, a flag or an enum's name); false
+        /// for any other type.
+        /// </summary>
+        internal static bool TryReadCell(IExcelDataReader excelReader, int column, Type type, out object value)
+        {
+            if (type == typeof(string))
+            {
+                value = excelReader.GetString(column);
+            }
+            else if (type == typeof(int))
+            {
+                value = excelReader.GetInt32(column);
+            }
+            else if (type == typeof(long))
+            {
+                value = excelReader.GetInt64(column);
+            }
+            else if (type == typeof(float))
+            {
+                value = excelReader.GetFloat(column);
+            }
+            else if (type == typeof(double))
+            {
+                value = excelReader.GetDouble(column);
+            }
+            else if (type == typeof(bool))
+            {
+                value = excelReader.GetBoolean(column);
+            }
+            else if (type.IsEnum)
+            {
+                value = Enum.Parse(type, excelReader.GetString(column), true);
+            }
+            else
+            {
+                value = null;
+                return false;
+            }
             return true;
         }
 

@@ -188,33 +188,14 @@ namespace Engine
         /// </summary>
         private static object ReadCell(IExcelDataReader excelReader, int i, Type type)
         {
-            if (type == typeof(string))
-            {
-                return excelReader.GetString(i);
-            }
-            if (type == typeof(int))
-            {
-                return excelReader.GetInt32(i);
-            }
-            if (type == typeof(long))
-            {
-                return excelReader.GetInt64(i);
-            }
-            if (type == typeof(float))
-            {
-                return excelReader.GetFloat(i);
-            }
-            if (type == typeof(bool))
-            {
-                return !excelReader.IsDBNull(i) && excelReader.GetBoolean(i);
-            }
             if (type == typeof(double[]))
             {
                 string text = excelReader.GetString(i);
                 return text == null ? new double[0]
                     : text.Split(':').Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray();
             }
-            return excelReader.GetDouble(i);
+            object value;
+            return BaseConfig.TryReadCell(excelReader, i, type, out value) ? value : excelReader.GetDouble(i);
         }
     }
 }
