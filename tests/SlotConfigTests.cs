@@ -71,6 +71,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void BlankRowsInBetsSoundsAndHiLoResultsAreSkipped()
+		{
+			var config = new SlotConfig(new Workbook()
+				.Sheet("Machine", Row("Name", "Pharaoh"), Row("ReelCount", 3), Row("VisibleSymbolsPerReel", 3))
+				.Sheet("Bets", Row("BetAmount", "MinLevel"), Row(5, 1), Row(), Row(25, 3))
+				.Sheet("Sounds", Row("MinWin", "MaxWin", "Sounds"), Row(), Row(10, 100, "coins:bells"))
+				.ToStream());
+			var hiLo = new HiLoConfig(new Workbook()
+				.Sheet("Results", Row("Step", "Reward", "Weight"), Row(1, 2, 5), Row(), Row(2, 0, 1))
+				.ToStream());
+
+			Assert.Equal(new[] { 5.0, 25.0 }, config.Bets.Select(b => b.BetAmount));
+			Assert.Equal(new[] { "coins", "bells" }, Assert.Single(config.WinSounds).SoundNames);
+			Assert.Equal(new[] { 1, 2 }, hiLo.PossibleResults.Select(r => r.Step));
+		}
+
+		[Fact]
 		public void AllPaylinesCoverEveryPathThroughTheRows()
 		{
 			var config = new SlotConfig(Machine(

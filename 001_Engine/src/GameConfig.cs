@@ -194,6 +194,10 @@ namespace Engine
                 return text == null ? new double[0]
                     : text.Split(':').Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray();
             }
+            if (excelReader.IsDBNull(i))
+            {
+                return type.IsValueType ? Activator.CreateInstance(type) : null;
+            }
             object value;
             return BaseConfig.TryReadCell(excelReader, i, type, out value) ? value : excelReader.GetDouble(i);
         }

@@ -1,8 +1,9 @@
 // Replacement for the old `Excel` reader API (binary .xls workbooks) that the engine's configs call.
 // It hands the reading on to the ExcelDataReader package and converts between numbers and text
 // across the getters, as the callers expect: numeric cells are read with GetInt32/GetFloat and
-// numbers as text with GetString. A blank cell is IsDBNull, reads as null from GetString and as
-// the type's default from the number getters (BundleConfig reads one before its DBNull check).
+// numbers as text with GetString. A blank cell is IsDBNull, reads as null from GetString and, as
+// the old reader answered it, as the type's MinValue from the number getters: the configs skip a
+// blank row by testing its number against zero (BundleConfig reads one before its DBNull check).
 using System;
 using System.Globalization;
 using System.IO;
@@ -94,7 +95,7 @@ namespace Excel
 			object value = Value(i);
 			if (value == null)
 			{
-				return 0;
+				return double.MinValue;
 			}
 			if (value is string text)
 			{
@@ -106,16 +107,24 @@ namespace Excel
 		public int GetInt32(int i)
 		{
 			object value = Value(i);
+			if (value == null)
+			{
+				return int.MinValue;
+			}
 			return value is string || value is double ? Convert.ToInt32(GetDouble(i)) : Convert.ToInt32(value, CultureInfo.InvariantCulture);
 		}
 
 		public long GetInt64(int i)
 		{
 			object value = Value(i);
+			if (value == null)
+			{
+				return long.MinValue;
+			}
 			return value is string || value is double ? Convert.ToInt64(GetDouble(i)) : Convert.ToInt64(value, CultureInfo.InvariantCulture);
 		}
 
-		public float GetFloat(int i) { return (float)GetDouble(i); }
+		public float GetFloat(int i) { return IsDBNull(i) ? float.MinValue : (float)GetDouble(i); }
 
 		public bool GetBoolean(int i)
 		{
