@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Engine;
 using Xunit;
 using static Tests.Workbook;
@@ -70,6 +72,29 @@ namespace Tests
 			Assert.Equal(300, user.Exp);
 			Assert.Equal(3, user.Level.LevelNum);
 			Assert.Null(user.NextLevel);
+		}
+
+		[Fact]
+		public void TheSavedPlayerComesBackAsItWasSaved()
+		{
+			NewUser();
+			UnityEngine.Application.persistentDataPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Assert.Null(UserManager.Instance.LoadUser("device-1"));
+			User user = UserManager.Instance.CreateUser("device-1");
+			user.Exp = 150;
+			user.Credits = 114;
+			user.Resources["DailyBonusTimeMultiplier"] = new Resource { Name = "DailyBonusTimeMultiplier", Count = 0.5 };
+			UserManager.Instance.Save(true);
+
+			User loaded = UserManager.Instance.LoadUser("device-1");
+
+			Assert.NotSame(user, loaded);
+			Assert.Same(loaded, UserManager.Instance.User);
+			Assert.Equal(2, loaded.Level.LevelNum);
+			// The frequency of 60 minutes, halved once: the computed duration read back changes nothing.
+			Assert.Equal(30, loaded.DailyBonusMinuteDuration);
+			Assert.Equal(File.ReadAllText(Path.Combine(UnityEngine.Application.persistentDataPath, "User.json")),
+				JsonSerializer.Serialize(loaded.ToSavableDeepCopy(), new JsonSerializerOptions { IncludeFields = true }));
 		}
 
 		[Fact]

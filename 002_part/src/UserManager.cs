@@ -61,6 +61,30 @@ public class UserManager
     }
 
     /// <summary>
+    /// The player that Save wrote to User.json under the persistent data path, set up for this
+    /// device; null when there is no saved player.
+    /// </summary>
+    public User LoadUser(string deviceId)
+    {
+        string path = Path.Combine(Application.persistentDataPath, "User.json");
+        if (!File.Exists(path))
+        {
+            return null;
+        }
+        string json = File.ReadAllText(path);
+        var options = new JsonSerializerOptions { IncludeFields = true };
+        User user = JsonSerializer.Deserialize<User>(json, options);
+        // The computed properties (DailyBonusMinuteDuration, Credits, ...) write into Resources as
+        // they are read back; the saved resources are the ones that count.
+        user.Resources = JsonSerializer.Deserialize<Dictionary<string, Resource>>(JsonDocument.Parse(json).RootElement.GetProperty("Resources"), options);
+        user.EnsureSetup(deviceId);
+        this.User = user;
+        this.SupportEmails.Clear();
+        Debug.Log("Loaded the user from " + path);
+        return user;
+    }
+
+    /// <summary>
     /// A substitution experiment gives its value. A split gives 1 to the share of players its
     /// value names as a percentage, chosen by a hash of the user id and the salt, so a player
     /// stays on the same side. An experiment the data does not name is off (0).

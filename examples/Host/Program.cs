@@ -74,7 +74,7 @@ namespace Host
         }
 
         /// <summary>
-        /// Loads the game data and creates the player, as the game's loading scene does.
+        /// Loads the game data and the saved player, or creates one, as the game's loading scene does.
         /// </summary>
         public static void Start(string resources)
         {
@@ -95,7 +95,8 @@ namespace Host
                 PlatformConstants.LoadConfigs(stream);
             }
 
-            User user = UserManager.Instance.CreateUser(DeviceId);
+            // The player saved by an earlier run comes back; there is a new one only when none was saved.
+            User user = UserManager.Instance.LoadUser(DeviceId) ?? UserManager.Instance.CreateUser(DeviceId);
             RocketAmplitude.Instance.DeviceId = DeviceId;
             // The game server would answer with the player's network id; then the menu scene sets up
             // the analytics tracker for the user.
