@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Engine;
 using Host;
 using UnityEngine;
@@ -57,6 +59,20 @@ namespace Tests
 		{
 			Assert.True(button.SimulateClick());
 			FrameRunner.RunUntilIdle();
+		}
+
+		/// <summary>
+		/// The racing timer's stopwatch runs on the wall clock: this moves it on by seconds, as
+		/// waiting would, unless it is paused.
+		/// </summary>
+		private static void MoveClock(RacingTimerFeatureView timer, double seconds)
+		{
+			var watch = (Stopwatch)typeof(RacingTimerFeatureView).GetField("timer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(timer);
+			FieldInfo elapsed = typeof(Stopwatch).GetField("_elapsed", BindingFlags.Instance | BindingFlags.NonPublic);
+			if (watch.IsRunning)
+			{
+				elapsed.SetValue(watch, (long)elapsed.GetValue(watch) + (long)(seconds * Stopwatch.Frequency));
+			}
 		}
 
 		[Fact]
@@ -146,6 +162,7 @@ namespace Tests
 		[Fact]
 		public void RacingDialogChoosesAContenderRunsTheRaceOnSpinsAndShowsThePlacement()
 		{
+			user.SetResource("Pharaoh_BestTime", 20.25);
 			SimpleMachineView view = Screen(SlotWorkbook.Machine().Sheet("Racing",
 				Row("Contenders", "MoveMin", "MoveMax", "MaxSep", "BoostMin", "BoostMax", "SmallMin", "SmallMax", "SmallFreq", "MediumMin", "MediumMax",
 					"MediumFreq", "First", "Second", "Third", "Variance", "Finish", "Overlap", "LeastSpins"),
@@ -154,6 +171,7 @@ namespace Tests
 			var timer = view.GetComponent<RacingTimerFeatureView>();
 			RacingFeature race = view.Machine.GetFeature<RacingFeature>();
 			tk2dUIItem spinButton = ui.CurrentSlotMachineUI.BottomUIOverride.SpinButton;
+			Assert.Equal("00:20:25", timer.BestTimeText.text);
 
 			Assert.True(dialog.ChooseContenderDialog.activeSelf);
 			Assert.Equal(3, dialog.ContenderNamesTxt.Select(t => t.text).Distinct().Count());
@@ -164,8 +182,8 @@ namespace Tests
 			Assert.True(dialog.PlaceBetDialog.activeSelf);
 			Click(dialog.BetSelectedBtn);
 			Assert.False(dialog.ChooseContenderDialog.activeSelf);
-			// The timer runs on the wall clock: the spin lasts a little.
-			view.OnSpinStartReceiver += s => System.Threading.Thread.Sleep(20);
+			// Each spin lasts 12.5 s of the timer's wall clock.
+			view.OnSpinStartReceiver += s => MoveClock(timer, 12.5);
 
 			// Contenders move 10 or 11 a spin: the first spin crosses the finish line.
 			Click(spinButton);
@@ -176,15 +194,83 @@ namespace Tests
 			Assert.Equal(race.ChosenContender.PlacementRewardAmount.ToString("n0"), dialog.EndGoalReachedDialog.GetComponent<CreditAmountTarget>().TextField.text);
 			Assert.Equal(race.RacingContenders.Select((c, i) => c.CurrentDistance + (i == 1 ? " *" : "")), view.GetComponent<RacingFeatureView>().ContenderDistanceTexts.Select(t => t.text));
 
-			// The timer ended with the race: its final time, a first record, the 0-30 s bracket's 2x bet.
-			Assert.Matches("^00:00:[0-9][0-9]$", timer.FinalRaceTimer.text);
+			// The timer ended with the race: its final time, a record shown in hundredths as the
+			// timer is, the 0-30 s bracket's 2x bet paid and on the credits meter.
+			Assert.Matches("^00:12:[0-9][0-9]$", timer.FinalRaceTimer.text);
 			Assert.True(timer.NewRecord.activeSelf);
-			Assert.True(user.GetResource("Pharaoh_BestTime").Count > 0);
+			Assert.Matches("^00:12:[0-9][0-9]$", timer.BestTimeText.text);
 			Assert.Equal(2, StatsManager.Instance.HeartbeatStats["Inflow/Pharaoh- HorseRacingTimer"]);
+			Assert.Equal(user.Credits.ToString("n0"), ui.CurrentSlotMachineUI.CreditsDisplay.text);
 
 			Click(dialog.CollectBtn);
 			Assert.True(dialog.ChooseContenderDialog.activeSelf);
 			Assert.False(dialog.EndGoalReachedDialog.activeSelf);
+
+			// A second race at a bet of 5: the dialog shows its own prize, the brackets what bet 5 pays.
+			ui.CurrentSlotMachineUI.Bets.Add(new Bet { BetAmount = 5, MinLevel = 1 });
+			Click(dialog.ContenderSelections[1]);
+			Click(dialog.BetIncreaseBtn);
+			Assert.Equal("5", dialog.BetAmountTxt.text);
+			Click(dialog.BetSelectedBtn);
+			Click(spinButton);
+			Assert.True(dialog.EndGoalReachedDialog.activeSelf);
+			Assert.Equal(race.ChosenContender.PlacementRewardAmount.ToString("n0"), dialog.EndGoalReachedDialog.GetComponent<CreditAmountTarget>().TextField.text);
+			Assert.Equal(new[] { "10", "5" }, timer.RewardMultipliersPerBracket.Select(t => t.text));
+			Assert.Equal(2 + 10, StatsManager.Instance.HeartbeatStats["Inflow/Pharaoh- HorseRacingTimer"]);
+			Assert.Equal(user.Credits.ToString("n0"), ui.CurrentSlotMachineUI.CreditsDisplay.text);
+		}
+
+		[Fact]
+		public void RacingTimerPausesAfterTheIdleSecondsLateInAMinuteAndInTheRaceAfterOneThatEndedThere()
+		{
+			// The first race ends on its first spin, the second runs on.
+			SimpleMachineView view = Screen(SlotWorkbook.Machine().Sheet("Racing",
+				Row("Contenders", "MoveMin", "MoveMax", "MaxSep", "BoostMin", "BoostMax", "SmallMin", "SmallMax", "SmallFreq", "MediumMin", "MediumMax",
+					"MediumFreq", "First", "Second", "Third", "Variance", "Finish", "Overlap", "LeastSpins"),
+				Row(3, 10, 12, 100, 0, 0, 1, 2, 100, 1, 2, 100, 5, 3, 2, 1, 10, false, 1),
+				Row(3, 10, 12, 100, 0, 0, 1, 2, 100, 1, 2, 100, 5, 3, 2, 1, 1000, false, 1)));
+			var dialog = view.GetComponent<RacingFeatureDialogView>();
+			var timer = view.GetComponent<RacingTimerFeatureView>();
+			tk2dUIItem spinButton = ui.CurrentSlotMachineUI.BottomUIOverride.SpinButton;
+			Action<double> wait = seconds =>
+			{
+				MoveClock(timer, seconds);
+				FrameRunner.Step();
+			};
+			// Idle for 10 s the timer runs on; past 11 s it has paused, and 5 s later it still shows that time.
+			Action<string> pausesAt = time =>
+			{
+				wait(10);
+				Assert.False(timer.TimerText.text.StartsWith(time + ":"));
+				wait(1);
+				Assert.StartsWith(time + ":", timer.TimerText.text);
+				wait(5);
+				Assert.StartsWith(time + ":", timer.TimerText.text);
+			};
+
+			Click(dialog.ContenderSelections[1]);
+			Click(dialog.BetSelectedBtn);
+			SimpleMachineView.OnSpinStartBroadcast slow = s => MoveClock(timer, 51);
+			view.OnSpinStartReceiver += slow;
+			Click(spinButton);
+			view.OnSpinStartReceiver -= slow;
+			Assert.StartsWith("00:51:", timer.FinalRaceTimer.text);
+			Click(dialog.CollectBtn);
+
+			Click(dialog.ContenderSelections[1]);
+			Click(dialog.BetSelectedBtn);
+			Click(spinButton);
+			pausesAt("00:11");
+
+			// Spins 9 s apart keep it running up to a spin at 0:56; idle from there it pauses at 1:07.
+			Click(spinButton);
+			for (int i = 0; i < 5; i++)
+			{
+				wait(9);
+				Click(spinButton);
+			}
+			Assert.StartsWith("00:56:", timer.TimerText.text);
+			pausesAt("01:07");
 		}
 
 		[Fact]

@@ -133,8 +133,9 @@ public class RacingFeatureDialogView : MonoBehaviour
 
             //rollup credit
             CreditAmountTarget rollup = EndGoalReachedDialog.GetComponent<CreditAmountTarget>();
-            // Counts up the chosen contender's reward over ROLLUP_TIME seconds; it relies on
-            // ChooseContender having been called during this race.
+            // Counts up from zero to the chosen contender's reward over ROLLUP_TIME seconds; it
+            // relies on ChooseContender having been called during this race.
+            rollup.SetAmount(0);
             rollup.Increment(MachineFeature.ChosenContender.PlacementRewardAmount, false, ROLLUP_TIME);
 
             //Display endgoalreached dialog and then destroy the timer

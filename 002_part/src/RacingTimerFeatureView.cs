@@ -46,9 +46,7 @@ public class RacingTimerFeatureView : MonoBehaviour
         if (bestSeconds != 0)
         {
             TimeSpan tsBest = TimeSpan.FromSeconds(bestSeconds);
-            // The last field is raw milliseconds (0-999), while the live timer shows hundredths,
-            // so 1.25 s reads 00:01:250 here but 00:01:25 there.
-            BestTimeText.text = String.Format("{0:00}:{1:00}:{2:00}", tsBest.Minutes, tsBest.Seconds, tsBest.Milliseconds);
+            BestTimeText.text = String.Format("{0:00}:{1:00}:{2:00}", tsBest.Minutes, tsBest.Seconds, tsBest.Milliseconds / 10);
         }
         else
         {
@@ -62,10 +60,9 @@ public class RacingTimerFeatureView : MonoBehaviour
         TimerText.text = String.Format("{0:00}:{1:00}:{2:00}", ts.Minutes, ts.Seconds, ts.Milliseconds / 10);
         if (startTimer)
         {
-            // Pauses the stopwatch once the seconds field has gone more than MinimumTimeUntilPause
-            // past the value taken at the last spin. It uses ts.Seconds, which wraps at 60, so a
-            // spin near a minute boundary can give a negative gap.
-            if (ts.Seconds - idleSeconds > MinimumTimeUntilPause)
+            // Pauses the stopwatch once the race has gone more than MinimumTimeUntilPause whole
+            // seconds past the time taken at the last spin.
+            if ((int)ts.TotalSeconds - idleSeconds > MinimumTimeUntilPause)
             {
                 timer.Stop();
             }
@@ -102,6 +99,7 @@ public class RacingTimerFeatureView : MonoBehaviour
                     double finalCredits = Convert.ToInt32(AttachedMachine.Root.UI.CurrentSlotMachineUI.Bet * tr.RewardMultiplier);
                     Engine.Resource resource = new Engine.Resource() { Name = "Credits", Count = finalCredits };
                     UserManager.Instance.User.UpdateResource(resource);
+                    AttachedMachine.Root.UI.CurrentSlotMachineUI.UpdateCreditsManual(UserManager.Instance.User.Credits);
 
                     // Add to heartbeat data
                     string machineName = Util.GetMachineName();
@@ -134,16 +132,14 @@ public class RacingTimerFeatureView : MonoBehaviour
                     {"value1", bestSeconds }
                 });
 
-                BestTimeText.text = String.Format("{0:00}:{1:00}:{2:00}", tsBest.Minutes, tsBest.Seconds, tsBest.Milliseconds);
+                BestTimeText.text = String.Format("{0:00}:{1:00}:{2:00}", tsBest.Minutes, tsBest.Seconds, tsBest.Milliseconds / 10);
             }
         }
     }
 
     public void StartSpin(Engine.Spin spin)
     {
-        // Each spin moves the idle reference forward, which keeps the timer running while the
-        // player keeps spinning.
-        idleSeconds = ts.Seconds;
+        PopulateTimeBrackets();
         if(!startTimer)
         {
             // Only the first spin starts a fresh stopwatch; later spins just refresh the idle
@@ -151,6 +147,9 @@ public class RacingTimerFeatureView : MonoBehaviour
             timer = Stopwatch.StartNew();
             startTimer = true;
         }
+        // Each spin moves the idle reference forward, which keeps the timer running while the
+        // player keeps spinning; it is read after a new race's stopwatch has started.
+        idleSeconds = (int)timer.Elapsed.TotalSeconds;
     }
 
     public void PopulateTimeBrackets()
@@ -181,8 +180,7 @@ public class RacingTimerFeatureView : MonoBehaviour
                 TimeBrackets[i].text = string.Format("{0:00}:{1:00}:{2:00} - {3:00}:{4:00}:{5:00}", tsmin.Minutes, tsmin.Seconds, tsmin.Milliseconds,
                     tsmax.Minutes, tsmax.Seconds, tsmax.Milliseconds);
 
-                // The payout is shown with the bet at the time this runs, so later bet changes are
-                // not reflected here.
+                // The payout is shown with the bet at the time this runs: each spin runs it again.
                 RewardMultipliersPerBracket[i].text = Convert.ToInt32(AttachedMachine.Root.UI.CurrentSlotMachineUI.Bet * multiplier).ToString();
 
             }
