@@ -126,6 +126,7 @@ namespace Tests
 			spin = machine.Spin(2, user, Stops(1, 0, 0));
 			Assert.Equal(new[] { "W", "A", "A" }, Middle(spin));
 			Assert.True(spin.Result.LockedReelResult.OnSpinEnd);
+			Assert.False(spin.KeepGoing);
 			Assert.Equal(1018 + 10 * 3 * 2, user.Credits);
 
 			spin = machine.Spin(2, user, Stops(1, 0, 0));

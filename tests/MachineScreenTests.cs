@@ -234,7 +234,7 @@ namespace Tests
 		[Fact]
 		public void RespinCounterShowsTheCountUpdatesItAndCompletesOnClose()
 		{
-			// An S on the window locks the middle reel for three turns; the engine keeps each of them going.
+			// An S on the window locks the middle reel for three turns: the trigger and two free respins, the last ending them.
 			SimpleMachineView view = Screen(SlotWorkbook.Machine(Row("ShowRespinCounter", true)).Sheet("LockedReels",
 				Row("Symbols", "Type", "Count", "IsFree", "ReelsToLock", "EndCondition", "SpinMin", "SpinMax"), Row("S", "Scatter", 1, true, "1", "spins", 3, 3)));
 			var counts = new List<string>();
@@ -250,10 +250,11 @@ namespace Tests
 			};
 
 			// The respins take the forced stops after the first, which show no S.
-			root.ForceAutospin(new List<int> { 3, 0, 0 }, new List<int> { 0, 0, 0 }, new List<int> { 0, 0, 0 }, new List<int> { 0, 0, 0 });
+			root.ForceAutospin(new List<int> { 3, 0, 0 }, new List<int> { 0, 0, 0 }, new List<int> { 0, 0, 0 });
 			FrameRunner.RunUntilIdle();
 
-			Assert.Equal(new[] { "1", "2", "3", "-" }, counts);
+			Assert.Equal(new[] { "1", "2", "-" }, counts);
+			Assert.Equal(1000 - 1 + 10 + 10, user.Credits);
 			Assert.False(ui.ModalBG.activeSelf);
 			Assert.True(completed);
 			Assert.Null(ui.DialogManager.Current);

@@ -120,12 +120,14 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TurnAfterTheLastLifeIsLostIsRefused()
+		public void TurnWithoutASessionOrAfterTheLastLifeIsLostIsRefused()
 		{
 			// Every token ends: the first costs the one life, leaving zero, which still plays; the second
 			// leaves -1 and ends the game.
 			var machine = Machine(Walk(2, 1, 1, "0, 0", 10, new[] { "end", "end" },
 				Row("0, 0", "1, 0", 1), Row("1, 0", "-1, 0", 1)));
+			Assert.Equal("Session has not begun yet.",
+				Assert.Throws<System.InvalidOperationException>(() => machine.TakeTurn()).Message);
 			machine.BeginSession(Player());
 			int turns = 0;
 			while (machine.CanTakeTurn())

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Engine;
+using Engine.Config;
 using Xunit;
 using static Tests.SlotWorkbook;
 using static Tests.Workbook;
@@ -107,20 +108,46 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AchievementTiersCountEachSpinOnceAndEveryGroupCompletedPaysItsReward()
+		{
+			// High-roller machines of B alone: every spin loses. Group 1 is the Times tiers 2 and 3, group 2 three losses.
+			Func<SlotConfig> config = () => new SlotConfig(Machine(new[] { 0, 1, 0, 0, 0, 0 }, null, Row("HighRoller", true), Row("IndividualReelHeights", "3,3,3"))
+				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row("A", "Line", 3, "Credits", 10)).ToStream());
+			foreach (SlotMachine machine in new[] { new SlotMachine(config()), new HybridIndependentReelMachine(config()) })
+			{
+				User user = Player(Row("Spin", "Times", 2, 1), Row("Spin", "Times", 3, 1), Row("Spin", "Lose", 3, 2));
+				GameConfig.Instance.AchievementGroupRewards = new List<AchievementGroupReward>
+				{
+					new AchievementGroupReward { Group = 1, Type = "Credits", Amount = 100 }, new AchievementGroupReward { Group = 2, Type = "BonusBuff", Amount = 5 },
+				};
+
+				List<SpinResult> spins = Enumerable.Range(0, 3).Select(i => machine.Spin(1, user, new SpinOptions()).Result).ToList();
+
+				Assert.Equal(new[] { "", "2", "3 3" }, spins.Select(r => string.Join(" ", r.CompletedAchievements.Select(a => a.Count))));
+				Assert.Equal(new[] { 1, 2 }, spins[2].CompletedGroupAchievements.Select(g => g.Group));
+				Assert.Equal(1000 - 3 + 100, user.Credits);
+				Assert.Equal(5, user.GetResource("DailyBonusCreditBuff").Count);
+			}
+		}
+
+		[Fact]
 		public void ManagedSpinStopsOnTheDrawnResult()
 		{
-			User user = Player();
 			var results = new MachineResultCollection();
 			results.AddResult(ResultType.StandardWin, new List<int> { 5, 5, 5 }, 1);
-			var config = new SlotConfig(LineA(Row("ManagedBigWinThreshold", 1000000), Row("ManagedFreeSpinThreshold", 1000000),
-					Row("ManagedAnyWinThreshold", 1000000))
+			Func<SlotConfig> config = () => new SlotConfig(LineA(Row("ManagedBigWinThreshold", 1000000), Row("ManagedFreeSpinThreshold", 1000000),
+					Row("ManagedAnyWinThreshold", 1000000), Row("IndividualReelHeights", "3,3,3"))
 				.Sheet("Managed", Row("Type", "Down", "Neutral", "Up"), Row("StandardWin", 1, 1, 1)).ToStream());
 
-			Spin spin = new SlotMachine(config, results).Spin(1, user, new SpinOptions { ManagedMode = true });
+			foreach (SlotMachine machine in new[] { new SlotMachine(config(), results), new HybridIndependentReelMachine(config(), results) })
+			{
+				User user = Player();
+				Spin spin = machine.Spin(1, user, new SpinOptions { ManagedMode = true });
 
-			Assert.Equal(new[] { 5, 5, 5 }, spin.Result.FinalPositions);
-			Assert.All(spin.Result.MachineSymbols, reel => Assert.Equal(new[] { "X", "A", "B" }, reel.Select(s => s.Name)));
-			Assert.Equal(1000 - 1 + 10, user.Credits);
+				Assert.Equal(new[] { 5, 5, 5 }, spin.Result.FinalPositions);
+				Assert.All(spin.Result.MachineSymbols, reel => Assert.Equal(new[] { "X", "A", "B" }, reel.Select(s => s.Name)));
+				Assert.Equal(1000 - 1 + 10, user.Credits);
+			}
 		}
 
 		[Fact]

@@ -120,6 +120,24 @@ namespace Tests
 			Assert.True(user.UpdateTournament("Pharaoh"));
 		}
 
+		[Fact]
+		public void DoubleOrNothingWonCompletesTheTurnAndOneLostToZeroDoesNot()
+		{
+			User user = NewUser();
+			user.SetTournamentForMachine("Pharaoh", new Tournament { StartTime = DateTime.UtcNow, Duration = TimeSpan.FromHours(1),
+				TotalRewardPool = 1000, Opponents = new List<TournamentEntrant> { new TournamentEntrant { CurrentScore = 50 } } });
+			user.RecordSpin("Pharaoh", 1, 40, true);
+
+			user.RecordDoubleOrNothing("Pharaoh", 40);
+			user.CompleteTurn("Pharaoh");
+			Assert.Equal((0, 500), (user.TournamentCollection.History.Single().Place, user.TournamentCollection.History.Single().Prize));
+			Assert.Equal(500, user.GrantTournamentReward("Pharaoh"));
+
+			user.RecordDoubleOrNothing("Pharaoh", -80);
+			user.CompleteTurn("Pharaoh");
+			Assert.Equal(1, user.TournamentCollection.TournamentsPlayed);
+		}
+
 		private static TournamentEntrant Entrant(params TournamentDataPoint[] recording)
 		{
 			return new TournamentEntrant { Recording = recording.ToList() };

@@ -211,8 +211,10 @@ namespace Engine
             WeightedResultString lineresult = null;
             List<int> forcedPositions = null;
 
-            // forcedPositions is null at this point. In ManagedMode, GetVisibleSymbols indexes it
-            // and would throw.
+            if (options.ManagedMode)
+            {
+                forcedPositions = resultsCollection.GetResult(GetManagedResultType(user, options, Config.BetResource != "Credits"), Rand).GetReelPositions();
+            }
             GetVisibleSymbols(options, forcedPositions, ref visibleSymbols, ref _finalReelPosition, ref _reelPositionShifts);
             SpinResult results = CalculateResultsForLayout(visibleSymbols, user, _finalReelPosition);
 
@@ -728,11 +730,8 @@ namespace Engine
                 result.Result.CompletedAchievements = completedAchievements;
 
                 // Now check for group completion. Need at least one to trigger
-                if (completedAchievements.Count > 0)
+                foreach (int groupId in completedAchievements.Select(a => a.Group).Distinct())
                 {
-					// Only the group of the first completed achievement is checked for group
-					// completion.
-					int groupId = completedAchievements[0].Group;
 					string groupCompletionKey = Achievement.GetGroupCompletionKey(groupId);
                     // All the active should be empty!
                     Achievement[] remainingActiveAchievements = GameConfig.Instance.GetActiveAchievements(user, groupId).ToArray();
@@ -764,7 +763,7 @@ namespace Engine
                                     user.Credits += groupReward.Amount;
                                     break;
                             }
-                            result.Result.CompletedGroupAchievements = new List<AchievementGroupReward> { groupReward };
+                            (result.Result.CompletedGroupAchievements ??= new List<AchievementGroupReward>()).Add(groupReward);
                         }
                     }
                 }
@@ -1405,6 +1404,7 @@ namespace Engine
                         String resourceKey = Achievement.GetResourceKey(action, target);
                         user.Resources[resourceKey] = new Resource { Name = resourceKey, Count = amount };
                     }
+                    break;
                 }
             }
         }

@@ -1198,11 +1198,8 @@ namespace Engine
 
                 result.CompletedAchievements = currentAchievements;
 
-                if (currentAchievements.Count > 0)
+                foreach (int groupId in currentAchievements.Select(a => a.Group).Distinct())
                 {
-                    // Only the first completed achievement's group is checked for group
-                    // completion.
-                    int groupId = currentAchievements[0].Group;
                     string groupCompletionKey = Engine.Config.Achievement.GetGroupCompletionKey(groupId);
 
                     var groupAchievements = GameConfig.Instance.GetActiveAchievements(user, groupId).ToArray();
@@ -1241,7 +1238,7 @@ namespace Engine
                                     break;
                             }
 
-                            result.CompletedGroupAchievements = new List<Engine.Config.AchievementGroupReward>() { groupReward };
+                            (result.CompletedGroupAchievements ??= new List<Engine.Config.AchievementGroupReward>()).Add(groupReward);
                         }
                     }
                 }
@@ -1308,7 +1305,7 @@ namespace Engine
                     user.UpdateResource(resourceGranted);
                 }
 
-                if (lockedReelsFeature.GetLockedReelBuffs(user).Count > 0)
+                if (lockedReelsFeature.GetLockedReelBuffs(user).Any(b => b.TurnsRemaining > 0))
                 {
                     resultSpin.KeepGoing = true;
                 }
@@ -2212,8 +2209,8 @@ namespace Engine
                     customTarget = null;
                 else customTarget = achievement.Target;
 
-                // The key comes from the requested action and target, so several matching
-                // achievements share one progress resource.
+                // The key comes from the requested action and target, so the tiers of one goal
+                // share one progress resource: the first match updates it, once per event.
                 key = Engine.Config.Achievement.GetResourceKey(action, target);
 
                 if (achievement.Action == action.ToString() && target == customTarget)
@@ -2234,6 +2231,7 @@ namespace Engine
                             Count = amount,
                         };
                     }
+                    break;
                 }
             }
         }

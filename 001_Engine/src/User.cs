@@ -842,9 +842,9 @@ namespace Engine
 				}
 			}
 
-			// HasWonOneSpin is set only when the score reaches zero, which CompleteTurn and the
+			// HasWonOneSpin stays set only while a score is left, which CompleteTurn and the
 			// reset in StepTournament both read.
-			tournament.HasWonOneSpin = tournament.UserCurrentScore == 0;
+			tournament.HasWonOneSpin = tournament.UserCurrentScore > 0;
 		}
 
 		public void RecordSpin(string machineName, double bet, double winnings, bool isBigWin)

@@ -57,13 +57,11 @@ namespace Engine.Machine.M59.PrizeWalk {
     }
 
     public void TakeTurn() {
-      // CanTakeTurn dereferences Session, so calling this without a session throws a
-      // NullReferenceException before the assertion below.
+      AssertSessionIsNotNull();
+
       if (!CanTakeTurn()) {
         throw new InvalidOperationException("Can't take another turn.");
       }
-
-      AssertSessionIsNotNull();
 
       // Events are cleared per turn, so LastWinAmount counts only this turn's credits.
       EventList.Clear();
