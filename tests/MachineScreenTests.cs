@@ -89,6 +89,8 @@ namespace Tests
 				{
 					Assert.True(horseshoe.SimulateClick());
 					reveals.Add(string.Join(",", root.GetComponentsInChildren<tk2dTextMesh>().Where(t => t.name == "Label").Select(t => t.transform.parent.name + " " + t.text)));
+					// The total counts up after the reveal, as the frames run.
+					FrameRunner.RunUntilIdle();
 					totals.Add(bonus.MultiplierTotalDisplay.TextField.text);
 				}
 				FrameRunner.RunUntilIdle();
@@ -111,6 +113,32 @@ namespace Tests
 				Assert.False(bonus.gameObject.activeSelf);
 				Assert.True(root.MachineView.gameObject.activeSelf);
 			}
+		}
+
+		[Fact]
+		public void PickRandom2ChainedStageEndsShowingTheJourneyTotal()
+		{
+			// Seed 2 wins 5 and 2 and finishes with 7 (14 in all) on top of the stage before's 5.
+			Screen(SlotWorkbook.Machine().Sheet("Seeds", Row(2)));
+			var pick = new PickRandom2BonusMachine(new PickRandom2Config(new Workbook()
+				.Sheet("Machine", Row("Name", "Shoes"), Row("MachineType", "PickRandom2"), Row("MinimumPicks", 1), Row("NumberFailPicksEndBonus", 1),
+					Row("EndResource", "EndBonus"), Row("ContinueResource", "Continue"), Row("FinishGoal", 2), Row("FinishReward", 2))
+				.Sheet("Results", Row("Resource", "Amount", "Scale", "Weight"), Row("Credits", 2, true, 1), Row("Credits", 5, true, 1), Row("EndBonus", 0, false, 1))
+				.ToStream()));
+			SimplePickRandom2Machine bonus = MachineScreen.BuildPick2(pick, root);
+			user.SetResource("JourneyTotalWin", 5.0);
+			root.MachineView.gameObject.SetActive(false);
+			bonus.gameObject.SetActive(true);
+			FrameRunner.RunUntilIdle();
+			bonus.DoSpin(new FeatureActionResult { CurrentView = root.MachineView });
+
+			foreach (tk2dUIItem horseshoe in bonus.PickableItems.Take(2))
+			{
+				Assert.True(horseshoe.SimulateClick());
+				FrameRunner.RunUntilIdle();
+			}
+
+			Assert.Equal("19", bonus.MultiplierTotalDisplay.TextField.text);
 		}
 
 		[Fact]
@@ -246,7 +274,8 @@ namespace Tests
 				{
 					counter.OnComplete += (sender, e) => completed = true;
 				}
-				counts.Add((object)counter != null ? counter.RewardTextMiddle.text : "-");
+				// A completed counter is on its way out: it slides off before it closes.
+				counts.Add((object)counter != null && !completed ? counter.RewardTextMiddle.text : "-");
 			};
 
 			// The respins take the forced stops after the first, which show no S.

@@ -91,12 +91,27 @@ namespace Tests
 			FrameRunner.RunUntilIdle();
 
 			dialog.SetData(Purchase(credits, new Resource { Name = "Gems", Count = 20 }, new Resource { Name = "VIPPoints", Count = 50 }));
+			FrameRunner.RunUntilIdle();
 
 			Assert.Equal(shown, dialog.CreditsText.text);
 			Assert.Equal("+50 VIP", dialog.VIPText.text);
 			Assert.Equal(creditsIcon, dialog.CreditsIcon.gameObject.activeSelf);
 			Assert.Equal(!creditsIcon, dialog.ResourceIcon.gameObject.activeSelf);
 			Assert.Equal(creditsIcon ? "" : "GEMS ADDED:", dialog.ResourceNameText.text);
+		}
+
+		[Fact]
+		public void CelebrationGivenItsDataInTheFrameItIsMadeShowsTheGrantOnceItStarts()
+		{
+			var dialog = new GameObject("PurchaseCelebrationDialog").AddComponent<PurchaseCelebrationDialog>();
+			dialog.CreditsText = Prefabs.Child<tk2dTextMesh>(dialog, "CreditsText");
+			dialog.VIPText = Prefabs.Child<tk2dTextMesh>(dialog, "VIPText");
+			dialog.SetData(Purchase(20000, new Resource { Name = "VIPPoints", Count = 50 }));
+
+			FrameRunner.RunUntilIdle();
+
+			Assert.Equal("+30,000", dialog.CreditsText.text);
+			Assert.Equal("+50 VIP", dialog.VIPText.text);
 		}
 
 		[Fact]

@@ -176,6 +176,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void FiveStarCollectBonusEventCarriesTheReviewReward()
+		{
+			MakeEligible();
+			UserManager.Instance.Experiments.Add(new Experiment { Name = "PivDataPipeline", Value = 1 });
+			// Without a network id the analytics events wait in the queue, where the test reads them.
+			Astro.RocketNetwork.Id = null;
+			PivStatManager.EventQueue = null;
+			var dialog = Open<RateAppDialogV2>("RateAppDialog_Step1");
+			Click(dialog.StarButtons[4]);
+			Click(dialog.SubmitButton);
+			Click(Assert.IsType<RateAppDialogV2FiveStar>(ui.DialogManager.Current).AcceptButton);
+
+			var bonus = Assert.Single(PivStatManager.EventQueue, e => e.EventName == "collect_bonus");
+			Assert.Equal(500.0, bonus.EventDict["value1"]);
+		}
+
+		[Fact]
 		public void TwoStarsLeadToTheSupportEmail()
 		{
 			MakeEligible();

@@ -69,13 +69,14 @@ public class RateAppDialogV2FiveStar : DialogView
                 data);
         }
 
-        // CreditGrant is still zero here because it is set from the config further down.
+        // Read before the event, so that it carries the config's review reward.
+        RateAppConfig config = PlatformConstants.GetConfig<RateAppConfig>();
         if (UserManager.Instance.GetExperiment("PivDataPipeline") > 0)
         {
             Dictionary<string, object> data = new Dictionary<string, object>{
                 {"domain", "rateAppV2"},
                 {"kingdom", "rateAppV2FiveStar"},
-                {"value1", CreditGrant},
+                {"value1", config != null ? config.CreditReviewReward : CreditGrant},
                 {"value5", UserManager.Instance.User.Credits}
             };
 
@@ -85,8 +86,6 @@ public class RateAppDialogV2FiveStar : DialogView
 
         // The save runs before the store URL opens, since the app may lose focus.
         UserManager.Instance.Save(true);
-
-        RateAppConfig config = PlatformConstants.GetConfig<RateAppConfig>();
 
         if (config != null)
         {

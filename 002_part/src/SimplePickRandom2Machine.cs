@@ -416,11 +416,11 @@ public class SimplePickRandom2Machine : SimpleMachineFeature
             // Update the multiplier
             double multiplier = resource.Count / UserManager.Instance.User.BetAmount;
             // On the pick that reaches FinishGoal, the increment is not this prize alone. It is
-            // whatever brings the displayed value up to the full total. For example, a total of
+            // whatever brings the displayed value up to the journey total. For example, a total of
             // 50x with 42 shown adds 8. This relies on the display text parsing as a number.
             if ( PickMachine.Config.FinishGoal > 0 && creditPick == ( PickMachine.Config.FinishGoal - 1 ) )
             { 
-                multiplier = ( TotalWinnings  / UserManager.Instance.User.BetAmount ) - System.Convert.ToDouble( MultiplierTotalDisplay.TextField.text );
+                multiplier = ( UserManager.Instance.User.GetResource( "JourneyTotalWin" ).Count  / UserManager.Instance.User.BetAmount ) - System.Convert.ToDouble( MultiplierTotalDisplay.TextField.text );
                 if( FinishGoalRewardGraphic )
                     FinishGoalRewardGraphic.SetActive( true );
             }

@@ -293,8 +293,9 @@ namespace Host
                         Console.WriteLine("  reveals " + label.transform.parent.name + " " + label.text);
                     }
                 }
-                Console.WriteLine("  journey total " + bonus.MultiplierTotalDisplay.TextField.text + "x the bet");
+                // The journey total counts up after the reveal, as the frames run.
                 Run();
+                Console.WriteLine("  journey total " + bonus.MultiplierTotalDisplay.TextField.text + "x the bet");
             }
 
             if (bonus.gameObject.activeInHierarchy)
@@ -320,8 +321,9 @@ namespace Host
             }
             Console.WriteLine("  won: " + (spin.Result.Winnings.Count == 0 ? "nothing"
                 : string.Join(", ", spin.AllWinnings().ConvertAll(r => r.Count + " " + r.Name))) + (spin.KeepGoing ? " (respin follows)" : ""));
-            // The respins play on by themselves: the counter is seen as each stops.
-            RespinCounterDialog counter = ui.DialogManager.Current as RespinCounterDialog;
+            // The respins play on by themselves: the counter is seen as each stops. The stop that ends
+            // them closes it: it slides off, so it counts as closed.
+            RespinCounterDialog counter = spin.KeepGoing ? ui.DialogManager.Current as RespinCounterDialog : null;
             if ((object)counter != null || respinCounterShown)
             {
                 Console.WriteLine("  respin counter " + ((object)counter != null ? counter.RewardTextMiddle.text : "closed"));

@@ -1,6 +1,6 @@
 // Plain stand-in for HOTween's core namespaces the scripts import: the callback delegate Sequence
 // takes, and EaseCurve, which is here so that `using Holoville.HOTween.Core.Easing;` has its namespace
-// (tweens finish at once, so no curve is ever evaluated).
+// (a tween sets its end values in one go when its time is up, so no curve is ever evaluated).
 using UnityEngine;
 
 namespace Holoville.HOTween.Core

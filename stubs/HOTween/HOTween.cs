@@ -1,7 +1,10 @@
-// Plain stand-in for HOTween (Holoville.HOTween): a tween finishes at once. HOTween.To sets each named
-// property or field of the target to its end value when it is called, and a Sequence runs its steps
-// in order, all at once, when played. Intervals and easing take no time here.
+// Plain stand-in for HOTween (Holoville.HOTween): a tween runs on FrameRunner's clock, as a coroutine
+// of no script. HOTween.To starts it, and once its duration has passed (at the earliest in the next
+// frame, after Start and Update) it sets each named property or field of the target to its end value;
+// there are no values in between, as no easing is worked out. A Sequence runs its steps in order when
+// played, each once the steps before it and its own seconds have passed.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using Holoville.HOTween.Core;
@@ -20,7 +23,7 @@ namespace Holoville.HOTween
 		public static Tweener To(object target, float duration, TweenParms parms)
 		{
 			Tweener tweener = new Tweener(target, duration, parms);
-			tweener.Apply();
+			tweener.Play();
 			return tweener;
 		}
 	}
@@ -34,7 +37,7 @@ namespace Holoville.HOTween
 			return Prop(propName, endValue, false);
 		}
 
-		// A relative end value is added to the value the property has when the tween first runs.
+		// A relative end value is added to the value the property has when the tween first ends.
 		public TweenParms Prop(string propName, object endValue, bool isRelative)
 		{
 			props.Add(new TweenProp(propName, endValue, isRelative));
@@ -46,8 +49,8 @@ namespace Holoville.HOTween
 			return Prop(propName, plugin.EndValue, plugin.IsRelative);
 		}
 
-		// Easing shapes the way to the end value; here the end value is reached at once, so there is no way
-		// to shape and the ease is not kept.
+		// Easing shapes the way to the end value; here the end value is set in one go at the end, so there
+		// is no way to shape and the ease is not kept.
 		public TweenParms Ease(EaseType easeType)
 		{
 			return this;
@@ -78,6 +81,10 @@ namespace Holoville.HOTween
 		private readonly object target;
 		private readonly TweenParms parms;
 		private bool killed;
+		// Play, Restart, Kill and a Sequence taking the tween over each start a new run; the run before
+		// it, still waiting out its duration, then does nothing.
+		private int run;
+		private bool running;
 
 		internal Tweener(object target, float duration, TweenParms parms)
 		{
@@ -90,33 +97,58 @@ namespace Holoville.HOTween
 
 		public bool IsComplete { get; private set; }
 
-		// The tween has already reached its end, so killing it only stops later Play/Restart calls.
+		// A killed tween stops where it is: a run not yet over never sets its end values.
 		public void Kill()
 		{
 			killed = true;
+			Stop();
 		}
 
+		// Does nothing while the tween runs or once it is complete.
 		public void Play()
 		{
-			if (!killed && !IsComplete)
+			if (!killed && !IsComplete && !running)
 			{
-				Apply();
+				running = true;
+				FrameRunner.StartCoroutine(null, Run(++run));
 			}
 		}
 
-		// Plays it again from the start, which here means setting the end values again.
+		// Plays it again from the start: its end values are set again once its duration has passed.
 		public void Restart()
 		{
 			if (!killed)
 			{
+				Stop();
+				IsComplete = false;
+				Play();
+			}
+		}
+
+		internal void Stop()
+		{
+			run++;
+			running = false;
+		}
+
+		private IEnumerator Run(int thisRun)
+		{
+			yield return new WaitForSeconds(Duration);
+			if (thisRun == run)
+			{
+				running = false;
 				Apply();
 			}
 		}
 
-		// Sets every prop to its end value. A relative prop's end value is worked out the first time, so
-		// running the tween again (a Sequence replays its tweeners) lands on the same values.
+		// Sets every prop to its end value, unless killed. A relative prop's end value is worked out the
+		// first time, so running the tween again lands on the same values.
 		internal void Apply()
 		{
+			if (killed)
+			{
+				return;
+			}
 			foreach (TweenProp prop in parms.props)
 			{
 				SetProp(prop);
@@ -179,34 +211,35 @@ namespace Holoville.HOTween
 
 	public class Sequence
 	{
-		private readonly List<Action> steps = new List<Action>();
+		// Each step: the seconds it takes, then what it does at its end.
+		private readonly List<KeyValuePair<float, Action>> steps = new List<KeyValuePair<float, Action>>();
 		private bool played;
 
-		// The tweener has already been applied by HOTween.To; it is applied again in its place when the
-		// sequence plays (unless killed), so the steps land in order. Returns the sequence's length in
-		// seconds, as HOTween does.
+		// The sequence takes the tweener over from HOTween.To: it sets its end values (unless killed) in
+		// its place. Returns the sequence's length in seconds, as HOTween does.
 		public float Append(Tweener tweener)
 		{
-			steps.Add(tweener.Restart);
+			tweener.Stop();
+			steps.Add(new KeyValuePair<float, Action>(tweener.Duration, tweener.Apply));
 			Duration += tweener.Duration;
 			return Duration;
 		}
 
 		public void AppendCallback(TweenDelegate.TweenCallback callback)
 		{
-			steps.Add(() => callback());
+			steps.Add(new KeyValuePair<float, Action>(0f, () => callback()));
 		}
 
-		// Waits take no time here.
 		public float AppendInterval(float duration)
 		{
+			steps.Add(new KeyValuePair<float, Action>(duration, null));
 			Duration += duration;
 			return Duration;
 		}
 
 		public float Duration { get; private set; }
 
-		// Runs the steps in order, at once. A played sequence is complete, so playing it again does nothing.
+		// Starts the steps on the frame runner. Playing it again does nothing, as it runs only once here.
 		public void Play()
 		{
 			if (played)
@@ -214,9 +247,24 @@ namespace Holoville.HOTween
 				return;
 			}
 			played = true;
-			foreach (Action step in steps)
+			FrameRunner.StartCoroutine(null, Run());
+		}
+
+		// Nothing happens in the frame of the Play call; a step with no seconds of its own (a callback)
+		// runs in the frame the step before it ended.
+		private IEnumerator Run()
+		{
+			yield return null;
+			foreach (KeyValuePair<float, Action> step in steps)
 			{
-				step();
+				if (step.Key > 0f)
+				{
+					yield return new WaitForSeconds(step.Key);
+				}
+				if (step.Value != null)
+				{
+					step.Value();
+				}
 			}
 		}
 	}

@@ -9,7 +9,7 @@ namespace UnityEngine
 	{
 	}
 
-	// Only used as a value handed to HOTween's Ease; tweens finish at once, so the curve is never read.
+	// Only used as a value handed to HOTween's Ease; tweens set their end values in one go, so the curve is never read.
 	public class AnimationCurve
 	{
 	}
