@@ -75,17 +75,23 @@ namespace Tests
 			}
 		}
 
+		// A pick-random-2 bonus of credits 2 and 5 and an end pick, finishing on its second credit pick.
+		private static PickRandom2BonusMachine Shoes()
+		{
+			return new PickRandom2BonusMachine(new PickRandom2Config(new Workbook()
+				.Sheet("Machine", Row("Name", "Shoes"), Row("MachineType", "PickRandom2"), Row("MinimumPicks", 1), Row("NumberFailPicksEndBonus", 1),
+					Row("EndResource", "EndBonus"), Row("ContinueResource", "Continue"), Row("FinishGoal", 2), Row("FinishReward", 2))
+				.Sheet("Results", Row("Resource", "Amount", "Scale", "Weight"), Row("Credits", 2, true, 1), Row("Credits", 5, true, 1), Row("EndBonus", 0, false, 1))
+				.ToStream()));
+		}
+
 		[Fact]
 		public void PickRandom2ScreenRevealsTheWinningsInOrderAndPaysTheJourneyTotal()
 		{
 			// The main machine's FTUE seeds drive the bonus's draws: seed 2 finishes on its second
 			// credit pick, seed 1 loses on its second pick.
 			Screen(SlotWorkbook.Machine().Sheet("Seeds", Row(2), Row(1)));
-			var pick = new PickRandom2BonusMachine(new PickRandom2Config(new Workbook()
-				.Sheet("Machine", Row("Name", "Shoes"), Row("MachineType", "PickRandom2"), Row("MinimumPicks", 1), Row("NumberFailPicksEndBonus", 1),
-					Row("EndResource", "EndBonus"), Row("ContinueResource", "Continue"), Row("FinishGoal", 2), Row("FinishReward", 2))
-				.Sheet("Results", Row("Resource", "Amount", "Scale", "Weight"), Row("Credits", 2, true, 1), Row("Credits", 5, true, 1), Row("EndBonus", 0, false, 1))
-				.ToStream()));
+			var pick = Shoes();
 			SimplePickRandom2Machine bonus = MachineScreen.BuildPick2(pick, root);
 			Assert.Throws<InvalidOperationException>(() => bonus.Init(root.MachineView.Machine, root));
 
@@ -136,11 +142,7 @@ namespace Tests
 		{
 			// Seed 2 wins 5 and 2 and finishes with 7 (14 in all) on top of the stage before's 5.
 			Screen(SlotWorkbook.Machine().Sheet("Seeds", Row(2)));
-			var pick = new PickRandom2BonusMachine(new PickRandom2Config(new Workbook()
-				.Sheet("Machine", Row("Name", "Shoes"), Row("MachineType", "PickRandom2"), Row("MinimumPicks", 1), Row("NumberFailPicksEndBonus", 1),
-					Row("EndResource", "EndBonus"), Row("ContinueResource", "Continue"), Row("FinishGoal", 2), Row("FinishReward", 2))
-				.Sheet("Results", Row("Resource", "Amount", "Scale", "Weight"), Row("Credits", 2, true, 1), Row("Credits", 5, true, 1), Row("EndBonus", 0, false, 1))
-				.ToStream()));
+			var pick = Shoes();
 			SimplePickRandom2Machine bonus = MachineScreen.BuildPick2(pick, root);
 			user.SetResource("JourneyTotalWin", 5.0);
 			root.MachineView.gameObject.SetActive(false);
