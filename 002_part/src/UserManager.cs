@@ -35,6 +35,10 @@ public class UserManager
 
     public User User { get; private set; }
 
+    // Where Save writes the player and LoadUser reads it back, with the same options.
+    private static string UserPath { get { return Path.Combine(Application.persistentDataPath, "User.json"); } }
+    private static readonly JsonSerializerOptions SaveOptions = new JsonSerializerOptions { IncludeFields = true };
+
     /// <summary>
     /// The ExperimentSettings rows of the game data.
     /// </summary>
@@ -66,17 +70,19 @@ public class UserManager
     /// </summary>
     public User LoadUser(string deviceId)
     {
-        string path = Path.Combine(Application.persistentDataPath, "User.json");
+        string path = UserPath;
         if (!File.Exists(path))
         {
             return null;
         }
-        string json = File.ReadAllText(path);
-        var options = new JsonSerializerOptions { IncludeFields = true };
-        User user = JsonSerializer.Deserialize<User>(json, options);
-        // The computed properties (DailyBonusMinuteDuration, Credits, ...) write into Resources as
-        // they are read back; the saved resources are the ones that count.
-        user.Resources = JsonSerializer.Deserialize<Dictionary<string, Resource>>(JsonDocument.Parse(json).RootElement.GetProperty("Resources"), options);
+        User user;
+        using (JsonDocument saved = JsonDocument.Parse(File.ReadAllText(path)))
+        {
+            user = saved.Deserialize<User>(SaveOptions);
+            // The computed properties (DailyBonusMinuteDuration, Credits, ...) write into Resources as
+            // they are read back; the saved resources are the ones that count.
+            user.Resources = saved.RootElement.GetProperty("Resources").Deserialize<Dictionary<string, Resource>>(SaveOptions);
+        }
         user.EnsureSetup(deviceId);
         this.User = user;
         this.SupportEmails.Clear();
@@ -114,8 +120,8 @@ public class UserManager
     {
         this.User.SaveDate = DateTime.UtcNow;
         this.User.SaveCycle++;
-        string path = Path.Combine(Application.persistentDataPath, "User.json");
-        File.WriteAllText(path, JsonSerializer.Serialize(this.User.ToSavableDeepCopy(), new JsonSerializerOptions { IncludeFields = true }));
+        string path = UserPath;
+        File.WriteAllText(path, JsonSerializer.Serialize(this.User.ToSavableDeepCopy(), SaveOptions));
         Debug.Log("Saved the user to " + path);
     }
 
