@@ -67,12 +67,29 @@ namespace Tests
 		/// </summary>
 		private static void MoveClock(RacingTimerFeatureView timer, double seconds)
 		{
-			var watch = (Stopwatch)typeof(RacingTimerFeatureView).GetField("timer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(timer);
-			FieldInfo elapsed = typeof(Stopwatch).GetField("_elapsed", BindingFlags.Instance | BindingFlags.NonPublic);
+			Stopwatch watch = Watch(timer);
 			if (watch.IsRunning)
 			{
-				elapsed.SetValue(watch, (long)elapsed.GetValue(watch) + (long)(seconds * Stopwatch.Frequency));
+				Elapsed.SetValue(watch, (long)Elapsed.GetValue(watch) + (long)(seconds * Stopwatch.Frequency));
 			}
+		}
+
+		/// <summary>
+		/// Stops the racing timer's stopwatch at exactly these seconds, as its pause would: the
+		/// time it shows then holds, with no wall-clock time added.
+		/// </summary>
+		private static void StopClockAt(RacingTimerFeatureView timer, double seconds)
+		{
+			Stopwatch watch = Watch(timer);
+			watch.Stop();
+			Elapsed.SetValue(watch, (long)Math.Round(seconds * Stopwatch.Frequency));
+		}
+
+		private static readonly FieldInfo Elapsed = typeof(Stopwatch).GetField("_elapsed", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		private static Stopwatch Watch(RacingTimerFeatureView timer)
+		{
+			return (Stopwatch)typeof(RacingTimerFeatureView).GetField("timer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(timer);
 		}
 
 		// A pick-random-2 bonus of credits 2 and 5 and an end pick, finishing on its second credit pick.
@@ -193,10 +210,11 @@ namespace Tests
 		public void RacingDialogChoosesAContenderRunsTheRaceOnSpinsAndShowsThePlacement()
 		{
 			user.SetResource("Pharaoh_BestTime", 20.25);
-			SimpleMachineView view = Screen(SlotWorkbook.Machine().Sheet("Racing",
+			Func<Workbook> racing = () => SlotWorkbook.Machine().Sheet("Racing",
 				Row("Contenders", "MoveMin", "MoveMax", "MaxSep", "BoostMin", "BoostMax", "SmallMin", "SmallMax", "SmallFreq", "MediumMin", "MediumMax",
 					"MediumFreq", "First", "Second", "Third", "Variance", "Finish", "Overlap", "LeastSpins"),
-				Row(3, 10, 12, 100, 0, 0, 1, 2, 100, 1, 2, 100, 5, 3, 2, 1, 10, false, 1)));
+				Row(3, 10, 12, 100, 0, 0, 1, 2, 100, 1, 2, 100, 5, 3, 2, 1, 10, false, 1));
+			SimpleMachineView view = Screen(racing());
 			var dialog = view.GetComponent<RacingFeatureDialogView>();
 			var timer = view.GetComponent<RacingTimerFeatureView>();
 			RacingFeature race = view.Machine.GetFeature<RacingFeature>();
@@ -212,8 +230,10 @@ namespace Tests
 			Assert.True(dialog.PlaceBetDialog.activeSelf);
 			Click(dialog.BetSelectedBtn);
 			Assert.False(dialog.ChooseContenderDialog.activeSelf);
-			// Each spin lasts 12.5 s of the timer's wall clock.
-			view.OnSpinStartReceiver += s => MoveClock(timer, 12.5);
+			// Each race's timer stops at raceTime at the spin's start; the timer keeps it as a float a
+			// hair below it.
+			double raceTime = 12.33;
+			view.OnSpinStartReceiver += s => StopClockAt(timer, raceTime);
 
 			// Contenders move 10 or 11 a spin: the first spin crosses the finish line.
 			Click(spinButton);
@@ -224,11 +244,11 @@ namespace Tests
 			Assert.Equal(race.ChosenContender.PlacementRewardAmount.ToString("n0"), dialog.EndGoalReachedDialog.GetComponent<CreditAmountTarget>().TextField.text);
 			Assert.Equal(race.RacingContenders.Select((c, i) => c.CurrentDistance + (i == 1 ? " *" : "")), view.GetComponent<RacingFeatureView>().ContenderDistanceTexts.Select(t => t.text));
 
-			// The timer ended with the race: its final time, a record shown in hundredths as the
-			// timer is, the 0-30 s bracket's 2x bet paid and on the credits meter.
-			Assert.Matches("^00:12:[0-9][0-9]$", timer.FinalRaceTimer.text);
+			// The timer ended with the race: its final time, a record shown in the same hundredths,
+			// the 0-30 s bracket's 2x bet paid and on the credits meter.
+			Assert.Equal("00:12:33", timer.FinalRaceTimer.text);
 			Assert.True(timer.NewRecord.activeSelf);
-			Assert.Matches("^00:12:[0-9][0-9]$", timer.BestTimeText.text);
+			Assert.Equal("00:12:33", timer.BestTimeText.text);
 			Assert.Equal(2, StatsManager.Instance.HeartbeatStats["Inflow/Pharaoh- HorseRacingTimer"]);
 			Assert.Equal(user.Credits.ToString("n0"), ui.CurrentSlotMachineUI.CreditsDisplay.text);
 
@@ -242,12 +262,18 @@ namespace Tests
 			Click(dialog.BetIncreaseBtn);
 			Assert.Equal("5", dialog.BetAmountTxt.text);
 			Click(dialog.BetSelectedBtn);
+			raceTime = 12.29;
 			Click(spinButton);
 			Assert.True(dialog.EndGoalReachedDialog.activeSelf);
 			Assert.Equal(race.ChosenContender.PlacementRewardAmount.ToString("n0"), dialog.EndGoalReachedDialog.GetComponent<CreditAmountTarget>().TextField.text);
 			Assert.Equal(new[] { "10", "5" }, timer.RewardMultipliersPerBracket.Select(t => t.text));
 			Assert.Equal(2 + 10, StatsManager.Instance.HeartbeatStats["Inflow/Pharaoh- HorseRacingTimer"]);
 			Assert.Equal(user.Credits.ToString("n0"), ui.CurrentSlotMachineUI.CreditsDisplay.text);
+			Assert.Equal(new[] { "00:12:29", "00:12:29" }, new[] { timer.FinalRaceTimer.text, timer.BestTimeText.text });
+
+			// The saved best reads the same at the next start.
+			FrameRunner.Reset();
+			Assert.Equal("00:12:29", Screen(racing()).GetComponent<RacingTimerFeatureView>().BestTimeText.text);
 		}
 
 		[Fact]

@@ -45,7 +45,7 @@ public class RacingTimerFeatureView : MonoBehaviour
         // it.
         if (bestSeconds != 0)
         {
-            TimeSpan tsBest = TimeSpan.FromSeconds(bestSeconds);
+            TimeSpan tsBest = TimeSpan.FromMilliseconds(Math.Round(bestSeconds * 1000));
             BestTimeText.text = String.Format("{0:00}:{1:00}:{2:00}", tsBest.Minutes, tsBest.Seconds, tsBest.Milliseconds / 10);
         }
         else
@@ -124,7 +124,7 @@ public class RacingTimerFeatureView : MonoBehaviour
             if (seconds < bestSeconds)
             {
                 bestSeconds = seconds;
-                TimeSpan tsBest = TimeSpan.FromSeconds(bestSeconds);
+                TimeSpan tsBest = TimeSpan.FromMilliseconds(Math.Round(bestSeconds * 1000));
                 UserManager.Instance.User.SetResource(Util.GetMachineName() + "_BestTime", bestSeconds);
                 PivStatManager.Instance.LogEvent("gameplay", "racing_timer_new_best_time", new Dictionary<string, object>()
                 {
