@@ -171,6 +171,10 @@ namespace Tests
 			piv.SetServerTime(valid);
 			Assert.False(user.HasFlag("Server_Not_Sync"));
 			Assert.Equal(valid, user.Stats.ServerTime);
+			// No time from the server: the stored one stays.
+			piv.SetServerTime(null);
+			Assert.False(user.HasFlag("Server_Not_Sync"));
+			Assert.Equal(valid, user.Stats.ServerTime);
 
 			Util.Online = false;
 			piv.SetServerTime(DateTime.UtcNow.AddMinutes(-1));

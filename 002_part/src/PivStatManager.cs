@@ -241,7 +241,8 @@ public class PivStatManager{
 	/// <summary>
 	/// Flags the user as Server_Not_Sync and keeps the old value when offline, when the
 	/// AstroShutoff experiment is 1, or when the given time is later than the device's UTC now. A
-	/// successful store clears the flag.
+	/// null time keeps the stored one, and flags the user only when none is stored. A successful
+	/// store clears the flag.
 	/// </summary>
 	public void SetServerTime(DateTime? serverTime)
 	{
@@ -255,11 +256,11 @@ public class PivStatManager{
 
 		if (serverTime == null)
 		{
-			if (UserManager.Instance.User.Stats.ServerTime == null)
+			if (UserManager.Instance.User.Stats?.ServerTime == null)
 			{
 				UserManager.Instance.User.SetFlag("Server_Not_Sync");
-				return;
 			}
+			return;
 		}
 
 		if(DateTime.Compare(((DateTime)serverTime).ToUniversalTime(), DateTime.UtcNow) > 0){
