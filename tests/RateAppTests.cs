@@ -24,7 +24,7 @@ namespace Tests
 			FrameRunner.Reset();
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 			GameConfig.Instance = new GameConfig(new Workbook()
-				.Sheet("Levels", Row("LevelNum", "RequiredExp"), Row(1, 0), Row(2, 100)).ToStream());
+				.Sheet("Levels", Row("LevelNum", "RequiredExp"), Row(1, 0), Row(2, 100), Row(12, 1100)).ToStream());
 			GameStringsUtil.Load(new Workbook().Sheet("Strings", Row("Key", "Value"),
 				Row("RateAppDialogText", "Rate us!"), Row("RateAppFeedbackText", "Tell us more"),
 				Row("RateAppRequestText1", "Thanks!"), Row("RateAppRequestText2", "Rate in the store?")).ToStream());
@@ -126,6 +126,11 @@ namespace Tests
 			user.Exp = 99;
 			Assert.False(RateAppDialogV2.ShouldShow(10));
 			MakeEligible();
+			// Without a RateAppConfig the defaults hold: installed 7 days and level 12.
+			PlatformConstants.LoadConfigs(new Workbook().Sheet("Other", Row("Key", "Value")).ToStream());
+			Assert.False(RateAppDialogV2.ShouldShow(10));
+			user.Exp = 1100;
+			Assert.True(RateAppDialogV2.ShouldShow(10));
 
 			UserManager.Instance.Experiments.Clear();
 			Assert.False(RateAppDialogV2.ShouldShow(10));

@@ -106,11 +106,11 @@ public class RateAppDialogV2 : DialogView
         if (UserManager.Instance.User.HasFlag("RateAppDialogShown" + PlatformConstants.GAME_VERSION))
         {
             Engine.Resource ratingSessionDaysCounter = UserManager.Instance.User.GetResource("RatingSessionDays");
-            // rateAppConfig is dereferenced here and below even when it was null above.
-            delayDialogDisplayUntilNextSessionDay = ratingSessionDaysCounter.Count > rateAppConfig.SessionDaysDelayToShowAgain;
+            // Without a config the delay and the big-win multiplier below are 0.
+            delayDialogDisplayUntilNextSessionDay = ratingSessionDaysCounter.Count > (rateAppConfig?.SessionDaysDelayToShowAgain ?? 0);
         }
 
-        return shouldShowRating && bigWinMultiplier >= rateAppConfig.BigWinMultiplier && delayDialogDisplayUntilNextSessionDay;
+        return shouldShowRating && bigWinMultiplier >= (rateAppConfig?.BigWinMultiplier ?? 0) && delayDialogDisplayUntilNextSessionDay;
     }
     
     private void starButton_OnClickUIItem(tk2dUIItem obj)

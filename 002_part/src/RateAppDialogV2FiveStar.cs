@@ -69,14 +69,15 @@ public class RateAppDialogV2FiveStar : DialogView
                 data);
         }
 
-        // Read before the event, so that it carries the config's review reward.
+        // Read before the event, so that it carries the config's review reward; the event is logged
+        // only when the thank-you dialog below will grant that reward.
         RateAppConfig config = PlatformConstants.GetConfig<RateAppConfig>();
-        if (UserManager.Instance.GetExperiment("PivDataPipeline") > 0)
+        if (UserManager.Instance.GetExperiment("PivDataPipeline") > 0 && config != null && config.CreditReviewReward > 0 && this.UI != null)
         {
             Dictionary<string, object> data = new Dictionary<string, object>{
                 {"domain", "rateAppV2"},
                 {"kingdom", "rateAppV2FiveStar"},
-                {"value1", config != null ? config.CreditReviewReward : CreditGrant},
+                {"value1", config.CreditReviewReward},
                 {"value5", UserManager.Instance.User.Credits}
             };
 
@@ -96,11 +97,15 @@ public class RateAppDialogV2FiveStar : DialogView
 
             this.CreditGrant = config.CreditReviewReward;
             // The reward is granted only through the thank-you dialog's close handler, so without
-            // a UI or with a zero reward no credits are added and no rating date is set.
+            // a UI or with a zero reward no credits are added, and the rating date is set here.
             if (this.CreditGrant > 0 && this.UI != null)
             {
                 this.UI.ShowGenericDialog(config.ThankYouMsgTitle, config.ThankYouMsgBody,
                     this.CloseThankYouDialogHandler, false, true);
+            }
+            else
+            {
+                UserManager.Instance.User.SetDate("LastRatingDate" + PlatformConstants.GAME_VERSION, DateTime.UtcNow);
             }
         }
         Close();
