@@ -332,7 +332,7 @@ namespace Tests
 		[Fact]
 		public void RedBlackGambleDoublesOnTheRightColourLosesOnTheWrongKeepsOnCollectWithinTheLimit()
 		{
-			RedBlackGambleFeatureConfigValues.MachineSpecificMaxGamble = new Dictionary<string, int> { { "Pharaoh", 3 } };
+			RedBlackGambleFeatureConfigValues.MachineSpecificMaxGamble = new Dictionary<string, int> { { "Pharaoh", 4 } };
 			SimpleMachineView view = Screen(SlotWorkbook.Machine());
 			var gamble = view.GetComponentInChildren<RedBlackGambleFeatureView>();
 			Assert.False(gamble.GambleButton.gameObject.activeSelf);
@@ -345,7 +345,7 @@ namespace Tests
 				return black == right ? gamble.PickBlackButton : gamble.PickRedButton;
 			};
 			var credits = new List<double>();
-			foreach (string play in new[] { "right", "wrong", "collect", "none" })
+			foreach (string play in new[] { "right", "wrong", "collect", "cap", "none" })
 			{
 				Spin(0, 0, 0);
 				if (play == "none")
@@ -355,7 +355,18 @@ namespace Tests
 				}
 				Click(gamble.GambleButton);
 				Assert.Equal(new[] { "10", "20", "40" }, new[] { gamble.AmountToRiskLabel, gamble.ColorWinLabel, gamble.SuitWinLabel }.Select(l => l.text));
-				if (play != "collect")
+				if (play == "cap")
+				{
+					// Three wins in a row collect by themselves; the win shows for less time than the container takes to close.
+					gamble.WinStayTime = 0.5f;
+					Click(pick(true));
+					Click(pick(true));
+					Assert.True(pick(true).SimulateClick());
+					FrameRunner.RunFor(gamble.CardFlipSpeed + gamble.CardRevealSpeed + 0.75f);
+					Assert.False(pick(true).SimulateClick());
+					FrameRunner.RunUntilIdle();
+				}
+				else if (play != "collect")
 				{
 					Click(pick(play == "right"));
 				}
@@ -367,10 +378,10 @@ namespace Tests
 				credits.Add(user.Credits);
 			}
 
-			// A win of 10 on a bet of 1: doubled to 20, lost, kept; the fourth win can't be gambled.
-			Assert.Equal(new double[] { 1019, 1018, 1027 }, credits);
-			Assert.Equal(1036, user.Credits);
-			Assert.Equal("1,036", ui.CurrentSlotMachineUI.CreditsDisplay.text);
+			// A win of 10 on a bet of 1: doubled to 20, lost, kept, doubled three times to 80 and paid once; the fifth win can't be gambled.
+			Assert.Equal(new double[] { 1019, 1018, 1027, 1106 }, credits);
+			Assert.Equal(1115, user.Credits);
+			Assert.Equal("1,115", ui.CurrentSlotMachineUI.CreditsDisplay.text);
 		}
 
 		[Fact]

@@ -740,8 +740,8 @@ public class RedBlackGambleFeatureView : MonoBehaviour
     }
     NumberOfWins += 1; // Could have logic for using a rainbow or some special effect
 
-    // Reaching the cap collects the winnings automatically. Any later buttons enabled by
-    // WinTextAppear are disabled again by CollectWinnings.
+    // Reaching the cap collects the winnings automatically, and CollectWinnings disables the
+    // buttons; WinTextAppear leaves them off after the cap.
     if(NumberOfWins >= WinSounds.Count)
     {
       CollectWinnings();
@@ -774,8 +774,12 @@ public class RedBlackGambleFeatureView : MonoBehaviour
     }
 
     // Buttons are only re-enabled after the win sprite has shown, so the next bet can't start
-    // mid-animation. If WinSprite is unset this happens straight away.
-    EnableClickableButtons();
+    // mid-animation. If WinSprite is unset this happens straight away. Once the win cap has
+    // collected the winnings they stay off.
+    if(NumberOfWins < WinSounds.Count)
+    {
+      EnableClickableButtons();
+    }
   }
 
   /// <summary>
