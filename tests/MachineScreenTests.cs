@@ -92,13 +92,13 @@ namespace Tests
 			return (Stopwatch)typeof(RacingTimerFeatureView).GetField("timer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(timer);
 		}
 
-		// A pick-random-2 bonus of credits 2 and 5 and an end pick, finishing on its second credit pick.
-		private static PickRandom2BonusMachine Shoes()
+		// A pick-random-2 bonus of credits 2 and 5 and an end (or continue) pick, finishing on its second credit pick.
+		private static PickRandom2BonusMachine Shoes(string third = "EndBonus")
 		{
 			return new PickRandom2BonusMachine(new PickRandom2Config(new Workbook()
 				.Sheet("Machine", Row("Name", "Shoes"), Row("MachineType", "PickRandom2"), Row("MinimumPicks", 1), Row("NumberFailPicksEndBonus", 1),
 					Row("EndResource", "EndBonus"), Row("ContinueResource", "Continue"), Row("FinishGoal", 2), Row("FinishReward", 2))
-				.Sheet("Results", Row("Resource", "Amount", "Scale", "Weight"), Row("Credits", 2, true, 1), Row("Credits", 5, true, 1), Row("EndBonus", 0, false, 1))
+				.Sheet("Results", Row("Resource", "Amount", "Scale", "Weight"), Row("Credits", 2, true, 1), Row("Credits", 5, true, 1), Row(third, 0, false, 1))
 				.ToStream()));
 		}
 
@@ -157,23 +157,33 @@ namespace Tests
 		[Fact]
 		public void PickRandom2ChainedStageEndsShowingTheJourneyTotal()
 		{
-			// Seed 2 wins 5 and 2 and finishes with 7 (14 in all) on top of the stage before's 5.
-			Screen(SlotWorkbook.Machine().Sheet("Seeds", Row(2)));
-			var pick = Shoes();
-			SimplePickRandom2Machine bonus = MachineScreen.BuildPick2(pick, root);
+			// Seed 2 wins 5 and 2 and finishes with 7 (14 in all) on top of the stage before's 5;
+			// seed 1 wins 2 and draws the continue.
+			Screen(SlotWorkbook.Machine().Sheet("Seeds", Row(2), Row(1)));
+			SimplePickRandom2Machine bonus = MachineScreen.BuildPick2(Shoes("Continue"), root);
+			bonus.OnIdle = () => { };
 			user.SetResource("JourneyTotalWin", 5.0);
-			root.MachineView.gameObject.SetActive(false);
-			bonus.gameObject.SetActive(true);
-			FrameRunner.RunUntilIdle();
-			bonus.DoSpin(new FeatureActionResult { CurrentView = root.MachineView });
-
-			foreach (tk2dUIItem horseshoe in bonus.PickableItems.Take(2))
+			foreach (int round in new[] { 1, 2 })
 			{
-				Assert.True(horseshoe.SimulateClick());
+				root.MachineView.gameObject.SetActive(false);
+				bonus.gameObject.SetActive(true);
 				FrameRunner.RunUntilIdle();
+				bonus.DoSpin(new FeatureActionResult { CurrentView = root.MachineView });
+				foreach (tk2dUIItem horseshoe in bonus.PickableItems.Take(2))
+				{
+					Assert.True(horseshoe.SimulateClick());
+					FrameRunner.RunUntilIdle();
+				}
+				if (round == 1)
+				{
+					Assert.Equal("19", bonus.MultiplierTotalDisplay.TextField.text);
+				}
 			}
 
-			Assert.Equal("19", bonus.MultiplierTotalDisplay.TextField.text);
+			// No next transition is set: the continue exits the bonus as an end does, with no autospin.
+			Assert.False(root.IsAutospinning);
+			Assert.Same(root.MachineView.Machine, root.LastMachine);
+			Assert.Empty(FrameRunner.Exceptions);
 		}
 
 		[Fact]

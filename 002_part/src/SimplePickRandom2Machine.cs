@@ -453,7 +453,7 @@ public class SimplePickRandom2Machine : SimpleMachineFeature
                 showWonCreditsSequence.AppendCallback(() => {
                     if(MultiplierCountUpTime > 0)
                         countUpTime = MultiplierCountUpTime;
-                    MultiplierTotalDisplay.Increment( multiplier, true, MultiplierCountUpTime ); 
+                    MultiplierTotalDisplay.Increment( multiplier, true, countUpTime ); 
                 } );
                 showWonCreditsSequence.Play();
                 }
@@ -543,9 +543,9 @@ public class SimplePickRandom2Machine : SimpleMachineFeature
         {
             // Figure out whether it is a multiplied result, big win, or standard win
             double multiplier = resource.Count / UserManager.Instance.User.BetAmount;
-            // This checks BigWinPrefab, not NonPickBigWinPrefab, so the non-picked big-win art
-            // appears only when the picked one is also set.
-            if( multiplier >= BigWinThreshhold && BigWinPrefab != null)
+            // Non-picked big-win art is used only when its prefab is set. Otherwise the standard
+            // non-picked win art is used.
+            if( multiplier >= BigWinThreshhold && NonPickBigWinPrefab != null)
             {
                 return NonPickBigWinPrefab;
             }
@@ -588,7 +588,7 @@ public class SimplePickRandom2Machine : SimpleMachineFeature
         // handoff.
         if( OnIdle != null )
         {
-            if ( GoingToNextMachine )
+            if ( GoingToNextMachine && NextTransition != null )
             {
                 Root.StartAutospin();
                 // GoingToNextMachine is reset at the start of each DoSpin, so this reflects the
