@@ -97,6 +97,7 @@ public class PurchaseCelebrationDialog : MonoBehaviour
         // VIP text is hidden rather than shown as "+0 VIP" when the package grants no VIP points.
         if (package.GetGrantValue("VIPPoints") > 0)
         {
+            this.VIPText.gameObject.SetActive(true);
             this.UpdateVIP(package.GetGrantValue("VIPPoints"));
         }
         else

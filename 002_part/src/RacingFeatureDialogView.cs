@@ -91,7 +91,7 @@ public class RacingFeatureDialogView : MonoBehaviour
         {
             // Without a SimpleMachineView, RacingFeatureView or racing config, the whole machine
             // object is deactivated rather than left half wired.
-            MachineView.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         }
     }
 

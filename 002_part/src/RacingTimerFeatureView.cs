@@ -177,8 +177,8 @@ public class RacingTimerFeatureView : MonoBehaviour
                 TimeSpan tsmax = TimeSpan.FromSeconds(TimeRankings[i].MaximumSeconds);
                 float multiplier = TimeRankings[i].RewardMultiplier;
 
-                TimeBrackets[i].text = string.Format("{0:00}:{1:00}:{2:00} - {3:00}:{4:00}:{5:00}", tsmin.Minutes, tsmin.Seconds, tsmin.Milliseconds,
-                    tsmax.Minutes, tsmax.Seconds, tsmax.Milliseconds);
+                TimeBrackets[i].text = string.Format("{0:00}:{1:00}:{2:00} - {3:00}:{4:00}:{5:00}", tsmin.Minutes, tsmin.Seconds, tsmin.Milliseconds / 10,
+                    tsmax.Minutes, tsmax.Seconds, tsmax.Milliseconds / 10);
 
                 // The payout is shown with the bet at the time this runs: each spin runs it again.
                 RewardMultipliersPerBracket[i].text = Convert.ToInt32(AttachedMachine.Root.UI.CurrentSlotMachineUI.Bet * multiplier).ToString();

@@ -12,10 +12,6 @@ public class RandomWildSymbolMultiplierFeatureView : RandomWildMultiplierFeature
     public SimpleMachineView AttachedMachine;
     public List<MultiplierWildSymbol> MultiplierWildSymbols;
     public List<RandomWildSymbolMultiplierDisplayMechanic> DisplayMechanics;
-    /// <summary>
-    /// The spawned list is never cleared after Destroy, so it keeps references to destroyed
-    /// objects.
-    /// </summary>
     private List<GameObject> MultiplierPrefabsSpawned;
 
     private const float SkippedTextDelay = 2f;
@@ -37,6 +33,7 @@ public class RandomWildSymbolMultiplierFeatureView : RandomWildMultiplierFeature
         {
             Destroy(go);
         }
+        MultiplierPrefabsSpawned.Clear();
     }
 
     public override void Activate()

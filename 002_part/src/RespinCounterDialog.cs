@@ -108,7 +108,7 @@ public class RespinCounterDialog : DialogView
             this.XOffset = 56f;
         }
         // Starts at the out position so the in tween slides it to the in position.
-        transform.position = new Vector3(transform.position.x + this.XOffset, this.AnimateOutPositionY, transform.position.z);
+        transform.localPosition = new Vector3(transform.localPosition.x + this.XOffset, this.AnimateOutPositionY, transform.localPosition.z);
 
         HOTween.To(transform, this.AnimationInZoomDuration,
             new TweenParms()
