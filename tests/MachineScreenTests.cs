@@ -92,13 +92,13 @@ namespace Tests
 			return (Stopwatch)typeof(RacingTimerFeatureView).GetField("timer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(timer);
 		}
 
-		// A pick-random-2 bonus of credits 2 and 5 and an end pick, finishing on its second credit pick.
-		private static PickRandom2BonusMachine Shoes()
+		// A pick-random-2 bonus of credits 2 and 5 and an end (or continue) pick, finishing on its second credit pick.
+		private static PickRandom2BonusMachine Shoes(string third = "EndBonus")
 		{
 			return new PickRandom2BonusMachine(new PickRandom2Config(new Workbook()
 				.Sheet("Machine", Row("Name", "Shoes"), Row("MachineType", "PickRandom2"), Row("MinimumPicks", 1), Row("NumberFailPicksEndBonus", 1),
 					Row("EndResource", "EndBonus"), Row("ContinueResource", "Continue"), Row("FinishGoal", 2), Row("FinishReward", 2))
-				.Sheet("Results", Row("Resource", "Amount", "Scale", "Weight"), Row("Credits", 2, true, 1), Row("Credits", 5, true, 1), Row("EndBonus", 0, false, 1))
+				.Sheet("Results", Row("Resource", "Amount", "Scale", "Weight"), Row("Credits", 2, true, 1), Row("Credits", 5, true, 1), Row(third, 0, false, 1))
 				.ToStream()));
 		}
 
@@ -157,23 +157,33 @@ namespace Tests
 		[Fact]
 		public void PickRandom2ChainedStageEndsShowingTheJourneyTotal()
 		{
-			// Seed 2 wins 5 and 2 and finishes with 7 (14 in all) on top of the stage before's 5.
-			Screen(SlotWorkbook.Machine().Sheet("Seeds", Row(2)));
-			var pick = Shoes();
-			SimplePickRandom2Machine bonus = MachineScreen.BuildPick2(pick, root);
+			// Seed 2 wins 5 and 2 and finishes with 7 (14 in all) on top of the stage before's 5;
+			// seed 1 wins 2 and draws the continue.
+			Screen(SlotWorkbook.Machine().Sheet("Seeds", Row(2), Row(1)));
+			SimplePickRandom2Machine bonus = MachineScreen.BuildPick2(Shoes("Continue"), root);
+			bonus.OnIdle = () => { };
 			user.SetResource("JourneyTotalWin", 5.0);
-			root.MachineView.gameObject.SetActive(false);
-			bonus.gameObject.SetActive(true);
-			FrameRunner.RunUntilIdle();
-			bonus.DoSpin(new FeatureActionResult { CurrentView = root.MachineView });
-
-			foreach (tk2dUIItem horseshoe in bonus.PickableItems.Take(2))
+			foreach (int round in new[] { 1, 2 })
 			{
-				Assert.True(horseshoe.SimulateClick());
+				root.MachineView.gameObject.SetActive(false);
+				bonus.gameObject.SetActive(true);
 				FrameRunner.RunUntilIdle();
+				bonus.DoSpin(new FeatureActionResult { CurrentView = root.MachineView });
+				foreach (tk2dUIItem horseshoe in bonus.PickableItems.Take(2))
+				{
+					Assert.True(horseshoe.SimulateClick());
+					FrameRunner.RunUntilIdle();
+				}
+				if (round == 1)
+				{
+					Assert.Equal("19", bonus.MultiplierTotalDisplay.TextField.text);
+				}
 			}
 
-			Assert.Equal("19", bonus.MultiplierTotalDisplay.TextField.text);
+			// No next transition is set: the continue exits the bonus as an end does, with no autospin.
+			Assert.False(root.IsAutospinning);
+			Assert.Same(root.MachineView.Machine, root.LastMachine);
+			Assert.Empty(FrameRunner.Exceptions);
 		}
 
 		[Fact]
@@ -332,7 +342,7 @@ namespace Tests
 		[Fact]
 		public void RedBlackGambleDoublesOnTheRightColourLosesOnTheWrongKeepsOnCollectWithinTheLimit()
 		{
-			RedBlackGambleFeatureConfigValues.MachineSpecificMaxGamble = new Dictionary<string, int> { { "Pharaoh", 3 } };
+			RedBlackGambleFeatureConfigValues.MachineSpecificMaxGamble = new Dictionary<string, int> { { "Pharaoh", 4 } };
 			SimpleMachineView view = Screen(SlotWorkbook.Machine());
 			var gamble = view.GetComponentInChildren<RedBlackGambleFeatureView>();
 			Assert.False(gamble.GambleButton.gameObject.activeSelf);
@@ -345,7 +355,7 @@ namespace Tests
 				return black == right ? gamble.PickBlackButton : gamble.PickRedButton;
 			};
 			var credits = new List<double>();
-			foreach (string play in new[] { "right", "wrong", "collect", "none" })
+			foreach (string play in new[] { "right", "wrong", "collect", "cap", "none" })
 			{
 				Spin(0, 0, 0);
 				if (play == "none")
@@ -355,7 +365,18 @@ namespace Tests
 				}
 				Click(gamble.GambleButton);
 				Assert.Equal(new[] { "10", "20", "40" }, new[] { gamble.AmountToRiskLabel, gamble.ColorWinLabel, gamble.SuitWinLabel }.Select(l => l.text));
-				if (play != "collect")
+				if (play == "cap")
+				{
+					// Three wins in a row collect by themselves; the win shows for less time than the container takes to close.
+					gamble.WinStayTime = 0.5f;
+					Click(pick(true));
+					Click(pick(true));
+					Assert.True(pick(true).SimulateClick());
+					FrameRunner.RunFor(gamble.CardFlipSpeed + gamble.CardRevealSpeed + 0.75f);
+					Assert.False(pick(true).SimulateClick());
+					FrameRunner.RunUntilIdle();
+				}
+				else if (play != "collect")
 				{
 					Click(pick(play == "right"));
 				}
@@ -367,10 +388,10 @@ namespace Tests
 				credits.Add(user.Credits);
 			}
 
-			// A win of 10 on a bet of 1: doubled to 20, lost, kept; the fourth win can't be gambled.
-			Assert.Equal(new double[] { 1019, 1018, 1027 }, credits);
-			Assert.Equal(1036, user.Credits);
-			Assert.Equal("1,036", ui.CurrentSlotMachineUI.CreditsDisplay.text);
+			// A win of 10 on a bet of 1: doubled to 20, lost, kept, doubled three times to 80 and paid once; the fifth win can't be gambled.
+			Assert.Equal(new double[] { 1019, 1018, 1027, 1106 }, credits);
+			Assert.Equal(1115, user.Credits);
+			Assert.Equal("1,115", ui.CurrentSlotMachineUI.CreditsDisplay.text);
 		}
 
 		[Fact]
