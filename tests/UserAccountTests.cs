@@ -114,8 +114,8 @@ namespace Tests
 		public void TournamentStepsPlacesAndPays()
 		{
 			User user = NewUser();
-			// Each opponent's recording has no gap at the current point, so the step lands each score
-			// on its last completed stretch: 200 and 50.
+			// The step puts each opponent past its last completed stretch (200 and 50), on the way to the
+			// end of the stretch it is in (500 and 80).
 			var tournament = new Tournament
 			{
 				StartTime = DateTime.UtcNow - TimeSpan.FromMinutes(30),
@@ -133,7 +133,8 @@ namespace Tests
 
 			Assert.False(user.UpdateTournament("Pharaoh"));
 			Assert.InRange(tournament.CurrentRewardPool, 499, 501);
-			Assert.Equal(new double[] { 200, 50 }, tournament.Opponents.Select(o => o.CurrentScore));
+			Assert.InRange(tournament.Opponents[0].CurrentScore, 200.000001, 500);
+			Assert.InRange(tournament.Opponents[1].CurrentScore, 50.000001, 80);
 			Assert.Equal(1, user.GetPlaceInTournament("Pharaoh"));
 			Assert.Equal(new double[] { 500, 250, 100, 10, 1, 0 },
 				new[] { 0, 1, 2, 19, 49, 50 }.Select(place => user.CalculateTournamentRewardForPlace("Pharaoh", place)));
@@ -142,6 +143,12 @@ namespace Tests
 			Assert.Equal(350, user.Credits);
 
 			tournament.StartTime = DateTime.UtcNow - TimeSpan.FromHours(2);
+			Assert.True(user.UpdateTournament("Pharaoh"));
+
+			// Not won, but the player has gone from level 1 to 3 since it started: it stays expired.
+			tournament.HasWonOneSpin = false;
+			tournament.UserLevelAtTournamentStart = 1;
+			user.UpdateResource(new Resource { Name = "Exp", Count = 300 });
 			Assert.True(user.UpdateTournament("Pharaoh"));
 		}
 

@@ -748,7 +748,7 @@ namespace Engine
 			//if the tournament has expired for the user, the user hasn't won yet, and the user's level has not out scaled the tournaments
 			//we want to reset the tournament
 			if(HasTournamantExpired(machineName) && !tournament.HasWonOneSpin
-				&& tournament.UserLevelAtTournamentStart <= (Level.LevelNum + 1))
+				&& Level.LevelNum <= (tournament.UserLevelAtTournamentStart + 1))
 			{
 				// The new start is backdated by up to 5% of the duration so the restarted
 				// tournament looks already under way.
@@ -794,7 +794,7 @@ namespace Engine
 				}
 
 				// Now update the score while the opponent is in this state/data point of their tournament
-				double elapsedScore =  random.NextDouble() * (dataPoint.StartScore - opponent.CurrentScore); 
+				double elapsedScore =  random.NextDouble() * (dataPoint.EndScore - opponent.CurrentScore); 
 
 				// We now know the max possible score for the opponent, so we add some amount of randomness
 				opponent.CurrentScore += elapsedScore;
