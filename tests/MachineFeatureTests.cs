@@ -143,15 +143,17 @@ namespace Tests
 			// Goal 10: a spin without S moves it 1, each S 5; the trophy at half pays 4 bets, the goal 20.
 			SlotMachine machine = NewMachine(LineA().Sheet("MachineProgression",
 				Row("Symbol", "Stage", "Goal", "Spin", "Land", "GoalMultiplier", "Trophies", "At", "Multiplier"),
-				Row("S", 0, 10, 1, 5, 20, 1, 0.5, 4)));
+				Row("S", 0, 10, 1, 5, 20, 1, 0.5, 4), Row("S", 1, 10, 1, 5, 20, 0)));
 
 			Spin spin = machine.Spin(2, user, Stops(3, 1, 1));
 			Assert.Equal(8, spin.GetCreditsAwarded());
 			Assert.Equal(0.5f, user.MachineProgressions["Pharaoh"].Progress);
 
+			// Progress saved without its stage flags still moves on to the next stage at the goal.
+			user.MachineProgressions["Pharaoh"].StageCompleted = null;
 			spin = machine.Spin(2, user, Stops(3, 3, 1));
 			Assert.Equal(40, spin.GetCreditsAwarded());
-			Assert.Equal(0, user.MachineProgressions["Pharaoh"].ProgressCounter);
+			Assert.Equal((0f, 1), (user.MachineProgressions["Pharaoh"].ProgressCounter, user.MachineProgressions["Pharaoh"].CurrentStage));
 			Assert.Equal(1000 - 4 + 8 + 40, user.Credits);
 		}
 

@@ -158,10 +158,13 @@ namespace Tests
 			// row, so the 3 A of reel 0 and the 3 of reel 1 make 9 ways.
 			var config = new SlotConfig(Machine(new[] { 1, 0, 0, 0, 0, 0 }, null, Row("WaysPay", true), Row("IndividualReelHeights", "3,3,3"))
 				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row("A", "Line", 2, "Credits", 3)).ToStream());
+			config.Symbols.Find(s => s.Name == "A").StickyWildReplacement = "W";
 
 			Spin spin = new HybridIndependentReelMachine(config).Spin(2, user, new SpinOptions());
 
 			Assert.Equal(new[] { 0, 0, 0 }, spin.Result.FinalPositions);
+			// The symbols shown are copies that keep what sticks in their place.
+			Assert.All(spin.Result.MachineSymbols.SelectMany(reel => reel), s => Assert.Equal("W", s.StickyWildReplacement));
 			var ways = Assert.IsType<WinningWays>(Assert.Single(spin.Result.Winnings));
 			Assert.Equal("A:Line:2", ways.Payout.Key);
 			Assert.Equal(9, ways.Multiplier);

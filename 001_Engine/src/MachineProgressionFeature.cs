@@ -157,7 +157,7 @@ namespace Engine
 				//Preventing null when adding a new level after a data has been saved with previous cfg.
 				if (machineProgressionData.StageCompleted == null)
 				{
-					machineProgressionData.StageCompleted = new List<bool>();
+					machineProgressionData.StageCompleted = new List<bool>(new bool[machineProgressionConfigs.Count]);
 				}	
 
 				//reset the new list of trophy's and mark it as not rewarded

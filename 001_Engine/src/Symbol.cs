@@ -149,6 +149,7 @@ namespace Engine
                 Animation = this.Animation,
                 AnimationScale = this.AnimationScale,
                 AnimationScaleZ = this.AnimationScaleZ,
+                StickyWildReplacement = this.StickyWildReplacement,
                 hitSound = this.hitSound
             };
         }
