@@ -216,6 +216,12 @@ namespace Tests
 			Assert.Equal(new[] { "Credits:50", "Gems:4" }, spin.Result.NonWinningResources.Select(r => r.Name + ":" + r.Count));
 			var wheel = MegaWheel(Row(5, 1, "w", "g", null));
 			Assert.Equal((3, 2), (wheel.GetTotalWheelSpinsByResourceFlag(user), wheel.GetWheelMultiplierByResourceFlag(user)));
+
+			// Built from dictionaries, results without an UnscaledWin win nothing.
+			Func<string, int, object> result = (asset, weight) => new Dictionary<string, object> { ["Multiplier"] = 1, ["Weight"] = weight, ["Asset"] = asset };
+			spin = new PickMatchThreeBonusMachine(new PickMatchThreeBonusConfig(3, new List<object> { result("x1", 1), result("a", 0), result("b", 0) })
+				{ BetResource = "Bonus" }).Spin(10, user, new SpinOptions());
+			Assert.Equal("x1 Credits:0", spin.Result.WinningAssetName + " " + string.Join(" ", spin.Result.WinningResources.Select(r => r.Name + ":" + r.Count)));
 		}
 
 		[Fact]

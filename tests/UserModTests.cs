@@ -35,6 +35,9 @@ namespace Tests
 			Assert.Equal(5, user.GetResource("Gems").Count);
 			Assert.Equal(0, user.GetResource("Coins").Count);
 			Assert.Equal(new[] { "mod-7" }, user.UserModHistory);
+			// A mod without a Changes sheet is still applied and recorded.
+			Assert.True(new UserMod(new Workbook().Sheet("Data", Row("Version", "mod-8")).ToStream()).TryExecuteMod(user));
+			Assert.Equal(new[] { "mod-7", "mod-8" }, user.UserModHistory);
 			Assert.Equal(new[] { Path.Combine(folder, "Save.json") }, Directory.GetFiles(folder));
 			Directory.Delete(AmazonS3Client.RootDirectory, true);
 		}

@@ -259,9 +259,10 @@ namespace Engine
                 if(fieldCount > 3)
                 {
                     carouselPrefab = excelReader.GetString(3);
-                    // Column E is read whenever column D exists; a sheet with exactly four columns
-                    // reaches past the last field here.
-                    carouselImage = excelReader.GetString(4);
+                    if(fieldCount > 4)
+                    {
+                        carouselImage = excelReader.GetString(4);
+                    }
                     if(fieldCount > 5)
                     {
                         //item name

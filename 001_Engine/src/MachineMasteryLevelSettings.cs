@@ -50,10 +50,9 @@ namespace Engine
             {
                 throw new Exception("MachineMasterThresholds config list not set!");
             }
-            // Levels start at 1 and map to index level - 1. Because the upper check uses level
-            // itself, the last entry is never returned: with 5 thresholds only levels 1 to 4 are
+            // Levels start at 1 and map to index level - 1: with 5 thresholds levels 1 to 5 are
             // accepted.
-            if (level - 1 < 0 || level >= Thresholds.Count)
+            if (level - 1 < 0 || level > Thresholds.Count)
             {
                 throw new Exception("MachineMasterThreshold Requested for level: " + level + " is not a valid level");
             }

@@ -31,7 +31,7 @@ namespace Engine
         parsedResult.ScaleResult = true;
         parsedResult.Weight = Convert.ToInt32(result["Weight"]);
 
-        // A missing Asset becomes an empty string. A missing UnscaledWin leaves the result null.
+        // A missing Asset becomes an empty string. A missing UnscaledWin wins nothing: no credits.
         parsedResult.Asset = result.ContainsKey("Asset") ? result["Asset"] as String : string.Empty;
 
         if (result.ContainsKey("UnscaledWin"))
@@ -42,7 +42,7 @@ namespace Engine
         }
         else
         {
-          parsedResult.UnscaledWin = null;
+          parsedResult.UnscaledWin = new Resource { Name = "Credits", Count = 0 };
         }
 
         results.Add(parsedResult);

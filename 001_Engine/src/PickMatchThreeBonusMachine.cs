@@ -80,7 +80,7 @@ namespace Engine
         {
           // Each filler asset is capped at two copies. With too few distinct assets for
           // totalVisible this loop never exits.
-          int pick = rnd.Next(Pool.Count - 1);
+          int pick = rnd.Next(Pool.Count);
           if(returnList.Count(r => r.Asset == Pool[pick].Asset) < 2) {
             wasPicked = true;
             returnList.Add(Pool[pick]);

@@ -74,7 +74,7 @@ namespace Engine {
             LastPlayed = source.LastPlayed;
             LastPlayedDay = source.LastPlayedDay;
             ServerTime = source.ServerTime;
-            AdReliefTimes = source.AdReliefTimes;
+            AdReliefTimes = new Dictionary<string, DateTime>(source.AdReliefTimes);
 
             SumPurchases = source.SumPurchases;
             LastPurchase = source.LastPurchase;

@@ -13,7 +13,7 @@ namespace Engine {
 
 		/// <summary>
 		/// Each recognised sheet fills its own members. If the Changes sheet is missing, Absolutes
-		/// and Deltas stay null, and TryExecuteMod then fails when it enumerates them.
+		/// and Deltas stay empty, and TryExecuteMod changes no resource.
 		/// </summary>
 		public UserMod(Stream fileStream) {
 			using (var excelReader = ExcelReaderFactory.CreateBinaryReader(fileStream)) {
@@ -33,8 +33,8 @@ namespace Engine {
 			}
 		}
 
-		public List<Resource> Absolutes { get; set; }
-		public List<Resource> Deltas { get; set; }
+		public List<Resource> Absolutes { get; set; } = new List<Resource>();
+		public List<Resource> Deltas { get; set; } = new List<Resource>();
 
 		public List<Experiment> Experiments { get; set; }
 		

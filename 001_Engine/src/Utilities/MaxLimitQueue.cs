@@ -4,8 +4,8 @@ using System.Linq;
 namespace Engine.Utilities {
 
     /// <summary>
-    /// Keeps items in insertion order in LimitedQueue. Enqueue drops the oldest item once the count
-    /// exceeds Limit.
+    /// Keeps items in insertion order in LimitedQueue. Enqueue drops the oldest item when the queue
+    /// already holds Limit items, so it never holds more.
     /// </summary>
     public class MaxLimitQueue<T> {
         public MaxLimitQueue() {
@@ -49,7 +49,7 @@ namespace Engine.Utilities {
         /// Inserts an item into the end of the queue.
         /// </summary>
         public void Enqueue(T item) {
-            if (LimitedQueue.Count > Limit) {
+            if (LimitedQueue.Count >= Limit) {
                 LimitedQueue.RemoveAt(0);
             }
 
