@@ -75,6 +75,13 @@ namespace Tests
 			SlotMachine machine = NewMachine(LineA());
 			Assert.False(machine.CanSpin(5, user));
 			Assert.True(machine.CanSpin(3, user));
+			// The spin charges the bet times the bet multiplier, and the ante on top.
+			user.BetMultiplier = 2;
+			Assert.False(machine.CanSpin(2, user));
+			user.BetMultiplier = 1;
+			user.SetBet(3, 1);
+			Assert.False(machine.CanSpin(3, user));
+			user.SetBet(3, 0);
 
 			// Gems machines without a scaling bet cost one gem a spin, whatever the bet.
 			SlotMachine gems = NewMachine(LineA(Row("BetResource", "Gems"), Row("ScalingBet", false)));
@@ -86,6 +93,24 @@ namespace Tests
 
 			Assert.Equal(9, user.GetResource("Gems").Count);
 			Assert.Equal(3 + 10 * 5, user.Credits);
+		}
+
+		[Fact]
+		public void ARetryStopsOnTheSameForcedStopsAtTheSameBet()
+		{
+			User user = Player();
+			user.BetMultiplier = 2;
+			SpinOptions options = Stops(1, 2, 1);
+			options.RetryCount = 1;
+
+			Spin spin = NewMachine(LineA()).Spin(2, user, options);
+
+			Assert.Equal(new[] { 0, 1, 0 }, spin.Result.FinalPositions);
+			Assert.Equal((4.0, 1000.0 - 4), (spin.BetAmount, user.Credits));
+			// The independent-reel machine's strips of B alone never pay: its spin is retried too.
+			var hybrid = new HybridIndependentReelMachine(new SlotConfig(Machine(new[] { 0, 1, 0, 0, 0, 0 }, null, Row("IndividualReelHeights", "3,3,3"))
+				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount")).ToStream()));
+			Assert.Equal(4, hybrid.Spin(2, user, new SpinOptions { RetryCount = 1 }).BetAmount);
 		}
 
 		[Fact]
@@ -156,16 +181,20 @@ namespace Tests
 			User user = Player();
 			// The reader drops unweighted strip positions: every reel is A alone and shows it on each
 			// row, so the 3 A of reel 0 and the 3 of reel 1 make 9 ways.
-			var config = new SlotConfig(Machine(new[] { 1, 0, 0, 0, 0, 0 }, null, Row("WaysPay", true), Row("IndividualReelHeights", "3,3,3"))
-				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row("A", "Line", 2, "Credits", 3)).ToStream());
+			Func<int[], string, SlotConfig> config = (weights, symbol) => new SlotConfig(Machine(weights, null, Row("WaysPay", true), Row("IndividualReelHeights", "3,3,3"))
+				.Sheet("Rewards", Row("Symbol", "Type", "Count", "RewardType", "Amount"), Row(symbol, "Line", 2, "Credits", 3)).ToStream());
 
-			Spin spin = new HybridIndependentReelMachine(config).Spin(2, user, new SpinOptions());
+			Spin spin = new HybridIndependentReelMachine(config(new[] { 1, 0, 0, 0, 0, 0 }, "A")).Spin(2, user, new SpinOptions());
 
 			Assert.Equal(new[] { 0, 0, 0 }, spin.Result.FinalPositions);
 			var ways = Assert.IsType<WinningWays>(Assert.Single(spin.Result.Winnings));
 			Assert.Equal("A:Line:2", ways.Payout.Key);
 			Assert.Equal(9, ways.Multiplier);
 			Assert.Equal(1000 - 2 + 3 * 2 * 9, user.Credits);
+
+			// A wild's own way counts it once a reel too.
+			spin = new HybridIndependentReelMachine(config(new[] { 0, 0, 0, 0, 1, 0 }, "W")).Spin(2, user, new SpinOptions());
+			Assert.Equal(9, Assert.IsType<WinningWays>(Assert.Single(spin.Result.Winnings)).Multiplier);
 		}
 
 		[Fact]

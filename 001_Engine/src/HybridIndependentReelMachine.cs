@@ -822,7 +822,8 @@ namespace Engine
                 addedBuffs = null;
             }
 
-            return Spin(bet, user, options);
+            // The bet was already multiplied by the user's bet multiplier, which Spin applies again.
+            return Spin(bet / user.BetMultiplier, user, options);
         }
 
         protected MachineSymbols GetEvaluationSymbols(MachineSymbols visibleSymbols)
@@ -830,8 +831,8 @@ namespace Engine
             var result = new MachineSymbols();
             // Reels 2 to 17 are collapsed into one evaluation reel made of their middle symbols.
             // That reel is appended at index 2 once reel 17 is reached, and the reels after 17
-            // follow at indices 3 and up. Scatter matches on index 2 are mapped back to reels 2 to
-            // 17 further down.
+            // follow at indices 3 and up. Scatter matches are mapped back to reels 2 to 17 and 18
+            // and up further down.
             var startIdx = 2;
             var endIdx = 17;
             var reelIdx = 0;
@@ -1016,6 +1017,11 @@ namespace Engine
                         match.x = 2 + match.y;
                         match.y = 0;
                     }
+                    // and those of the reels after them, at 3 and up, to reels 18 and up
+                    else if (match.x > 2)
+                    {
+                        match.x += 15;
+                    }
                 }
                 List<Point2> matchPoints = matches.Select(s => new Point2(s.x, s.y)).ToList();
                 results.Winnings.Add(new WinningScatter
@@ -1119,7 +1125,12 @@ namespace Engine
                 {
                     return -1;
                 }
-                return 1;
+                if (b.Payout.RewardType == "Credits")
+                {
+                    return 1;
+                }
+                // Other reward types are grouped by name, so the order holds both ways
+                return string.CompareOrdinal(a.Payout.RewardType, b.Payout.RewardType);
             });
 
             results.FinalPositions = finalReelPositions;
@@ -1210,16 +1221,17 @@ namespace Engine
                                     }
                                 }
                             }
-                            // Each wild name found on reel j adds its own count. Example: symbol A
-                            // appears twice on reel 0, and reel 1 holds one A and two wilds. A's
-                            // multiplier becomes 2 × (1 + 2) = 6 and its reelCount becomes 2.
+                            // Each other wild name found on reel j adds its own count. Example:
+                            // symbol A appears twice on reel 0, and reel 1 holds one A and two
+                            // wilds. A's multiplier becomes 2 × (1 + 2) = 6 and its reelCount
+                            // becomes 2.
                             multiplier11 = asfd.multiplier;
                         }
                         foreach (Symbol wildSym in wildSymbols)
                         {
                             SymbolEvalHelper asdf;
                             bool aswild = nextReel.TryGetValue(wildSym.Name, out asdf);
-                            if (aswild)
+                            if (aswild && wildSym.Name != csym.Key)
                             {
                                 //find all symbols of this time and to list for this reel                                
                                 for (int m = 0; m <= j; m++)

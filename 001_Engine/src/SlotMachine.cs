@@ -136,9 +136,12 @@ namespace Engine
                     return true;
             }
 
-            if (config.ScalingBet && r.Count < bet)
+            // Spin charges the bet times the user's bet multiplier, plus the ante outside
+            // free-spin and bonus machines.
+            double ante = Config.MachineCategory == MachineConfig.MACHINE_TYPE_FREE_SPIN || Config.MachineCategory == MachineConfig.MACHINE_TYPE_BONUS ? 0 : user.AnteAmount;
+            if (config.ScalingBet && r.Count < bet * user.BetMultiplier + ante)
                 return false;
-            if (!config.ScalingBet && r.Count < 1)
+            if (!config.ScalingBet && r.Count < 1 + ante)
                 return false;
             return true;
         }
@@ -221,12 +224,13 @@ namespace Engine
                 targetReelPositions = targetResult.GetReelPositions();
             }
 
-            if (options.FinalPositionsOverride != null && options.FinalPositionsOverride.Count > 0)
+            List<int> finalPositionsOverride = options.FinalPositionsOverride;
+            if (finalPositionsOverride != null && finalPositionsOverride.Count > 0)
             {
                 // Shift from centre-row positions to top-row stops before the reel loop reads
-                // them. It runs on every spin where the list is not empty, including retries that
-                // reuse the same options.
-                options.FinalPositionsOverride = OffsetToCenter(options.FinalPositionsOverride);
+                // them. The options keep the centre-row positions, so a retry that reuses them
+                // stops on the same rows.
+                finalPositionsOverride = OffsetToCenter(finalPositionsOverride);
             }
 
             int currentForcedPositionIndex = 0;
@@ -239,11 +243,11 @@ namespace Engine
                     // is the index of the current reel.
                     index = targetReelPositions[stopCounts.Count];
                 }
-                else if (options.FinalPositionsOverride != null)
+                else if (finalPositionsOverride != null)
                 {
-                    if (options.FinalPositionsOverride.Count > 0)
+                    if (finalPositionsOverride.Count > 0)
                     {
-                        index = options.FinalPositionsOverride[currentForcedPositionIndex];
+                        index = finalPositionsOverride[currentForcedPositionIndex];
                         currentForcedPositionIndex++;
                     }
                 }
@@ -1382,7 +1386,8 @@ namespace Engine
                 addedBuffs = null;
             }
 
-            return Spin(bet, user, options);
+            // The bet was already multiplied by the user's bet multiplier, which Spin applies again.
+            return Spin(bet / user.BetMultiplier, user, options);
         }
 
         protected virtual SpinResult CalculateResultsForLayout(MachineSymbols visibleSymbols, User user, List<int> finalReelPositions)
