@@ -163,9 +163,9 @@ namespace Tests
 			// Two contenders who never move by themselves; a win of 10 is big and moves the chosen
 			// one 4. The finish is at 10, first place pays 10 bets; the small and medium rewards lie
 			// past it.
-			SlotMachine machine = NewMachine(LineA(Row("BigWinThreshold", 10)).Sheet("Racing",
-				Row("Contenders", "MoveMin", "MoveMax", "MaxSeparation", "BoostMin", "BoostMax", "SmallMin", "SmallMax", "SmallFrequency",
-					"MediumMin", "MediumMax", "MediumFrequency", "First", "Second", "Third", "Variance", "Finish", "Overlap", "LeastSpins"),
+			object[] header = Row("Contenders", "MoveMin", "MoveMax", "MaxSeparation", "BoostMin", "BoostMax", "SmallMin", "SmallMax", "SmallFrequency",
+				"MediumMin", "MediumMax", "MediumFrequency", "First", "Second", "Third", "Variance", "Finish", "Overlap", "LeastSpins");
+			SlotMachine machine = NewMachine(LineA(Row("BigWinThreshold", 10)).Sheet("Racing", header,
 				Row(2, 0, 1, 100, 4, 4, 0, 0, 5, 0, 0, 5, 10, 5, 2, 0, 10, true, 1)));
 			var race = machine.GetFeature<RacingFeature>();
 
@@ -182,6 +182,18 @@ namespace Tests
 
 			machine.Spin(2, user, Stops(0, 0, 0));
 			Assert.Equal(new[] { 4, 0 }, race.RacingContenders.Select(c => c.CurrentDistance));
+
+			// Four contenders who each move 2 a spin to the finish at 4, the last chosen: the first
+			// three finish ahead of it, and the race ends unpaid.
+			machine = NewMachine(LineA(Row("BigWinThreshold", 10)).Sheet("Racing", header, Row(4, 2, 3, 100, 0, 0, 0, 0, 5, 0, 0, 5, 10, 5, 2, 0, 4, true, 1)));
+			race = machine.GetFeature<RacingFeature>();
+			race.ChooseContender(3);
+			machine.Spin(2, user, Stops(1, 2, 1));
+			spin = machine.Spin(2, user, Stops(1, 2, 1));
+			Assert.True(race.GoalReached);
+			Assert.Equal((3, 0.0), (race.ChosenContender.Placement, spin.GetCreditsAwarded()));
+			machine.Spin(2, user, Stops(1, 2, 1));
+			Assert.Equal(new[] { 2, 2, 2, 2 }, race.RacingContenders.Select(c => c.CurrentDistance));
 		}
 
 		[Fact]

@@ -18,7 +18,7 @@ namespace Engine
 		public RacingFeature (SlotConfig config)
 		{
 			this.SlotConfig = config;
-			RandSeed = new Random();
+			RandSeed = RandSeed ?? new Random();
 			// A single static seed source feeds each instance, so features created close together
 			// do not share a time-based seed.
 			Rand = new Random(RandSeed.Next());
@@ -98,6 +98,13 @@ namespace Engine
 			{
 				RewardPlayerWithGoalPrize(result, playerEndPlacement, user);
 			}
+			else if(GetLeadingContender().CurrentDistance >= CurrentRacingConfig.FinishLineDistance)
+			{
+				// The leader finished with the chosen contender outside the top three: the race
+				// ends unplaced and unpaid.
+				ChosenContender.Placement = NumOfWinners;
+				GoalReached = true;
+			}
 		}
 
 		public RacingContender GetLeadingContender()
@@ -112,10 +119,11 @@ namespace Engine
 			IncreaseContenderMovesBasedOnBigWinBoost(result);
 
 			/// This needs to always be the last call in this method
-			if(!AdjustContenderMaxSeparationDistance())
+			if(!AdjustContenderMaxSeparationDistance() && CurrentRacingConfig.MoveMax - CurrentRacingConfig.MoveMin > 1)
 			{
 				// Each retry adds a full set of moves again; it stops only once the distance gaps
-				// differ from the previous spin's gaps.
+				// differ from the previous spin's gaps. A move range of one value moves every
+				// contender alike, so the gaps could never change and there is no retry.
 				CalculateContenderMoves(result);
 			}
 		}
@@ -393,15 +401,14 @@ namespace Engine
 			// The upper bound is exclusive, giving a multiplier from base minus variance up to
 			// base plus variance minus 1.
 			rewardMultiplier = Rand.Next(rewardMin, rewardMax);
+			// The race ends, and the next stage loads on the next spin, once the chosen contender
+			// places; the prize is paid only when it is positive and the bet resource is credits.
+			GoalReached = true;
+			ChosenContender.Placement = playerPlacement;
 			
 			if(rewardMultiplier > 0 && this.SlotConfig.BetResource == "Credits")
 			{
 				double rewardAmount = rewardMultiplier * user.BetAmount;
-				// The race ends, and the next stage loads on the next spin, only when a positive
-				// credit prize is paid.
-				GoalReached = true;
-
-				ChosenContender.Placement = playerPlacement;
 				ChosenContender.PlacementRewardAmount = rewardAmount;
 
 				RewardUser(result, rewardAmount, rewardMultiplier, user);
