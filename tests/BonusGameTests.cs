@@ -240,6 +240,8 @@ namespace Tests
 
 			Assert.Equal(first.Select(r => r.Name + r.Count), second.Select(r => r.Name + r.Count));
 			Assert.Equal((firstRest.Count, 10), (secondRest.Count, first.Count + firstRest.Count));
+			// Row 1's credit pick of 4 bets, always taken, at a bet of a billion.
+			Assert.Contains(4e9, Pyramid().BuildWinnings(NewUser(), 1e9, out _).Select(r => r.Count));
 		}
 
 		[Fact]

@@ -177,7 +177,7 @@ namespace Engine
                         throw new Exception(string.Format("In HybridIndependentReelMachine:GetVisibleSymbols, " +
                             "the index to the symbol in the held reel is bad! " +
                             "Index: {0}; WinningHeldSymbol: {1}; item 0: {2}; current reel is: {3}; reel we're looking for: {4}",
-                            stopIndex, options.WinningHeldSymbol, layout[currentReelNum].Symbol.Name, currentReelNum, reelToForce));
+                            stopIndex, options.WinningHeldSymbol, layout[0].Symbol.Name, currentReelNum, reelToForce));
                     }
                 }
                 else

@@ -145,9 +145,13 @@ namespace Engine
                     type = MachineConfig.PeekType(fileStream);
                 }
 
-                // This second stream is not wrapped in a using block here; its lifetime is left to
-                // the config being built.
-                bonusConfig = CreateBonusConfigBasedOnType(type, File.Open(tempPath, FileMode.Open, FileAccess.Read));
+                // The configs read all they need while they are built, so the copy is closed and
+                // deleted once they are.
+                using (FileStream configStream = File.Open(tempPath, FileMode.Open, FileAccess.Read))
+                {
+                    bonusConfig = CreateBonusConfigBasedOnType(type, configStream);
+                }
+                File.Delete(tempPath);
 
                 if (type != null && bonusConfig == null)
                 {

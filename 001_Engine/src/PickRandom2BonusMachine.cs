@@ -119,7 +119,7 @@ namespace Engine
           Double totalWon = 0;
           foreach (Resource r in wonResourcesList)
           {
-            if (r.Name == "Credits")
+            if (Util.EqualsIgnoreCase(r.Name, "Credits"))
             {
               totalWon += r.Count;
             }

@@ -190,7 +190,7 @@ namespace Engine
 			else if(value >= 1000) {
 				multiple = 1000;
 			}
-			return ((int)(value / multiple)) * multiple;
+			return ((long)(value / multiple)) * multiple;
 		}
 		
 		/// <summary>
