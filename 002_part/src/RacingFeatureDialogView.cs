@@ -129,6 +129,10 @@ public class RacingFeatureDialogView : MonoBehaviour
                     GoalPlace3rd.SetActive(true);
                     GoalWinPlacementTxt.text = "3rd";
                     break;
+                default:
+                    // Unplaced: no trophy, and no placement left from an earlier race.
+                    GoalWinPlacementTxt.text = string.Empty;
+                    break;
             }
 
             //rollup credit

@@ -285,7 +285,7 @@ public class SimplePickRandom2Machine : SimpleMachineFeature
         List<Resource> tmpNonWinnings = new List<Resource>( NonWinnings );
         tmpNonWinnings.Shuffle();
         // Get all the Credits
-        List<Resource> nonWinAmount = tmpNonWinnings.FindAll( ( r ) => { return r.Name == "Credits"; } );
+        List<Resource> nonWinAmount = tmpNonWinnings.FindAll( ( r ) => { return ResourceIsCredits( r ); } );
         int i = 0;
         // Only items still active, meaning unpicked, get a reveal, assigned in shuffled order.
         // Once the non-winnings run out, later items take entries from the credits subset,
