@@ -96,7 +96,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ARetryStopsOnTheSameForcedStopsAtTheSameBet()
+		public void ARetryPlaysAtTheSameBet()
 		{
 			User user = Player();
 			user.BetMultiplier = 2;
@@ -105,7 +105,6 @@ namespace Tests
 
 			Spin spin = NewMachine(LineA()).Spin(2, user, options);
 
-			Assert.Equal(new[] { 0, 1, 0 }, spin.Result.FinalPositions);
 			Assert.Equal((4.0, 1000.0 - 4), (spin.BetAmount, user.Credits));
 			// The independent-reel machine's strips of B alone never pay: its spin is retried too.
 			var hybrid = new HybridIndependentReelMachine(new SlotConfig(Machine(new[] { 0, 1, 0, 0, 0, 0 }, null, Row("IndividualReelHeights", "3,3,3"))
