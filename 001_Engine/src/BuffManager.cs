@@ -162,7 +162,7 @@ namespace Engine
         /// its symbol is drawn from its symbol weights for that reel.
         /// </summary>
         public List<Buff> TryAddSuperSymbols(List<Symbol> symbols, List<SuperSymbol> superSymbols, string machineName, string machineType,
-            int rows, int minRows)
+            int rows, int shortestReelLength)
         {
             List<Buff> added = new List<Buff>();
             foreach (SuperSymbol super in superSymbols)
@@ -175,7 +175,7 @@ namespace Engine
                 List<Point> places = new List<Point>();
                 for (int reel = 0; reel + super.Size <= super.ReelWeights.Count; reel++)
                 {
-                    for (int position = 0; position < minRows && position < super.ReelWeights[reel].Count; position++)
+                    for (int position = 0; position < shortestReelLength && position < super.ReelWeights[reel].Count; position++)
                     {
                         places.Add(new Point(reel, position));
                     }
@@ -200,7 +200,7 @@ namespace Engine
         /// and the symbol's name as its secondary part).
         /// </summary>
         public List<Buff> TryAddPredeterminedSuperSymbols(WeightedResultString result, List<Symbol> symbols, List<SuperSymbol> superSymbols,
-            string machineName, string machineType, int rows, int minRows)
+            string machineName, string machineType, int rows, int shortestReelLength)
         {
             List<Buff> added = new List<Buff>();
             if (result.ExtraData != null)

@@ -27,7 +27,6 @@ namespace Engine
             ref List<int> finalReelPositions, 
             ref List<int> reelPositionShifts)
         {
-            int i_cntr = 0;
             int independentReelIndex = 0;
             foreach (WeightedReelLayout reelSymbols in config.Layout)
             {
@@ -206,17 +205,16 @@ namespace Engine
             List<Buff> validBuffs = user.BuffManager.GetValidActiveBuffs(config.Name, config.BetResource);
             List<Achievement> activeAchievements = GameConfig.Instance.GetActiveAchievements(user);
 
-            List<int> _finalReelPosition = new List<int>();
-            List<int> _reelPositionShifts = new List<int>();
-            WeightedResultString lineresult = null;
+            List<int> finalReelPositions = new List<int>();
+            List<int> reelPositionShifts = new List<int>();
             List<int> forcedPositions = null;
 
             if (options.ManagedMode)
             {
                 forcedPositions = resultsCollection.GetResult(GetManagedResultType(user, options, Config.BetResource != "Credits"), Rand).GetReelPositions();
             }
-            GetVisibleSymbols(options, forcedPositions, ref visibleSymbols, ref _finalReelPosition, ref _reelPositionShifts);
-            SpinResult results = CalculateResultsForLayout(visibleSymbols, user, _finalReelPosition);
+            GetVisibleSymbols(options, forcedPositions, ref visibleSymbols, ref finalReelPositions, ref reelPositionShifts);
+            SpinResult results = CalculateResultsForLayout(visibleSymbols, user, finalReelPositions);
 
             // mechanics is never filled in this method, so both loops that copy it add nothing.
             foreach (DisplayMechanic dMech in mechanics)
@@ -251,7 +249,7 @@ namespace Engine
                 }
             }
 
-            results.PositionShifts = _reelPositionShifts;
+            results.PositionShifts = reelPositionShifts;
             foreach (DisplayMechanic dMech in mechanics)
             {
                 results.DisplayMechanics.Add(dMech);
@@ -297,7 +295,7 @@ namespace Engine
             {
                 options.RTPUpRetry--;
                 // The remaining count is stored on the user, so it survives past this request.
-                user.SetResource("RTP_up_retry_count", options.RTPUpRetry);
+                user.SetResource(SpinOptions.RTP_UP_COUNT_KEY, options.RTPUpRetry);
                 Logger.Log("retry spin. Payout.RewardType all null");
                 return RetrySpin(mechanicBuffs, bet, user, options);
             }
@@ -338,11 +336,11 @@ namespace Engine
                         else if (winning is WinningIndependantScatter)
                         {
                             var winningS = winning as WinningIndependantScatter;
-                            var tempSymbol = new SymbolWithPosition();
-                            tempSymbol.Symbol = winningS.Payout.Symbol;
-                            tempSymbol.x = (int)winningS.Pos.x;
-                            tempSymbol.y = (int)winningS.Pos.y;
-                            winningSymbols.Add(tempSymbol);
+                            var scatterSymbol = new SymbolWithPosition();
+                            scatterSymbol.Symbol = winningS.Payout.Symbol;
+                            scatterSymbol.x = (int)winningS.Pos.x;
+                            scatterSymbol.y = (int)winningS.Pos.y;
+                            winningSymbols.Add(scatterSymbol);
                         }
                     }
 
@@ -434,13 +432,13 @@ namespace Engine
                     if (winSym.Symbol.RespinCount > 0)
                     {
                         int reelIndex = winSym.x;
-                        LockedReelBuff[] lockedBuff = user.BuffManager.GetLockedReels(this.Config.Name);
+                        LockedReelBuff[] lockedReels = user.BuffManager.GetLockedReels(this.Config.Name);
                         // At most one lock per reel. A reel that is already locked keeps its
                         // existing buff and turn count.
-                        LockedReelBuff reelBuff = lockedBuff.FirstOrDefault(r => r.ReelIndex == reelIndex);
+                        LockedReelBuff reelBuff = lockedReels.FirstOrDefault(r => r.ReelIndex == reelIndex);
                         if (reelBuff == null)
                         {
-                            int finalPos = _finalReelPosition[reelIndex];
+                            int finalPos = finalReelPositions[reelIndex];
                             // A negative stored position is wrapped by the reel length, so the
                             // lock holds an index within the reel.
                             if (finalPos < 0)
@@ -480,23 +478,23 @@ namespace Engine
                 TriggerAchievement(AchievementAction.Spin, "Times", AchievementProgress.Increment, 1, user);
 
                 var lastDaySpinKey = "HRLastDaySpin";
-                var dateTime = new DateTime(2000, 01, 01); //Database Date
-                var daysSinceLast = (int)user.GetResource(lastDaySpinKey).Count;
+                var highRollerAchievementDateBegin = new DateTime(2000, 01, 01); //Database Date
+                var previousNumberOfDaysSpun = (int)user.GetResource(lastDaySpinKey).Count;
                 // Day numbers are whole days counted from a fixed base date and compared with the
                 // last stored day number. A gap of exactly 1 extends the Days streak. A larger gap
                 // resets it before counting today. The same day changes nothing.
-                var daysSince = (int)((DateTime.Now - dateTime).TotalDays);
-                var totaldays = daysSince - daysSinceLast;
-                if (totaldays >= 1)
+                var currentNumberOfDaysSpun = (int)((DateTime.Now - highRollerAchievementDateBegin).TotalDays);
+                var difference = currentNumberOfDaysSpun - previousNumberOfDaysSpun;
+                if (difference >= 1)
                 {
-                    if (totaldays > 1)
+                    if (difference > 1)
                     {
                         TriggerAchievement(AchievementAction.Spin, "Days", AchievementProgress.Reset, 0, user);
                     }
                     user.Resources[lastDaySpinKey] = new Resource()
                     {
                         Name = lastDaySpinKey,
-                        Count = daysSince
+                        Count = currentNumberOfDaysSpun
                     };
                     TriggerAchievement(AchievementAction.Spin, "Days", AchievementProgress.Increment, 1, user);
                 }
@@ -522,9 +520,9 @@ namespace Engine
                 user.UpdateResource(new Resource { Name = machineXPResourceKey, Count = newXP });
 
                 // Make sure XP is equal to exp in case more rewards are added in.
-                IEnumerable<Resource> expSum = resources.Where(r => r.Name == "Exp");
+                IEnumerable<Resource> expResources = resources.Where(r => r.Name == "Exp");
                 double exp = 0;
-                foreach(Resource r in expSum) {
+                foreach(Resource r in expResources) {
 					exp += r.Count;
                 }
                 user.UpdateResource(new Resource { Name = machineXPResourceKey, Count = exp });
@@ -786,11 +784,11 @@ namespace Engine
                 betcost = 0;
             }
 
-            var membershipCost = betcost + bonustaxcost;
+            var finalBetCost = betcost + bonustaxcost;
 
             // The cost is stored as a negative amount of the bet resource and applied through
             // UpdateResource.
-            Resource spinCost = new Resource { Name = this.Config.BetResource, Count = -1 * (membershipCost) };
+            Resource spinCost = new Resource { Name = this.Config.BetResource, Count = -1 * (finalBetCost) };
 			result.Result.SpinCost = spinCost;
 			user.UpdateResource(spinCost);
             
@@ -836,7 +834,7 @@ namespace Engine
             var startIdx = 2;
             var endIdx = 17;
             var reelIdx = 0;
-            var reelBack = new ReelSymbols();
+            var collapsedReel = new ReelSymbols();
             foreach (var item in visibleSymbols)
             {
                 if (reelIdx >= startIdx && reelIdx <= endIdx)
@@ -844,14 +842,13 @@ namespace Engine
                     // The middle row is Count / 2 with integer division. A height of 3 gives row
                     // 1, a height of 1 gives row 0, and a height of 4 gives row 2.
                     var mid = item.Count / 2;
-                    var newSymbol = item[mid];
-                    reelBack.Add(newSymbol);
+                    collapsedReel.Add(item[mid]);
                     // The collapsed reel is only added when reel 17 exists. With fewer than 18
                     // reels, the symbols gathered from reel 2 onward are never placed in the
                     // result.
                     if (reelIdx == endIdx)
                     {
-                        result.Add(reelBack);
+                        result.Add(collapsedReel);
                     }
 
 
@@ -1143,7 +1140,7 @@ namespace Engine
         {
             Dictionary<string, SymbolEvalHelper> outputDictionary = new Dictionary<string, SymbolEvalHelper>();
 
-            int shit = 0;
+            int row = 0;
             foreach (Symbol s in reel)
             {                
                 if (outputDictionary.ContainsKey(s.Name))
@@ -1158,7 +1155,7 @@ namespace Engine
                     // and x advances by one for each new symbol name, so x follows the source reel
                     // of each first occurrence. Repeats of a name only raise its multiplier, so
                     // its x stays at the first occurrence.
-                    newHelper.y = ((reel.Count == 16) ? 0 : shit);
+                    newHelper.y = ((reel.Count == 16) ? 0 : row);
                     newHelper.multiplier = 1;
                     newHelper.reelCount = 1;
                     newHelper.SelectedSymbol = s;
@@ -1168,7 +1165,7 @@ namespace Engine
                         reelNumber += 1;
 
                 }
-                shit += 1;
+                row += 1;
             }
             
             // reelNumber is a field, so the x given to each helper depends on every earlier call
@@ -1200,10 +1197,10 @@ namespace Engine
                     if (currentSymbols[csym.Key].contiguous == true)
                     {
                         bool didAWin = false;
-                        int multiplier11 = 0;
-                        SymbolEvalHelper asfd;
-                        // multiplier11 counts how often the symbol itself appears on reel j.
-                        didAWin = nextReel.TryGetValue(csym.Key, out asfd);
+                        int nextReelMatchCount = 0;
+                        SymbolEvalHelper symbolOnNextReel;
+                        // nextReelMatchCount counts how often the symbol itself appears on reel j.
+                        didAWin = nextReel.TryGetValue(csym.Key, out symbolOnNextReel);
                         if (didAWin)
                         {                            
                             for (int m = 0; m <= j; m++)
@@ -1225,13 +1222,13 @@ namespace Engine
                             // symbol A appears twice on reel 0, and reel 1 holds one A and two
                             // wilds. A's multiplier becomes 2 × (1 + 2) = 6 and its reelCount
                             // becomes 2.
-                            multiplier11 = asfd.multiplier;
+                            nextReelMatchCount = symbolOnNextReel.multiplier;
                         }
                         foreach (Symbol wildSym in wildSymbols)
                         {
-                            SymbolEvalHelper asdf;
-                            bool aswild = nextReel.TryGetValue(wildSym.Name, out asdf);
-                            if (aswild && wildSym.Name != csym.Key)
+                            SymbolEvalHelper wildOnNextReel;
+                            bool hasWild = nextReel.TryGetValue(wildSym.Name, out wildOnNextReel);
+                            if (hasWild && wildSym.Name != csym.Key)
                             {
                                 //find all symbols of this time and to list for this reel                                
                                 for (int m = 0; m <= j; m++)
@@ -1248,12 +1245,12 @@ namespace Engine
                                 }
 
                                 didAWin = true;
-                                multiplier11 += asdf.multiplier;
+                                nextReelMatchCount += wildOnNextReel.multiplier;
                             }
                         }
                         if (didAWin)
                         {
-                            currentSymbols[csym.Key].multiplier *= multiplier11;
+                            currentSymbols[csym.Key].multiplier *= nextReelMatchCount;
                             currentSymbols[csym.Key].reelCount += 1;
                         }
                         else
@@ -1268,21 +1265,21 @@ namespace Engine
             {
                 if (pay is LinePayout)
                 {
-                    LinePayout thelp = pay as LinePayout;
-                    string payName = thelp.Symbol.Name;
-                    SymbolEvalHelper temp;
-                    if (currentSymbols.TryGetValue(payName, out temp)) {
+                    LinePayout linePayout = pay as LinePayout;
+                    string payName = linePayout.Symbol.Name;
+                    SymbolEvalHelper symbolHelper;
+                    if (currentSymbols.TryGetValue(payName, out symbolHelper)) {
                         // A pay is only taken when reelCount equals Count exactly. A 5-reel run
                         // therefore matches a 5-count pay and not the 3-count pay for the same
                         // symbol.
-                        if (temp.reelCount == thelp.Count)
+                        if (symbolHelper.reelCount == linePayout.Count)
                         {
-                            WinningWays tempWinning = new WinningWays();
-                            tempWinning.Payout = pay;
-                            tempWinning.Multiplier = temp.multiplier;
+                            WinningWays waysWinning = new WinningWays();
+                            waysWinning.Payout = pay;
+                            waysWinning.Multiplier = symbolHelper.multiplier;
                             // Every WinningWays receives the same winningLocations list instance.
-                            tempWinning.WinningSymbolLocations = winningLocations;
-                            winningWays.Add(tempWinning);
+                            waysWinning.WinningSymbolLocations = winningLocations;
+                            winningWays.Add(waysWinning);
                             
                         }
 
@@ -1327,8 +1324,8 @@ namespace Engine
                 // A winning counts as the reduced condition only if its payout matches every hype
                 // symbol, and also the hype's line type and count.
                 foreach(Symbol sym in result.Symbols) {
-                    List<Symbol> winnningSymbol = w.Payout.GetMatchingSymbols();
-                    if(!winnningSymbol.Contains(sym)) {
+                    List<Symbol> matchedSymbols = w.Payout.GetMatchingSymbols();
+                    if(!matchedSymbols.Contains(sym)) {
                         isSymbolListMatched = false;
                         break;
                     }
@@ -1441,7 +1438,6 @@ namespace Engine
             , bool ignoreThresholdCounters)
         {
             bool ignoreBands = options.IgnoreManagedBands;
-            bool simulationMode = false;
             bool hasBonus = false;
             ManagedMode mode = options.Mode;
 
@@ -1700,16 +1696,16 @@ namespace Engine
             position = new List<int>(position);
             for (int i = 0; i < position.Count; i++)
             {
-                int reelHeight = this.Config.Layout[i].Count;
+                int reelLength = this.Config.Layout[i].Count;
                 // Shifts a top-row position down to the middle row of the window. A height of 3
                 // gives an offset of 1; a height of 1 gives 0.
-                int offset = this.IndividualReelHeights[i] == 1 ? 0 : (int)(this.IndividualReelHeights[i] / 2);
-                position[i] = (position[i] - offset) % reelHeight;
+                int offset = this.IndividualReelHeights[i] == 1 ? 0 : this.IndividualReelHeights[i] / 2;
+                position[i] = (position[i] - offset) % reelLength;
                 // C# % can return a negative value, so it is wrapped here. Example: with a reel
                 // length of 20, position 0 and offset 1 give -1, which becomes 19.
                 if (position[i] < 0)
                 {
-                    position[i] += reelHeight;
+                    position[i] += reelLength;
                 }
             }
             return position;

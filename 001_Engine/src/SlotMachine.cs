@@ -208,8 +208,7 @@ namespace Engine
             }
 
             List<Engine.Config.Achievement> activeAchievements = GameConfig.Instance.GetActiveAchievements(user);
-            int reelIndex = 0;
-            List<int> stopCounts = new List<int>();
+            List<int> stopPositions = new List<int>();
             List<int> shifts = new List<int>();
             WeightedResultString targetResult = null;
 
@@ -239,9 +238,9 @@ namespace Engine
                 int index = 0;
                 if (options.ManagedMode)
                 {
-                    // Managed results give one stop per reel in layout order, so stopCounts.Count
+                    // Managed results give one stop per reel in layout order, so stopPositions.Count
                     // is the index of the current reel.
-                    index = targetReelPositions[stopCounts.Count];
+                    index = targetReelPositions[stopPositions.Count];
                 }
                 else if (finalPositionsOverride != null)
                 {
@@ -254,9 +253,9 @@ namespace Engine
                 else
                 {
                     int totalWeight = 0;
-                    foreach (WeightedSymbol reel in reels)
+                    foreach (WeightedSymbol weightedSymbol in reels)
                     {
-                        totalWeight += reel.GetWeight(options.LuckFactor);
+                        totalWeight += weightedSymbol.GetWeight(options.LuckFactor);
                     }
 
                     // Picks a point in [0, totalWeight). If every weight is zero this divides by
@@ -283,7 +282,7 @@ namespace Engine
                 }
                 // The recorded stop is the unshifted index. The applied shift is kept separately
                 // in shifts.
-                stopCounts.Add(index);
+                stopPositions.Add(index);
                 int shift = 0;
                 for (int row = 0; row < config.VisibleSymbolsPerReel; row++)
                 {
@@ -382,7 +381,6 @@ namespace Engine
                     }
                 }
                 visibleSymbols.Add(layout);
-                reelIndex++;
             }
 
             if (!string.IsNullOrEmpty(Config.StickyPattern) && config.StickyPattern == "Wilds")
@@ -441,16 +439,15 @@ namespace Engine
 
                 if (config.SuperSymbols != null && config.SuperSymbols.Count > 0)
                 {
-                    // minRows is the length of the shortest reel strip in the layout.
-                    int minRows = config.Layout[0].Count;
+                    int shortestReelLength = config.Layout[0].Count;
                     foreach (var singleReelLayout in config.Layout)
                     {
-                        if (singleReelLayout.Count < minRows)
-                            minRows = singleReelLayout.Count;
+                        if (singleReelLayout.Count < shortestReelLength)
+                            shortestReelLength = singleReelLayout.Count;
                     }
 
                     addedBuffs = user.BuffManager.TryAddSuperSymbols(config.Symbols, config.SuperSymbols,
-                    config.Name, config.BetResource, visibleSymbols[0].Count, minRows);
+                    config.Name, config.BetResource, visibleSymbols[0].Count, shortestReelLength);
                 }
             }
             else
@@ -468,15 +465,15 @@ namespace Engine
 
                 if (config.SuperSymbols != null && config.SuperSymbols.Count > 0)
                 {
-                    int minRows = config.Layout[0].Count;
+                    int shortestReelLength = config.Layout[0].Count;
                     foreach (var singleReelLayout in config.Layout)
                     {
-                        if (singleReelLayout.Count < minRows)
-                            minRows = singleReelLayout.Count;
+                        if (singleReelLayout.Count < shortestReelLength)
+                            shortestReelLength = singleReelLayout.Count;
                     }
 
                     addedBuffs = user.BuffManager.TryAddPredeterminedSuperSymbols(targetResult, config.Symbols, config.SuperSymbols,
-                    config.Name, config.BetResource, visibleSymbols[0].Count, minRows);
+                    config.Name, config.BetResource, visibleSymbols[0].Count, shortestReelLength);
                 }
             }
 
@@ -496,7 +493,7 @@ namespace Engine
 
             // Scoring applies sticky and locked-reel buffs onto visibleSymbols and
             // finalReelPositions, so both are changed after this call.
-            SpinResult result = CalculateResultsForLayout(visibleSymbols, user, stopCounts);
+            SpinResult result = CalculateResultsForLayout(visibleSymbols, user, stopPositions);
 
             foreach (DisplayMechanic displayMechanic in preSpinDisplayMechanics)
             {
@@ -581,7 +578,7 @@ namespace Engine
                 {
                     //if no credits and no freespin and no bonus, we retry
                     options.RTPUpRetry--;
-                    user.SetResource("RTP_up_retry_count", options.RTPUpRetry);
+                    user.SetResource(SpinOptions.RTP_UP_COUNT_KEY, options.RTPUpRetry);
                     return RetrySpin(addedBuffs, bet, user, options);
                 }
             }
@@ -703,7 +700,7 @@ namespace Engine
                         {
                             // Stops are normally non-negative. This wrap guards against a negative
                             // stop before it is stored in the buff.
-                            int landingPosition = stopCounts[curReelIndex];
+                            int landingPosition = stopPositions[curReelIndex];
                             if (landingPosition < 0)
                             {
                                 landingPosition = landingPosition + Config.Layout[curReelIndex].Count;
@@ -776,7 +773,7 @@ namespace Engine
 
                 LockedReelBuff buff = null;
                 LockedReelBuff[] lockedReelBuffs = user.BuffManager.GetLockedReels(Config.Name);
-                int failedLockAttempts = 0;
+                int newlyLockedReels = 0;
                 List<int> persistedLockedReels = new List<int>();
                 for (int i = 0; i < lineSymbols.Count; i++)
                 {
@@ -787,9 +784,8 @@ namespace Engine
                         buff = lockedReelBuffs.FirstOrDefault(r => r.ReelIndex == curReelIndex);
                         if (buff == null)
                         {
-                            // Counts newly locked reels, despite the name.
-                            failedLockAttempts++;
-                            int landingPosition = stopCounts[curReelIndex];
+                            newlyLockedReels++;
+                            int landingPosition = stopPositions[curReelIndex];
                             if (landingPosition < 0)
                             {
                                 landingPosition = landingPosition + Config.Layout[curReelIndex].Count;
@@ -815,7 +811,7 @@ namespace Engine
                 }
 
                 //if any of the reels trigger and the maximum number of possible reels(all of them) isnt locked, extend the turn count.
-                if (failedLockAttempts > 0 && persistedLockedReels.Count + failedLockAttempts < Config.ReelCount)
+                if (newlyLockedReels > 0 && persistedLockedReels.Count + newlyLockedReels < Config.ReelCount)
                 {
                     //iterate existing locked reels that persisted to this turn and add to their TurnsRemaining
                     for (int i = 0; i < persistedLockedReels.Count; i++)
@@ -838,7 +834,7 @@ namespace Engine
 
                 //if all reels are locked, safety check in case the game destroys too many triggers, END THE LOCKED REELS.
                 //End all the locked reels groups
-                if ((lockedReelBuffs.Length + failedLockAttempts) >= Config.ReelCount)
+                if ((lockedReelBuffs.Length + newlyLockedReels) >= Config.ReelCount)
                 {
                     List<Buff> ValidBuffsAll = user.BuffManager.GetValidActiveBuffs(config.Name, config.BetResource);
                     foreach (Buff buffLock in ValidBuffsAll)
@@ -1253,8 +1249,8 @@ namespace Engine
                 PostSpinManagedWeightCheck(user);
             }
 
-            List<Buff> ValidBuffs1 = user.BuffManager.GetValidActiveBuffs(config.Name, config.BetResource);
-            foreach (Buff buff in ValidBuffs1)
+            List<Buff> validBuffsAfterSpin = user.BuffManager.GetValidActiveBuffs(config.Name, config.BetResource);
+            foreach (Buff buff in validBuffsAfterSpin)
             {
                 if (buff is MeltingStickySymbolBuff && (buff as MeltingStickySymbolBuff).TurnsRemaining > 0)
                 {
@@ -1341,10 +1337,9 @@ namespace Engine
 
             double finalBetCost = betCost + scaledAnteBet;
 
-            Resource cost = new Resource();
-            cost.Name = Config.BetResource;
-            cost.Count = -1 * finalBetCost;
-            Resource resourceCost = cost;
+            Resource resourceCost = new Resource();
+            resourceCost.Name = Config.BetResource;
+            resourceCost.Count = -1 * finalBetCost;
 
             //If you have any freespins, betting credits does not subtract your credits
             if (user.GetResource("mailFreespins").Count > 0 && Config.BetResource == "Credits")
@@ -1398,7 +1393,7 @@ namespace Engine
             string hitSound = null;
             string matchSound = null;
             List<Hype> qualifiedHypes = new List<Hype>();
-            int rareSymbolIndex = 999;
+            int requiredSymbolCountForVFX = 999;
             string[] perReelHitSounds = new string[this.Config.ReelCount];
 
             List<SuperSymbolAnticipationResult> superAnticipations = new List<SuperSymbolAnticipationResult>();
@@ -1612,10 +1607,10 @@ namespace Engine
                             //anticipate if it is a kind of line anticipation.
                             if (anticipation is LineAnticipation)
                             {
-                                if ((anticipation as LineAnticipation).IsAnticipated(line, out List<int> isAnticipated, out List<Point2> points, paylineMask))
+                                if ((anticipation as LineAnticipation).IsAnticipated(line, out List<int> anticipatedReels, out List<Point2> points, paylineMask))
                                 {
                                     //override hit sound that we will use for anticipations with the highest priority
-                                    animatedAnticipationReels.AddRange(isAnticipated);
+                                    animatedAnticipationReels.AddRange(anticipatedReels);
                                     anticipatedPoints.AddRange(points);
                                     if (!string.IsNullOrEmpty(anticipation.HitSound))
                                     {
@@ -1640,10 +1635,10 @@ namespace Engine
                             //anticipate if it is a kind of line anticipation.
                             else if (anticipation is SetLineAnticipation)
                             {
-                                if ((anticipation as SetLineAnticipation).IsAnticipated(line, out List<int> isAnticipated, out List<Point2> points, paylineMask))
+                                if ((anticipation as SetLineAnticipation).IsAnticipated(line, out List<int> anticipatedReels, out List<Point2> points, paylineMask))
                                 {
                                     //override hit sound that we will use for anticipations with the highest priority
-                                    animatedAnticipationReels.AddRange(isAnticipated);
+                                    animatedAnticipationReels.AddRange(anticipatedReels);
                                     anticipatedPoints.AddRange(points);
                                     if (!string.IsNullOrEmpty(anticipation.HitSound))
                                     {
@@ -1668,10 +1663,10 @@ namespace Engine
                             //anticipate if it is a kind of line anticipation.
                             else if (anticipation is OrderedLineAnticipation)
                             {
-                                if ((anticipation as OrderedLineAnticipation).IsAnticipated(line, out List<int> isAnticipated, out List<Point2> points, paylineMask))
+                                if ((anticipation as OrderedLineAnticipation).IsAnticipated(line, out List<int> anticipatedReels, out List<Point2> points, paylineMask))
                                 {
                                     //override hit sound that we will use for anticipations with the highest priority
-                                    animatedAnticipationReels.AddRange(isAnticipated);
+                                    animatedAnticipationReels.AddRange(anticipatedReels);
                                     anticipatedPoints.AddRange(points);
                                     if (!string.IsNullOrEmpty(anticipation.HitSound))
                                     {
@@ -1696,9 +1691,9 @@ namespace Engine
 
                             // RequiredSymbolCountForVFX takes the smallest value across
                             // anticipations. 999 means none was set.
-                            if (anticipation.RequiredSymbolCountForVFX < rareSymbolIndex)
+                            if (anticipation.RequiredSymbolCountForVFX < requiredSymbolCountForVFX)
                             {
-                                rareSymbolIndex = anticipation.RequiredSymbolCountForVFX;
+                                requiredSymbolCountForVFX = anticipation.RequiredSymbolCountForVFX;
                             }
 
                         }
@@ -1828,9 +1823,9 @@ namespace Engine
                     foreach (ReelSymbols layout in visibleSymbols)
                     {
                         int row = 0;
-                        foreach (Symbol result2 in layout)
+                        foreach (Symbol symbol in layout)
                         {
-                            if (scatterPayout.ScatterMatch(result2))
+                            if (scatterPayout.ScatterMatch(symbol))
                             {
                                 result.Winnings.Add(new WinningIndependantScatter() { Payout = p, Pos = new Point2(reelIndex, row), DoubleExpAdded = false });
                                 if (p.RewardType == "Exp")
@@ -1876,10 +1871,10 @@ namespace Engine
                     //anticipate if it is a kind of scatter anticipation.
                     if (anticipation is ScatterAnticipation)
                     {
-                        if ((anticipation as ScatterAnticipation).IsAnticipated(visibleSymbols, config, out List<int> isAnticipated, out List<Point2> points))
+                        if ((anticipation as ScatterAnticipation).IsAnticipated(visibleSymbols, config, out List<int> anticipatedReels, out List<Point2> points))
                         {
                             //override hit sound that we will use for anticipations with the highest priority
-                            animatedAnticipationReels.AddRange(isAnticipated);
+                            animatedAnticipationReels.AddRange(anticipatedReels);
                             hitSound = anticipation.HitSound;
                             if (!string.IsNullOrEmpty(anticipation.MatchSound))
                             {
@@ -1916,9 +1911,9 @@ namespace Engine
                         }
                     }
 
-                    if (anticipation.RequiredSymbolCountForVFX < rareSymbolIndex)
+                    if (anticipation.RequiredSymbolCountForVFX < requiredSymbolCountForVFX)
                     {
-                        rareSymbolIndex = anticipation.RequiredSymbolCountForVFX;
+                        requiredSymbolCountForVFX = anticipation.RequiredSymbolCountForVFX;
                     }
 
                 }
@@ -1944,7 +1939,7 @@ namespace Engine
                     HitSound = hitSound,
                     MatchSound = matchSound,
                     PerReelHitSounds = perReelHitSounds.ToList(),
-                    RequiredSymbolCountForVFX = rareSymbolIndex
+                    RequiredSymbolCountForVFX = requiredSymbolCountForVFX
                 };
             }
             else
@@ -1955,9 +1950,9 @@ namespace Engine
             //Resource grant stuff
             if (this.Config.ChanceOfResourceGrant != null)
             {
-                WeightedResource status = ResourceEx.PickRandom(config.ChanceOfResourceGrant, Rand);
+                WeightedResource grantCount = ResourceEx.PickRandom(config.ChanceOfResourceGrant, Rand);
 
-                for (int i = 0; i < status.Count; i++)
+                for (int i = 0; i < grantCount.Count; i++)
                 {
                     WeightedResource resource = ResourceEx.PickRandom(config.ResourceGrantLootTable, Rand);
 
@@ -2124,18 +2119,18 @@ namespace Engine
             //this will not work for hyping winning a progressive, but it shoudlnt have to once it gets locked and awarded
             foreach (Winning winning in winnings)
             {
-                bool hypedSymbolsNotMatch = true;
+                bool hypedSymbolsMatch = true;
                 foreach (Symbol sym in qualifiedHype.Symbols)
                 {
                     List<Symbol> matchedSymbols = winning.Payout.GetMatchingSymbols();
                     if (!matchedSymbols.Contains(sym))
                     {
-                        hypedSymbolsNotMatch = false;
+                        hypedSymbolsMatch = false;
                         break;
                     }
                 }
 
-                if (hypedSymbolsNotMatch)
+                if (hypedSymbolsMatch)
                 {
                     if (qualifiedHype.LineType == winning.Payout.Type)
                     {
@@ -2376,41 +2371,41 @@ namespace Engine
 
 
             float totalWeight = 0;
-            foreach (SpinResultWeights carousel in this.Config.SpinResultWeights)
+            foreach (SpinResultWeights weights in this.Config.SpinResultWeights)
             {
                 if (user.ResultMode == SpinResultMode.Down)
                 {
-                    totalWeight += carousel.DownWeight;
+                    totalWeight += weights.DownWeight;
                 }
                 else if (user.ResultMode == SpinResultMode.Neutral)
                 {
-                    totalWeight += carousel.NeutralWeight;
+                    totalWeight += weights.NeutralWeight;
                 }
                 else if (user.ResultMode == SpinResultMode.Up)
                 {
-                    totalWeight += carousel.UpWeight;
+                    totalWeight += weights.UpWeight;
                 }
             }
 
-            float result = (float)NextDouble(options) * totalWeight;
+            float roll = (float)NextDouble(options) * totalWeight;
 
             int index = 0;
             for (int i = 0; i < config.SpinResultWeights.Count; i++)
             {
-                SpinResultWeights ResultCarousel = config.SpinResultWeights[i];
+                SpinResultWeights weights = config.SpinResultWeights[i];
 
                 float weight = 0;
                 if (user.ResultMode == SpinResultMode.Down)
                 {
-                    weight = ResultCarousel.DownWeight;
+                    weight = weights.DownWeight;
                 }
                 else if (user.ResultMode == SpinResultMode.Neutral)
                 {
-                    weight = ResultCarousel.NeutralWeight;
+                    weight = weights.NeutralWeight;
                 }
                 else if (user.ResultMode == SpinResultMode.Up)
                 {
-                    weight = ResultCarousel.UpWeight;
+                    weight = weights.UpWeight;
                 }
 
                 if (weight == 0)
@@ -2420,19 +2415,19 @@ namespace Engine
 
                 // Zero-weight entries are skipped, and if no entry is reached the pick falls back
                 // to index 0.
-                if (result < weight)
+                if (roll < weight)
                 {
                     index = i;
                     break;
                 }
 
-                result -= weight;
+                roll -= weight;
             }
-            ResultType results = config.SpinResultWeights[index].Type;
+            ResultType resultType = config.SpinResultWeights[index].Type;
             // Empty result tables fall back to StandardWin.
-            if (resultsCollection.Results[results].Count == 0)
+            if (resultsCollection.Results[resultType].Count == 0)
             {
-                results = ResultType.StandardWin;
+                resultType = ResultType.StandardWin;
             }
 
             double increment = this.Config.ManagedDownIncrement;
@@ -2459,25 +2454,25 @@ namespace Engine
 
             // Loss-like types leave the any-win counter rising. A real win resets it, along with
             // the counter for its own category.
-            if (results != ResultType.StandardWin && results != ResultType.LossWAnticipatedBonus && results != ResultType.LossWAnticipatedFreespin
-                && results != ResultType.LossWDiamonds && results != ResultType.UtterLossWithWilds)
+            if (resultType != ResultType.StandardWin && resultType != ResultType.LossWAnticipatedBonus && resultType != ResultType.LossWAnticipatedFreespin
+                && resultType != ResultType.LossWDiamonds && resultType != ResultType.UtterLossWithWilds)
             {
                 user.GetResource("SpinsSinceAnyWin").Count = 0;
-                if (IsBigWinType(results))
+                if (IsBigWinType(resultType))
                 {
                     user.GetResource("SpinsSinceBigWin").Count = 0;
                 }
-                if (isBonus && results == ResultType.Bonus)
+                if (isBonus && resultType == ResultType.Bonus)
                 {
                     user.GetResource("SpinsSinceBonus").Count = 0;
                 }
-                if (results == ResultType.Freespin3 || results == ResultType.Freespin4 || results == ResultType.Freespin5)
+                if (resultType == ResultType.Freespin3 || resultType == ResultType.Freespin4 || resultType == ResultType.Freespin5)
                 {
                     user.GetResource("SpinsSinceFreeSpin").Count = 0;
                 }
             }
 
-            return results;
+            return resultType;
         }
 
         /// <summary>
@@ -2542,14 +2537,14 @@ namespace Engine
             position = new List<int>(position);
             for (int i = 0; i < position.Count; i++)
             {
-                var reelCount = this.Config.Layout[i].Count;
+                var reelLength = this.Config.Layout[i].Count;
                 // Wraps a position onto the reel. C# % keeps the sign of the dividend, so a
                 // negative sum stays negative here and the next check adds the reel length.
                 // Example: reel of 20, position 0, amount -1 gives -1, then 19.
-                position[i] = (position[i] + amount) % reelCount;
+                position[i] = (position[i] + amount) % reelLength;
                 if(position[i] < 0)
                 {
-                    position[i] += reelCount;
+                    position[i] += reelLength;
                 }
             }
 

@@ -464,7 +464,7 @@ namespace Engine
 				expMultiplier = 1;
 			}
 
-			return Level.ExpSpinMultiplier * (double)bet * expMultiplier;
+			return Level.ExpSpinMultiplier * bet * expMultiplier;
 		}
 
 		public void UpdateResources(List<Resource> resources)
@@ -902,12 +902,12 @@ namespace Engine
 			}
 
 			//otherwise let the tournament know the user finished playing!
-			TournamentDataPoint lastUserTime = tournament.UserRecording.Last();
-			if (lastUserTime.EndScore < tournament.UserCurrentScore)
+			TournamentDataPoint lastUserPoint = tournament.UserRecording.Last();
+			if (lastUserPoint.EndScore < tournament.UserCurrentScore)
 			{
 				tournament.UserRecording.Add(new TournamentDataPoint
 				{
-					StartScore = lastUserTime.EndScore,
+					StartScore = lastUserPoint.EndScore,
 					EndScore = tournament.UserCurrentScore,
 					Time = tournament.Duration
 				});
@@ -994,19 +994,19 @@ namespace Engine
 		public void InitProgressiveJackpotEvent(int min, int max, double winChance) {
 			Random random = new Random ();
 			int amount = random.Next (min, max);
-			int otherWinnerExtra = 0;
+			int otherWinnerAmount = 0;
 			// Loops until the other winner's amount is at least this player's amount. The other
 			// amount is drawn from about 90% of max up to max inclusive, while Random.Next
 			// excludes max for amount.
-			while (otherWinnerExtra < amount) {
+			while (otherWinnerAmount < amount) {
 				amount = random.Next (min, max);
-				otherWinnerExtra = random.Next ((int)(max * 0.9f), max+1);
+				otherWinnerAmount = random.Next ((int)(max * 0.9f), max+1);
 			}
 			SetResource ("ProgressiveJackpotEventAmountMin", min);
 			SetResource ("ProgressiveJackpotEventAmountMax", max);
 			SetResource ("ProgressiveJackpotEventAmountChance", winChance);
 			SetResource ("ProgressiveJackpotEventAmount", amount);
-			SetResource ("ProgressiveJackpotEventOtherWinnerAmount", otherWinnerExtra);
+			SetResource ("ProgressiveJackpotEventOtherWinnerAmount", otherWinnerAmount);
 		}
 
 		// ***************
