@@ -66,8 +66,7 @@ namespace Engine
                         {
                             if (excelReader.GetString(0) == "MachineType")
                             {
-                                string type = excelReader.GetString(1);
-                                return type;
+                                return excelReader.GetString(1);
                             }
                         }
                     }
@@ -93,18 +92,15 @@ namespace Engine
                     {
                         if (excelReader.GetString(0) == "MachineCategory")
                         {
-                            string category = excelReader.GetString(1);
-                            basicFeatureDetails.Category = category;
+                            basicFeatureDetails.Category = excelReader.GetString(1);
                         }
                         else if (excelReader.GetString(0) == "MachineType")
                         {
-                            string type = excelReader.GetString(1);
-                            basicFeatureDetails.Type = type;
+                            basicFeatureDetails.Type = excelReader.GetString(1);
                         }
                         else if (excelReader.GetString(0) == "Name" && excelReader.Name == "Machine")
                         {
-                            string name = excelReader.GetString(1);
-                            basicFeatureDetails.Name = name;
+                            basicFeatureDetails.Name = excelReader.GetString(1);
                         }
                     }
                 }

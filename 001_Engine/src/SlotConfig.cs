@@ -421,7 +421,7 @@ namespace Engine
                             PopulateFlushConfig(excelReader, sheetVariant);
                             break;
                         case "WildBurstOptions":
-                            PopululateBurstOptions(excelReader, sheetVariant);
+                            PopulateBurstOptions(excelReader, sheetVariant);
                             break;
                         case "WildBurstShape":
                             PopulateWildBurstShape(excelReader, sheetVariant);
@@ -656,7 +656,7 @@ namespace Engine
             this.WildBurstShapeVariants.ConfigData.Add(wildBurstShape);
         }
 
-        private void PopululateBurstOptions(IExcelDataReader excelReader, int variant)
+        private void PopulateBurstOptions(IExcelDataReader excelReader, int variant)
         {
             List<WildBurstOption> options = new List<WildBurstOption>();
 
@@ -727,7 +727,7 @@ namespace Engine
                 HiddenReelsData.HiddenReels.Add(new WeightedReelLayout());
             }
 
-            var symbAvailibility = SymbolVariants.Current;
+            var symbols = SymbolVariants.Current;
             
             excelReader.Read();
 
@@ -744,7 +744,7 @@ namespace Engine
                         int subPiecePosition = 0;
                         int totalPieces = 0;
 
-                        Symbol symbol = symbAvailibility.Find(s => s.Name == symbolName);
+                        Symbol symbol = symbols.Find(s => s.Name == symbolName);
                         if (symbol != null)
                         {
                             HiddenReelsData.HiddenReels[reelIndex].Add(new WeightedSymbol() {
@@ -1480,10 +1480,10 @@ namespace Engine
                         throw new Exception(string.Format("Unknown reward payout Type \"{0}\"", excelReader.GetString(1)));
                     }
 
-                    String testString = excelReader.GetString(0);
-                    if(!string.IsNullOrEmpty(testString))
+                    String symbolsRaw = excelReader.GetString(0);
+                    if(!string.IsNullOrEmpty(symbolsRaw))
                     {
-                        String[] allPayoutSymbols = testString.Split(new char[] { ':' });
+                        String[] allPayoutSymbols = symbolsRaw.Split(new char[] { ':' });
 
                         foreach(String symbolName in allPayoutSymbols)
                         {
@@ -1792,10 +1792,10 @@ namespace Engine
                     experiment = excelReader.GetString(4);
                 }
 
-                int varient = 0;
+                int variant = 0;
                 if(excelReader.FieldCount > 5)
                 {
-                    varient = excelReader.GetInt32(5);
+                    variant = excelReader.GetInt32(5);
                 }
 
                 PaytableLayout.Add(new PaytableEntry()
@@ -1805,7 +1805,7 @@ namespace Engine
                     Image  = excelReader.GetString(2),
                     Text   = excelReader.GetString(3),
                     Experiment = experiment,
-                    Variant = varient
+                    Variant = variant
                 });
             }
         }
@@ -1836,8 +1836,8 @@ namespace Engine
                 {
                     if(excelReader.GetInt32(i * 3) > 0 && !String.IsNullOrEmpty(excelReader.GetString((i * 3) + 1)))
                     {
-                        int val = excelReader.GetInt32((i * 3));
-                        int luckVal = excelReader.GetInt32((i * 3) + 1);
+                        int baseWeight = excelReader.GetInt32((i * 3));
+                        int luckyWeight = excelReader.GetInt32((i * 3) + 1);
                         string symbolName = excelReader.GetString((i * 3) + 2);
                         string shiftType = null;
                         int subPiecePosition = 0;
@@ -1862,8 +1862,8 @@ namespace Engine
                             machineLayout[i].Add(new WeightedSymbol()
                             {
                                 Symbol = symbol,
-                                BaseWeight = val,
-                                LuckyWeight = luckVal,
+                                BaseWeight = baseWeight,
+                                LuckyWeight = luckyWeight,
                                 SubPiecePosition = subPiecePosition,
                                 TotalPieces = totalPieces,
                                 ShiftType = shiftType
@@ -2043,8 +2043,7 @@ namespace Engine
                 var levels = new List<double>();
                 for (int i=1; i<excelReader.FieldCount; i++)
                 {
-                    double multi = excelReader.GetDouble(i);
-                    levels.Add(multi);
+                    levels.Add(excelReader.GetDouble(i));
                 }
 
                 SymbolLevels[id] = levels;
@@ -2236,11 +2235,11 @@ namespace Engine
                         throw new NullReferenceException("Couldnt find symbol " + symbolNameRaw + " defined on the MachineProgression tab.");
                     }
 
-                    int config1 = excelReader.GetInt32(1);
-                    float config2 = excelReader.GetFloat(2);
-                    float config3 = excelReader.GetFloat(3);
-                    float config4 = excelReader.GetFloat(4);
-                    float config5 = excelReader.GetFloat(5);
+                    int stage = excelReader.GetInt32(1);
+                    float goal = excelReader.GetFloat(2);
+                    float spinProgress = excelReader.GetFloat(3);
+                    float symbolLandProgress = excelReader.GetFloat(4);
+                    float goalMultiplier = excelReader.GetFloat(5);
                     int trophyCount = excelReader.GetInt32(6);
 
                     List<float> trophyDistribution = new List<float>();
@@ -2259,7 +2258,7 @@ namespace Engine
                         trophyMultipliers.Add(excelReader.GetFloat(trophyMultiplierIndex));
                     }
 
-                    MachineProgressionConfig config = new MachineProgressionConfig(symbolNameRaw, config1, config2, config3, config4, config5, trophyDistribution,trophyMultipliers);
+                    MachineProgressionConfig config = new MachineProgressionConfig(symbolNameRaw, stage, goal, spinProgress, symbolLandProgress, goalMultiplier, trophyDistribution,trophyMultipliers);
 
                     configs.Add(config);
                 }
@@ -2321,15 +2320,15 @@ namespace Engine
 
                 for(int i = 0; i < numJacks; i++)
                 {
-                    int config1 = i * 2 + 4;
-                    int config2 = i * 2 + 5;
+                    int frequencyIndex = i * 2 + 4;
+                    int multiplierIndex = i * 2 + 5;
 
-                    if(excelReader.IsDBNull(config1) || excelReader.IsDBNull(config2))
+                    if(excelReader.IsDBNull(frequencyIndex) || excelReader.IsDBNull(multiplierIndex))
                     {
                         throw new NullReferenceException("You've specified " + numJacks + "# of jackpots but there needs to be a jackpots count and a jackpot multiplier after each one, in that order.");
                     }
-                    jackFrequency.Add(excelReader.GetInt32(config1));
-                    jackMultis.Add(excelReader.GetDouble(config2));
+                    jackFrequency.Add(excelReader.GetInt32(frequencyIndex));
+                    jackMultis.Add(excelReader.GetDouble(multiplierIndex));
                 }
                 configs.Add(new MultiScatterJackpotConfig(machineName, triggerThreshhold, enabled, jackMultis,jackFrequency));
             }
@@ -2347,7 +2346,7 @@ namespace Engine
 
         protected void PopulateRacing(IExcelDataReader excelReader, int variant)
         {
-            List<RacingConfig> config = new List<RacingConfig>();
+            List<RacingConfig> configs = new List<RacingConfig>();
             SymbolVariants.SetVariant(variant);
 
             //Remove header
@@ -2400,11 +2399,11 @@ namespace Engine
                     LeastSpinsBeforeShowingRewardCollect = leastSpinsBeforeShowingRewardCollect
                 };
 
-                config.Add(racingConfig);
+                configs.Add(racingConfig);
 
             }
             if(RacingConfigVariant.ConfigData.Count != variant) throw new Exception("Variants not in order for Racing tab");
-            RacingConfigVariant.ConfigData.Add(config);
+            RacingConfigVariant.ConfigData.Add(configs);
         }
 
         protected void PopulateLockedReels(IExcelDataReader excelReader, int variant)
