@@ -29,8 +29,7 @@ namespace Engine
         public override Spin Spin(double bet, User user, SpinOptions options)
         {
             user.GetResource(Config.BetResource).Count--;
-            Spin spin = new Spin();
-            return spin;
+            return new Spin();
         }
     }
 

@@ -24,14 +24,14 @@ namespace Engine {
         /// number keeps its sign under %, so it falls to "th".
         /// </summary>
         private static string MakeOrdinal(int number) {
-            int denom = number % 10;
-            int superscript = (number / 10) % 10;
+            int lastDigit = number % 10;
+            int tensDigit = (number / 10) % 10;
             string ordinal;
 
-            if (superscript == 1) {
+            if (tensDigit == 1) {
                 ordinal = "th";
             } else {
-                switch (denom) {
+                switch (lastDigit) {
                     case 1:
                         ordinal = "st";
                         break;

@@ -26,7 +26,7 @@ namespace Engine
 			// results give 3 to 7.
 			int pickCount = config.MinimumPicks +
 						(int)Math.Floor (NextDouble (prng) *
-							Convert.ToDouble (config.PossibleResults.Count - config.MinimumPicks));
+							(config.PossibleResults.Count - config.MinimumPicks));
 
 			var result = new Queue<GraphicAndResource> ();
 
@@ -40,7 +40,7 @@ namespace Engine
 
 			float totalWeight = 0.0f;
 			foreach (var w in possibilities)
-				totalWeight += (float)w.Weight;
+				totalWeight += w.Weight;
 
 			float playerWonRand = (float)NextDouble (prng) * totalWeight;
 			int playerWonIndex = 0;

@@ -83,7 +83,7 @@ namespace Engine
             {
                 // The last spin swaps in every reel not yet revealed at once, so no hidden reel
                 // stays unshown even if ReelReplacementOrderList is longer than MaxNumSpins.
-                for (int i = (int)CurrentSpinCounter; i < HiddenReelsData.ReelReplacementOrderList.Count; i++)
+                for (int i = CurrentSpinCounter; i < HiddenReelsData.ReelReplacementOrderList.Count; i++)
                 {
                     int ReelNumToShow = HiddenReelsData.ReelReplacementOrderList[i];
                     int HiddenReelNumToShow = HiddenReelsData.ReelSwapDictionary[ReelNumToShow];
@@ -191,7 +191,7 @@ namespace Engine
 
                     // A zero total weight makes max 0 and the modulo throws. Every reel needs a
                     // positive total weight for this luck factor.
-                    int index = (int)(NextInt(options) % max);
+                    int index = NextInt(options) % max;
 
                     int runningTotal = 0;
                     stopIndex = 0;
@@ -299,7 +299,7 @@ namespace Engine
 
                     // Each visible symbol is a copy, so setting Location does not change the
                     // shared symbol in the layout.
-                    symbol = layout[reelOffset].Symbol.Copy() as Symbol;
+                    symbol = layout[reelOffset].Symbol.Copy();
 
                     if (symbol != null)
                     {

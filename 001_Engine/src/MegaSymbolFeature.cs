@@ -42,8 +42,8 @@ namespace Engine
 			var symbolCumulativeDistribution = new WeightedTable<MegaSymbolData>(o => o.Weight, Config.MegaSymbolConfig.SymbolData);
 			// The weighted draw picks the symbol name; it is matched to a slot symbol ignoring
 			// case.
-			var symbolName = symbolCumulativeDistribution.Select(Rand.Next(symbolCumulativeDistribution.Sum));;
-			symbol = Config.Symbols.FirstOrDefault(s => s.Name.ToLower() == symbolName.Name.ToLower());
+			var symbolData = symbolCumulativeDistribution.Select(Rand.Next(symbolCumulativeDistribution.Sum));;
+			symbol = Config.Symbols.FirstOrDefault(s => s.Name.ToLower() == symbolData.Name.ToLower());
 
 			if (symbol == null)
 			{
@@ -115,10 +115,9 @@ namespace Engine
                 }
             }
 
-		    Point safeLocation = new Point(topLeft.X, topLeft.Y);
 		    // Only the top-left corner is sent to the display mechanic; the shape gives the
 		    // block's extent.
-		    MSDisplayMechanic.Points.Add(safeLocation);
+		    MSDisplayMechanic.Points.Add(topLeft);
 		}
 
  		public void PostSpinUpdate(SpinResult spin, User user)

@@ -60,11 +60,11 @@ namespace Engine
         public List<double> GetPayouts(double betSize)
         {
             List<double> ret = new List<double>();
-            foreach (MegaWheelPayout temp in Config.Payouts)
+            foreach (MegaWheelPayout payout in Config.Payouts)
             {
                 // Entries follow Config.Payouts order, so an entry's position matches the index
                 // that GetResult returns.
-                ret.Add(temp.BetMultiplier * betSize);
+                ret.Add(payout.BetMultiplier * betSize);
             }
             return ret;
         }

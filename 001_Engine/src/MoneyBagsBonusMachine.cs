@@ -61,8 +61,7 @@ namespace Engine
             // Store the result we got from the offer and save it.
             MoneyBagsResult result = pickCopy [offerPoint];
             // An empty PossibleResults list makes the indexing above throw.
-            double prize = result.Prize;
-            return prize;
+            return result.Prize;
         }
     }
 }

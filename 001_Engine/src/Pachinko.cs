@@ -35,19 +35,19 @@ namespace Engine
 
         public PachinkoReward LandInBucket(double betAmount, int multiplier, string bucketName, User user){
             // Find returns null for an unknown bucket name, which then throws on .UnscaledWin.
-            Resource r = this.config.Buckets.Find( b => b.BucketName == bucketName).UnscaledWin;
-            Resource s = new Resource ();
+            Resource unscaledWin = this.config.Buckets.Find( b => b.BucketName == bucketName).UnscaledWin;
+            Resource reward = new Resource ();
 
             // With Count 2, bet 10, ExpSpinMultiplier 1.5 and multiplier 3, Exp pays 90; other
             // types skip the level factor and would pay 60.
-            if(r.Name == "Exp") { // if exp bucket, apply exp multiplier
-                s = new Resource (){ Count = (r.Count * betAmount * user.Level.ExpSpinMultiplier) * multiplier, Name = r.Name };
+            if(unscaledWin.Name == "Exp") { // if exp bucket, apply exp multiplier
+                reward = new Resource (){ Count = (unscaledWin.Count * betAmount * user.Level.ExpSpinMultiplier) * multiplier, Name = unscaledWin.Name };
             }
             else {
-                s = new Resource (){ Count = r.Count * betAmount * multiplier, Name = r.Name };
+                reward = new Resource (){ Count = unscaledWin.Count * betAmount * multiplier, Name = unscaledWin.Name };
             }
             return new PachinkoReward () {
-                Reward = s,
+                Reward = reward,
                 RewardMultiplied = multiplier
             };
         }

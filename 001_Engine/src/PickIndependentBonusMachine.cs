@@ -38,7 +38,7 @@ namespace Engine
       AwardWinningsToUser(user, winnings);
 
       var spin = new Spin();
-      spin.Result.TotalPicks = (from PickIndependentResult pick in pickResults
+      spin.Result.TotalPicks = (from pick in pickResults
                                 select (PickResult)pick).ToList();
       spin.Result.WinningResources = winnings.ToList();
       return spin;

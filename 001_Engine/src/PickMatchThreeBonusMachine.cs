@@ -39,10 +39,10 @@ namespace Engine
       }
 
       //Generate the winning result
-      var winningResult = new WeightedTable<PickRandomResult>(results => (int)results.Weight, Pool);
+      var resultTable = new WeightedTable<PickRandomResult>(r => (int)r.Weight, Pool);
 
       //Container for the value of the winning result
-      PickRandomResult result = winningResult.Select(rnd.Next(winningResult.Sum));
+      PickRandomResult result = resultTable.Select(rnd.Next(resultTable.Sum));
 
       //Calculate the amount for the reels to land on. Control the results here.
       int numReels = (Config.PossibleResults.Count - 1) * 2;
@@ -52,13 +52,13 @@ namespace Engine
 
       //Calculate winning resources
       double win = result.ScaleResult ? result.UnscaledWin.Count * bet : result.UnscaledWin.Count;
-      Resource unscaledResource = new Resource { Name = result.UnscaledWin.Name, Count = win };
+      Resource wonResource = new Resource { Name = result.UnscaledWin.Name, Count = win };
 
       // Update Wheel Data
       user.SetResource(MegaWheelConfig.WHEEL_TOTAL_SPIN_RESOURCE_NAME, win);
       user.SetResource(MegaWheelConfig.WHEEL_MULTIPLIER_RESOURCE_NAME, result.Multiplier);
-      wonResourcesList.Add(unscaledResource);
-      user.UpdateResource(unscaledResource);
+      wonResourcesList.Add(wonResource);
+      user.UpdateResource(wonResource);
 
       //Build list of unwon results
       foreach (PickRandomResult possibleResult in Pool) {
@@ -94,7 +94,7 @@ namespace Engine
 
       s.Result.WinningResources = wonResourcesList;
       s.Result.NonWinningResources = unwonResourcesList;
-      s.Result.TotalPicks = (from PickRandomResult picks in finalList select (PickResult)picks).ToList();
+      s.Result.TotalPicks = (from pick in finalList select (PickResult)pick).ToList();
       s.Result.WinningAssetName = result.Asset;
 
       return s;

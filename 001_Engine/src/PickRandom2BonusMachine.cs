@@ -92,10 +92,10 @@ namespace Engine
 
         //Calculate winning resources
         double win = result.ScaleResult ? result.UnscaledWin.Count * betAmount : result.UnscaledWin.Count;
-        Resource unscaledResource = new Resource {Name = result.UnscaledWin.Name, Count = win};
+        Resource wonResource = new Resource {Name = result.UnscaledWin.Name, Count = win};
 
         //Store the winning resources
-        wonResourcesList.Enqueue(unscaledResource);
+        wonResourcesList.Enqueue(wonResource);
 
         //Remove the won result from the pool; the whole set of results should be draw, winning or not
         Pool.Remove(result);
@@ -165,7 +165,7 @@ namespace Engine
     private Int32 PickRandomIndex(List<PickRandomResult> pool, LCG rng) {
       // This is cumulative weight selection: with weights 1,3 and draw 0.5*4=2, index 1 is
       // returned. A draw of exactly 0 always picks index 0.
-      var sum = pool.Sum((Func<PickRandomResult, float>)(x => x.Weight));
+      var sum = pool.Sum(x => x.Weight);
       var rand = (float) NextDouble(rng) * sum;
 
       for (var i = 0; i < pool.Count; i++) {

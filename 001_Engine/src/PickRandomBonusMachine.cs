@@ -40,8 +40,8 @@ namespace Engine
 			
 			// Copy possible results so that we may remove results from the loop as we build winnings.
 			List<PickRandomResult> resultsLeft = new List<PickRandomResult> ();
-			foreach (var temp in config.PossibleResults) {
-				resultsLeft.Add (temp);
+			foreach (var possibleResult in config.PossibleResults) {
+				resultsLeft.Add (possibleResult);
 			}
 			
 			// Build queue of winnings 

@@ -59,7 +59,7 @@ namespace Engine
 			}
 			
 			int index = 0;
-			bool ended = true;
+			bool inPlay = true;
 			while (index < config.PossibleResults.Count)
 			{
 				int pickCount = 0;
@@ -74,11 +74,11 @@ namespace Engine
 				bool ensuredBonusHit = jackpotBumper && possibilities.Exists (item => item.UnscaledWin.Name == ensuredBonusName);
 				
 				// Redraws rely on continue jumping to the while condition, which stays true until
-				// a terminal pick sets ended to false.
+				// a terminal pick sets inPlay to false.
 				do {
 					float totalWeight = 0.0f;
-					foreach (var row in possibilities)
-						totalWeight += (float)row.Weight;
+					foreach (var possibility in possibilities)
+						totalWeight += possibility.Weight;
 					
 					float winRand = (float)NextDouble (prng) * totalWeight;
 					
@@ -130,7 +130,7 @@ namespace Engine
 					}
 					
 					if (result.UnscaledWin.Name == "MoveUp") {
-						SuffleRemainingRow(possibilities, NonWinnings, betAmount);
+						ShuffleRemainingRow(possibilities, NonWinnings, betAmount);
 						//Move On to the next row.
 						index++;
 						break;
@@ -142,15 +142,15 @@ namespace Engine
 						if(firstJackpot && result.UnscaledWin.Name.Contains("Jackpot")) {
 							user.SetFlag("firstJackpotClaimed");
 						}
-						SuffleRemainingRow(possibilities, NonWinnings, betAmount);
+						ShuffleRemainingRow(possibilities, NonWinnings, betAmount);
 						index++;
-						ended = false;
+						inPlay = false;
 						break;
 					}
 				}
-				while (ended);
+				while (inPlay);
 			
-				if(!ended)
+				if(!inPlay)
 				{
 					break;
 				}
@@ -196,7 +196,7 @@ namespace Engine
 		/// <summary>
 		/// Empties nothing: the remaining row is shuffled in place and queued as non-winnings.
 		/// </summary>
-		void SuffleRemainingRow(List<PyramidProgressiveResult> Pool, Queue<Resource> NonWinnings, double betAmount) {
+		void ShuffleRemainingRow(List<PyramidProgressiveResult> Pool, Queue<Resource> NonWinnings, double betAmount) {
 			Extensions.Shuffle(Pool, rnd);
 			foreach (var re in Pool)
 			{

@@ -184,12 +184,12 @@ namespace Engine
 			if(Math.Abs(leadingDistance - leastDistance) > CurrentRacingConfig.MaxSeperationDistance)
 			{
 				var contendersLeading = RacingContenders.Where(contender => contender.CurrentDistance == leadingDistance);
-				var leaderLastPlace = RacingContenders.FirstOrDefault(contender => contender.CurrentDistance == leastDistance);
+				var lastPlaceContender = RacingContenders.FirstOrDefault(contender => contender.CurrentDistance == leastDistance);
 				
 				foreach (var contender in contendersLeading) 
 				{
-					contender.CurrentMoveAmount = Math.Abs(contender.CurrentDistance - (leaderLastPlace.CurrentDistance + CurrentRacingConfig.MaxSeperationDistance));
-					contender.CurrentDistance = leaderLastPlace.CurrentDistance + CurrentRacingConfig.MaxSeperationDistance;
+					contender.CurrentMoveAmount = Math.Abs(contender.CurrentDistance - (lastPlaceContender.CurrentDistance + CurrentRacingConfig.MaxSeperationDistance));
+					contender.CurrentDistance = lastPlaceContender.CurrentDistance + CurrentRacingConfig.MaxSeperationDistance;
 				}
 			}
 

@@ -60,8 +60,7 @@ namespace Engine
         protected RandomWildMultiplierOption SelectRandomWildMultiplierOption()
         {
             WeightedTable<RandomWildMultiplierOption> cumulativeDistribution = new WeightedTable<RandomWildMultiplierOption>(o => o.Weight, this.Config.RandomWildMultiplierOptions);                                
-            RandomWildMultiplierOption o1 = cumulativeDistribution.Select(Rand.Next(cumulativeDistribution.Sum)); 
-            return o1;
+            return cumulativeDistribution.Select(Rand.Next(cumulativeDistribution.Sum)); 
         }
     }
 }

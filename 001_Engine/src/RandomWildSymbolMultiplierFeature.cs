@@ -51,8 +51,8 @@ namespace Engine
                         {
                             // A wild shared by several lines reuses the multiplier drawn for it
                             // first, so the same cell never gets two different values in one spin.
-                            var existingWild = DisplayMechanicsHasSymbol(wildSymb);
-                            if (existingWild < 0)
+                            var wildMultiplier = GetStoredWildMultiplier(wildSymb);
+                            if (wildMultiplier < 0)
                             {
                                 RandomWildSymbolMultiplierDisplayMechanic mid = new RandomWildSymbolMultiplierDisplayMechanic()
                                 {
@@ -61,9 +61,9 @@ namespace Engine
                                     IsActiveInSpin = true
                                 };
                                 DisplayMechanics.Add(mid);
-                                existingWild = mid.Multiplier;
+                                wildMultiplier = mid.Multiplier;
                             }
-                            newMulti *= existingWild;
+                            newMulti *= wildMultiplier;
                         }
                         // The payout is cloned before scaling so the multiplied amount is not
                         // written into the original payout object.
@@ -89,7 +89,7 @@ namespace Engine
         /// <summary>
         /// Returns the stored multiplier for a wild at the same cell, or -1 when none exists yet.
         /// </summary>
-        private int DisplayMechanicsHasSymbol(SymbolWithPosition symb)
+        private int GetStoredWildMultiplier(SymbolWithPosition symb)
         {
             foreach (RandomWildSymbolMultiplierDisplayMechanic m in DisplayMechanics)
             {

@@ -19,8 +19,8 @@ namespace Engine
             // A new Random is made on every call; calls close together in time can get the same
             // seed and pick the same option.
             Random rand = new Random();
-            int result = rand.Next(0, m_table.Sum);
-            return m_table.Select(result);
+            int roll = rand.Next(0, m_table.Sum);
+            return m_table.Select(roll);
         }
     }
 }

@@ -31,9 +31,9 @@ namespace Engine
 		public double GetReward()
 		{
 			double tot = 0;
-			foreach(WheelPickerResult i in Config.Results)
+			foreach(WheelPickerResult result in Config.Results)
 			{
-				tot+=i.Weight;
+				tot+=result.Weight;
 			}
 			// Cumulative weight walk; if rounding leaves r past every weight, the first result is
 			// returned.

@@ -91,7 +91,7 @@ namespace Engine
                 // Removing the drawn position stops the same origin from being picked twice in one
                 // spin.
                 weightTable.Remove(posWeight);
-                bool validPosition = false;
+                bool blockedPosition = false;
                 // Cells of the shape that fall past the grid edge are skipped, so a burst near the
                 // right or bottom edge is clipped rather than rejected.
                 for (var Y = 0; Y < Config.WildBurstShape.Height; Y++)
@@ -103,17 +103,16 @@ namespace Engine
                         {
                             Symbol symb = machineSymbols[curPos.X][curPos.Y];
                             // A burst that would cover any special or tall symbol is rejected
-                            // entirely; despite its name, validPosition being true means the
-                            // position is discarded.
+                            // entirely.
                             if (Config.SpecialSymbols.Contains(symb.Name) || Config.TallSymbols.Contains(symb.Name))
                             {
-                                validPosition = true;
+                                blockedPosition = true;
                             }
                         }
                     }
                 }
 
-                if (validPosition)
+                if (blockedPosition)
                 {
                     continue;
                 }

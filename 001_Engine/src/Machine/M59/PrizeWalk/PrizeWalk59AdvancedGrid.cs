@@ -148,10 +148,10 @@ namespace Engine.Machine.M59.PrizeWalk
 
             var x = position1.X;
             var minY = Math.Min(position1.Y, position2.Y);
-            // Used as a count: e.g. rows 5 and 2 scan Y 2, 3 and 4.
-            var maxY = Math.Abs(position2.Y - position1.Y);
+            // E.g. rows 5 and 2 scan Y 2, 3 and 4.
+            var rowCount = Math.Abs(position2.Y - position1.Y);
 
-            return Enumerable.Range(minY, maxY)
+            return Enumerable.Range(minY, rowCount)
                 .Count(y => GetElementAt(new Point(x, y)) is PrizeWalk59Pawn);
         }
     }

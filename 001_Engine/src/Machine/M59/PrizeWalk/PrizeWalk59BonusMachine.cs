@@ -107,9 +107,7 @@ namespace Engine.Machine.M59.PrizeWalk {
 
       var spinner = new PrizeWalk59Spinner(EventWriter, Config.MoveTables, randomNumberGenerator);
       var tokenCollector = new PrizeWalk59TokenCollector(EventWriter, tokenResolver, gridAdvanced);
-      var session = new PrizeWalk59Session(EventWriter, context, gridAdvanced, spinner, tokenCollector);
-
-      return session;
+      return new PrizeWalk59Session(EventWriter, context, gridAdvanced, spinner, tokenCollector);
     }
 
     private Double GetTotalWinAmountFrom(IEnumerable<PrizeWalk59Event> events) {

@@ -93,10 +93,10 @@ namespace Engine.Machine.M59.PrizeWalk
 
                     allAffectedPositions.Add(eventualPosition);
 
-                    var generic = Grid.GetElementAt(eventualPosition);
-                    if (generic is PrizeWalk59FireToken)
+                    var element = Grid.GetElementAt(eventualPosition);
+                    if (element is PrizeWalk59FireToken)
                     {
-                        burningTokenQueue.Enqueue((PrizeWalk59FireToken)generic);
+                        burningTokenQueue.Enqueue((PrizeWalk59FireToken)element);
                     }
                 }
                 iteration++;
