@@ -47,7 +47,6 @@ public class PivStatManager{
 	public void AttributionChangedDelegate(com.adjust.sdk.AdjustAttribution attribution)
 	{
 		string source = String.Empty;
-		string id = String.Empty;
 		string campaign = String.Empty;
 
 		if (attribution.trackerName != null)
@@ -59,7 +58,6 @@ public class PivStatManager{
 
 		if (attribution.adid != null)
 		{
-			id = attribution.adid;
 			SetAdjustId(attribution.adid);
 		}
 
@@ -143,13 +141,11 @@ public class PivStatManager{
 		// Events wait in this local database until they are sent.
 		fullDbPath = "URI=file:" + fullDbPath;
 
-		string trackerUri = trackerProdUri;
-
 		//Build emitter with db path so it creates and runs the database, and start event tracking
 		Debug.Log("Emitter: creating a NEW emitter from SetupTracker in PivStatManager", null);
 		// A new emitter is built on every call, but it is only attached when the tracker does not
 		// exist yet.
-		emitter = new AsyncEmitter(trackerUri, HttpProtocol.HTTPS, HttpMethod.POST, 15, 40000L, 40000L, fullDbPath);
+		emitter = new AsyncEmitter(trackerProdUri, HttpProtocol.HTTPS, HttpMethod.POST, 15, 40000L, 40000L, fullDbPath);
         // The tracker is static and created once. Its subject captures the network id, IP and
         // attribution tag as they are at this moment. The domain user id is the attribution tag,
         // which is created here if missing.
@@ -185,8 +181,7 @@ public class PivStatManager{
 		{
 			VIPConfig config = PlatformConstants.GetConfig<VIPConfig>();
 			int VIPTierIndex = UserManager.Instance.User.GetVIPTierIndex(config.Tiers);
-			string vIPString = VIPTierIndex.ToString();
-			LogEvent("session", "session", new Dictionary<string, object> { ["value1"] = vIPString, ["value2"] = UserManager.Instance.User.Credits.ToString() });
+			LogEvent("session", "session", new Dictionary<string, object> { ["value1"] = VIPTierIndex.ToString(), ["value2"] = UserManager.Instance.User.Credits.ToString() });
 		}
 	}
 
@@ -247,8 +242,8 @@ public class PivStatManager{
 	public void SetServerTime(DateTime? serverTime)
 	{
 		bool isNetworkNotAvailable = !Util.NetworkAvailable();
-		bool AstroRocketEnabled = UserManager.Instance.GetExperiment("AstroShutoff") == 1;
-		if (isNetworkNotAvailable||AstroRocketEnabled)
+		bool astroShutoff = UserManager.Instance.GetExperiment("AstroShutoff") == 1;
+		if (isNetworkNotAvailable||astroShutoff)
 		{
 			UserManager.Instance.User.SetFlag("Server_Not_Sync");
 			return;
@@ -288,18 +283,18 @@ public class PivStatManager{
 	public DateTime? GetServerTime()
 	{
 		bool isNetworkNotAvailable = !Util.NetworkAvailable();
-		bool AstroRocketEnabled = UserManager.Instance.GetExperiment("AstroShutoff") == 1;
-		if (isNetworkNotAvailable||AstroRocketEnabled)
+		bool astroShutoff = UserManager.Instance.GetExperiment("AstroShutoff") == 1;
+		if (isNetworkNotAvailable||astroShutoff)
 		{
 			UserManager.Instance.User.SetFlag("Server_Not_Sync");
 			return null;
 		}
 
-		DateTime? data = UserManager.Instance.User.Stats.ServerTime;
+		DateTime? serverTime = UserManager.Instance.User.Stats.ServerTime;
 
-		if (data != null)
+		if (serverTime != null)
 		{
-			return (DateTime)UserManager.Instance.User.Stats.ServerTime;
+			return UserManager.Instance.User.Stats.ServerTime;
 		}
 
 		return null;
@@ -442,8 +437,7 @@ public class PivStatManager{
 		{
 			VIPConfig config = PlatformConstants.GetConfig<VIPConfig>();
 			int VIPTierIndex = UserManager.Instance.User.GetVIPTierIndex(config.Tiers);
-			string vIPString = VIPTierIndex.ToString();
-			tierOneContextField.Add("value1", vIPString);
+			tierOneContextField.Add("value1", VIPTierIndex.ToString());
 		}
 
 		return tierOneContextField;
@@ -501,8 +495,7 @@ public class PivStatManager{
 		{
 			VIPConfig config = PlatformConstants.GetConfig<VIPConfig>();
 			int VIPTierIndex = UserManager.Instance.User.GetVIPTierIndex(config.Tiers);
-			string vIPString = VIPTierIndex.ToString();
-			contextDict.Add("value1", vIPString);
+			contextDict.Add("value1", VIPTierIndex.ToString());
 		}
 		return contextDict;
 	}
@@ -673,7 +666,7 @@ public class PivStatManager{
 	private void InternalLogEvent(string table, string client_ts, string ts, DateTime? serverTime, string eventName = "", Dictionary<string, object> eventDict = null)
 	{
 		//This string defines each unique json and links it to the SeflDescribingJson Object
-		string json = string.Empty;
+		string schema = string.Empty;
 		Dictionary<string, object> tierContextList = new Dictionary<string, object>();
 		// The context builders fill eventDict in place: an event put back on the queue keeps the
 		// fields it came with, so the next try can add them again.
@@ -682,56 +675,56 @@ public class PivStatManager{
 		{
 			case "session":
 				{
-					json = "iglu:com.piv/session/jsonschema/1-0-0";
+					schema = "iglu:com.piv/session/jsonschema/1-0-0";
 					tierContextList = GetTierOneContextList(eventDict, client_ts, ts, serverTime, eventName);
 
 					break;
 				}
 			case "attribution":
 				{
-					json = "iglu:com.piv/attribution/jsonschema/1-0-0";
+					schema = "iglu:com.piv/attribution/jsonschema/1-0-0";
 					tierContextList = GetTierOneContextList(eventDict, client_ts, ts, serverTime, eventName);
 
 					break;
 				}
 			case "install":
 				{
-					json = "iglu:com.piv/install/jsonschema/1-0-0";
+					schema = "iglu:com.piv/install/jsonschema/1-0-0";
 					tierContextList = GetTierOneContextList(eventDict, client_ts, ts, serverTime, eventName);
 
 					break;
 				}
 			case "purchases":
 				{
-					json = "iglu:com.piv/purchases/jsonschema/1-0-0";
+					schema = "iglu:com.piv/purchases/jsonschema/1-0-0";
 					tierContextList = GetTierOneContextList(eventDict, client_ts, ts, serverTime, eventName);
 
 					break;
 				}
 			case "registration":
 				{
-					json = "iglu:com.piv/registration/jsonschema/1-0-0";
+					schema = "iglu:com.piv/registration/jsonschema/1-0-0";
 					tierContextList = GetTierOneContextList(eventDict, client_ts, ts, serverTime, eventName);
 
 					break;
 				}
 			case "cross_promo":
 				{
-					json = "iglu:com.piv/cross_promo/jsonschema/1-0-0";
+					schema = "iglu:com.piv/cross_promo/jsonschema/1-0-0";
 					tierContextList = GetTierOneContextList(eventDict, client_ts, ts, serverTime, eventName);
 
 					break;
 				}
 			case "ads":
 				{
-					json = "iglu:com.piv/ads/jsonschema/1-0-0";
+					schema = "iglu:com.piv/ads/jsonschema/1-0-0";
 					tierContextList = GetTierTwoContextList(eventDict, client_ts, ts, serverTime, eventName);
 
 					break;
 				}
 			case "gameplay":
 				{
-					json = "iglu:com.piv/gameplay/jsonschema/1-0-0";
+					schema = "iglu:com.piv/gameplay/jsonschema/1-0-0";
 					tierContextList = GetTierThreeContextList(eventDict, client_ts, ts, serverTime, eventName);
 
 					break;
@@ -744,7 +737,7 @@ public class PivStatManager{
 					return;
 				}
 		}
-		SelfDescribingJson selfDescribingJson = new SelfDescribingJson(json, tierContextList);
+		SelfDescribingJson selfDescribingJson = new SelfDescribingJson(schema, tierContextList);
 
 		if (tracker != null)
 		{

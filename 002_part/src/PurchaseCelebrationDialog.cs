@@ -20,7 +20,7 @@ public class PurchaseCelebrationDialog : MonoBehaviour
     private double credits;
 
     private Tweener VIPTween;
-    private double vipCredits;
+    private double targetVIP;
     private double vip;
 
     void Start()
@@ -145,7 +145,7 @@ public class PurchaseCelebrationDialog : MonoBehaviour
     /// </summary>
     public void UpdateVIP(double amount)
     {
-        this.vipCredits += amount;
+        this.targetVIP += amount;
 
         if (this.VIPTween != null)
         {
@@ -155,7 +155,7 @@ public class PurchaseCelebrationDialog : MonoBehaviour
 
         // Roll up the VIP points.
         this.VIPTween = HOTween.To(this, 2.3f /* duration */, new TweenParms()
-            .Prop("VIP", new Holoville.HOTween.Plugins.Core.PlugDouble(this.vipCredits)));
+            .Prop("VIP", new Holoville.HOTween.Plugins.Core.PlugDouble(this.targetVIP)));
     }
 
     public double VIP

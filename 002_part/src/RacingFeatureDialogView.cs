@@ -270,7 +270,7 @@ public class RacingFeatureDialogView : MonoBehaviour
         ISlotMachine machine = MachineView.Machine;
 
         //register buttons clicks
-        MachineFeature = machine.GetFeature<RacingFeature>() as RacingFeature;
+        MachineFeature = machine.GetFeature<RacingFeature>();
         if (MachineFeature == null)
         {
             Debug.LogWarning("RacingFeature does not exist in the engine?!");

@@ -19,7 +19,7 @@ public class RandomWildSymbolMultiplierFeatureView : RandomWildMultiplierFeature
     public void Start()
     {
         MultiplierPrefabsSpawned = new List<GameObject>();
-        AttachedMachine.OnSpinStartReceiver += new SimpleMachineView.OnSpinStartBroadcast(OnSpinStart);
+        AttachedMachine.OnSpinStartReceiver += OnSpinStart;
     }
 
     public void OnSpinStart(Spin spin)
@@ -59,13 +59,13 @@ public class RandomWildSymbolMultiplierFeatureView : RandomWildMultiplierFeature
                         // types stack overlays.
                         if (m.MultiplierType == wildMultiplier)
                         {
-                            GameObject symbolMulltiplier = Util.InstantiateOnParent(m.SymbolPrefab, AttachedMachine.Reels[i].SymbolHolder.transform);
+                            GameObject symbolMultiplier = Util.InstantiateOnParent(m.SymbolPrefab, AttachedMachine.Reels[i].SymbolHolder.transform);
 
                             // z of -1 draws the overlay in front of the symbol at the same row
                             // height.
-                            symbolMulltiplier.transform.localPosition = new Vector3(0, wildSymbol.transform.localPosition.y, -1);
+                            symbolMultiplier.transform.localPosition = new Vector3(0, wildSymbol.transform.localPosition.y, -1);
 
-                            MultiplierPrefabsSpawned.Add(symbolMulltiplier);
+                            MultiplierPrefabsSpawned.Add(symbolMultiplier);
                         }
                     }
                 }

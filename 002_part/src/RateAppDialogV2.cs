@@ -113,11 +113,11 @@ public class RateAppDialogV2 : DialogView
         return shouldShowRating && bigWinMultiplier >= (rateAppConfig?.BigWinMultiplier ?? 0) && delayDialogDisplayUntilNextSessionDay;
     }
     
-    private void starButton_OnClickUIItem(tk2dUIItem obj)
+    private void starButton_OnClickUIItem(tk2dUIItem starButton)
     {
         // Stars are matched by list position, so StarButtons and StarImages must be in the same
         // order.
-        int selectedStarIndex = this.StarButtons.IndexOf(obj);
+        int selectedStarIndex = this.StarButtons.IndexOf(starButton);
         if (selectedStarIndex < 0) 
         {
             return;
@@ -130,15 +130,15 @@ public class RateAppDialogV2 : DialogView
     }
 
     /// <summary>
-    /// starCount is a 0-based index, and -1 lights none. When the filled sprite is not found (id
-    /// 0), the fill is shown by hiding unlit stars instead.
+    /// Lights the stars up to and including selectedStarIndex, and -1 lights none. When the filled
+    /// sprite is not found (id 0), the fill is shown by hiding unlit stars instead.
     /// </summary>
-    private void SetStarImages(int starCount)
+    private void SetStarImages(int selectedStarIndex)
     {
         for (int i = 0; i < this.StarImages.Count; i++)
         {
             string spriteName = "rateapp_star";
-            if (i <= starCount)
+            if (i <= selectedStarIndex)
             {
                 spriteName = "rateapp_star_fun";
             }
@@ -149,7 +149,7 @@ public class RateAppDialogV2 : DialogView
             }
             else
             {
-                this.StarImages[i].gameObject.SetActive(i <= starCount);
+                this.StarImages[i].gameObject.SetActive(i <= selectedStarIndex);
             }
         }
     }
@@ -190,9 +190,7 @@ public class RateAppDialogV2 : DialogView
         // email. OnClose is passed on before Close clears it.
         if (this.SelectedStarRating >= 4)
         {
-            string dialogType = "RateAppDialog_Step2C";
-            string dialogPath = dialogType;
-            RateAppDialogV2FiveStar rateAppV2FiveStar = ui.DialogManager.CreateAndQueueDialog<RateAppDialogV2FiveStar>(dialogPath, false, "DialogPrefabs/");
+            RateAppDialogV2FiveStar rateAppV2FiveStar = ui.DialogManager.CreateAndQueueDialog<RateAppDialogV2FiveStar>("RateAppDialog_Step2C", false, "DialogPrefabs/");
             rateAppV2FiveStar.OnClosed = this.OnClose;
         }
         else

@@ -934,10 +934,10 @@ public class RedBlackGambleFeatureView : MonoBehaviour
 
     // The destroyed objects stay in the list and new ones are added behind them, so the list grows
     // by one entry per card drawn.
-    foreach(CardSuit color in flippedCards)
+    foreach(CardSuit suit in flippedCards)
     {
       //To handle switching between last cards sprite to actually revealed card sprites
-      GameObject go = Util.InstantiateOnParent(ReturnSuitGameObject(color), GambleContainer.transform);
+      GameObject go = Util.InstantiateOnParent(ReturnSuitGameObject(suit), GambleContainer.transform);
       LastFiveCardsGameObjects.Add(go);
 
       // For example, with start -1.31 and step 1.23, the third card (X = 2) sits at -1.31 + 2.46 =

@@ -49,9 +49,9 @@ public class RespinCounterDialog : DialogView
         this.supressModalBG();
     }
     
-    public void SetCounterText(int num)
+    public void SetCounterText(int respinCount)
     {
-        this.RewardTextMiddle.text = num + string.Empty;
+        this.RewardTextMiddle.text = respinCount + string.Empty;
     }
 
     public override void Open()

@@ -282,27 +282,27 @@ public class SimplePickRandom2Machine : SimpleMachineFeature
     private void RevealNonWinningsOnEnd()
     {
         // This shuffles a copy so the queue itself keeps its order.
-        List<Resource> tmpNonWinnings = new List<Resource>( NonWinnings );
-        tmpNonWinnings.Shuffle();
+        List<Resource> shuffledNonWinnings = new List<Resource>( NonWinnings );
+        shuffledNonWinnings.Shuffle();
         // Get all the Credits
-        List<Resource> nonWinAmount = tmpNonWinnings.FindAll( ( r ) => { return ResourceIsCredits( r ); } );
+        List<Resource> nonWinCredits = shuffledNonWinnings.FindAll( ( r ) => { return ResourceIsCredits( r ); } );
         int i = 0;
         // Only items still active, meaning unpicked, get a reveal, assigned in shuffled order.
         // Once the non-winnings run out, later items take entries from the credits subset,
         // starting at its first element. For example, with 3 non-winnings and 5 active items,
-        // items four and five show nonWinAmount[0] and [1].
+        // items four and five show nonWinCredits[0] and [1].
         foreach ( tk2dUIItem item in PickableItems )
         {
             if( item.gameObject.activeSelf )
             {
-                if( i < tmpNonWinnings.Count )
+                if( i < shuffledNonWinnings.Count )
                 {
-                    ShowNonWin( item, tmpNonWinnings[i] );
+                    ShowNonWin( item, shuffledNonWinnings[i] );
                 }
                 else
                 {
                     // Give credits
-                    ShowNonWin(item, nonWinAmount[i - tmpNonWinnings.Count]);
+                    ShowNonWin(item, nonWinCredits[i - shuffledNonWinnings.Count]);
                 }
                 i++;
             }
@@ -318,7 +318,7 @@ public class SimplePickRandom2Machine : SimpleMachineFeature
         prefab = GetNonPickedRewardPrefab( resourceGrant );
         if ( prefab != null )
         {
-            GameObject g = (GameObject)Instantiate( prefab );
+            GameObject g = Instantiate( prefab );
 
             g.transform.parent = item.transform.parent;
             g.transform.localPosition = item.transform.localPosition;
@@ -381,7 +381,7 @@ public class SimplePickRandom2Machine : SimpleMachineFeature
         if( revealItem != null && revealItem.RevealObject != null )
         {
             // Reveal something
-            revealObject = (GameObject)Instantiate( revealItem.RevealObject );
+            revealObject = Instantiate( revealItem.RevealObject );
 
             SpawnedObjects.Add( revealObject );
 
@@ -399,7 +399,7 @@ public class SimplePickRandom2Machine : SimpleMachineFeature
             GameObject itemObj = GetPickedRewardPrefab( resource );
             if ( itemObj != null )
             {
-                GameObject go = (GameObject)Instantiate( itemObj );
+                GameObject go = Instantiate( itemObj );
 
                 go.transform.parent = revealObject.transform;
                 go.transform.localPosition = Vector3.zero;
